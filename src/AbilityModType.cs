@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Values are distinct powers of two, so they can be OR-ed together, e.g. hitCount | attackSpeed is
+/// 12.
+/// </summary>
+public enum AbilityModType
+{
+	none          = 0,
+	defaults      = 1,
+	movementSpeed = 2,
+	hitCount      = 4,
+	attackSpeed   = 8
+}

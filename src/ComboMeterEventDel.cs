@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Passes the ComboButton meter, so a handler can tell which meter fired.
+/// </summary>
+public delegate void ComboMeterEventDel(ComboButton meter);

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class ConfirmDialogButton : GUIButton
+{
+    public bool isConfirmButton;
+
+    void Start()
+    {
+        // Skips OnSuperMenuBack so confirming or cancelling does not also close the enclosing
+        // sub-menu.
+        ignoreSuperback = true;
+    }
+
+    public override void ApplyAction()
+    {
+        if(isConfirmButton)
+        {
+            if(!string.IsNullOrEmpty(ConfirmDialogMenu.confirmMethod))
+            {
+                ConfirmDialogMenu.listenerObject.SendMessage(ConfirmDialogMenu.confirmMethod);
+            }
+            
+        }
+        else
+        {
+            if (!string.IsNullOrEmpty(ConfirmDialogMenu.cancelMethod))
+            {
+                ConfirmDialogMenu.listenerObject.SendMessage(ConfirmDialogMenu.cancelMethod);
+            }
+        }
+
+        // The callback state is cleared after every press so a later dialog cannot fire a stale
+        // method.
+        ConfirmDialogMenu.confirmMethod = string.Empty;
+        ConfirmDialogMenu.cancelMethod = string.Empty;
+        ConfirmDialogMenu.listenerObject = null;
+
+        ConfirmDialogMenu.closeConfirmDialogMenu();
+    }
+}

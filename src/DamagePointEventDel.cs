@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// No arguments, so a handler cannot tell which damage point fired.
+/// </summary>
+public delegate void DamagePointEventDel();

@@ -1,0 +1,15 @@
+/// <summary>
+/// Power-of-two values for combining behaviours; none is 0 and so is the default.
+/// </summary>
+public enum HitOtherEffect
+{
+	none = 0,
+	bounce = 1,
+	noColl = 2,
+	breakEnv = 4,
+	hitEnemies = 8,
+	ricochetOffEnemies = 16,
+	stunEnemies = 32,
+	knockDownEnemies = 64,
+	slowVictimAtPeak = 128
+}

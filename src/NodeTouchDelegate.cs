@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Shared by both OnNodeTouched and OnNodeUnTouched in IPathAgent.
+/// </summary>
+public delegate void NodeTouchDelegate (PathNode node);

@@ -1,0 +1,76 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Collections;
+
+/// <summary>
+/// Counts listed triggers currently touching; touches delay seconds after the count reaches
+/// numTriggersRequired and untouches when it drops below.
+/// </summary>
+public class TriggerByMultipleTriggers: Trigger
+{
+	// Touching the trigger when the required number of triggers have been triggered.
+	public List<Trigger> triggers = new List<Trigger>();
+	
+	protected int numTriggered;
+	
+	public int numTriggersRequired = 1;
+	
+	public float delay = 3;
+			
+	public override void OnStart()
+	{
+		base.OnStart();
+		
+		foreach (Trigger t in triggers)
+		{
+			if (t==null)
+			{
+				Debug.LogError(this+" has a null trigger");
+				continue;
+			}
+		
+			t.OnTriggerTouchChange += TriggerHandler;
+		}
+	}
+		
+	void TriggerHandler(Trigger t)
+	{
+		if (isActive)
+		{
+			if (t.state==TriggerState.touching)
+			{
+				numTriggered++;
+				
+				// Each further touch at or above the requirement starts another delayed Touch, so
+				// several can fire.
+				if (numTriggered >= numTriggersRequired)
+				{
+					StartCoroutine(DelayTouched());
+				}
+			}
+			else if (t.state == TriggerState.notTouching)
+			{
+				numTriggered--;
+				
+				if (state==TriggerState.touching || state== TriggerState.touching)			{
+					if (numTriggered<numTriggersRequired)
+					{
+						UnTouch();
+					}
+				}
+			}
+		}
+	}
+	
+	public override void DoReset()
+	{
+		base.DoReset();
+		numTriggered=0;
+	}
+	
+	IEnumerator DelayTouched()
+	{
+		yield return new WaitForSeconds(delay);
+		Touch();
+	}
+}
