@@ -10,5 +10,14 @@ public enum AbilityModType
 	defaults      = 1,
 	movementSpeed = 2,
 	hitCount      = 4,
-	attackSpeed   = 8
+	attackSpeed   = 8,
+	// Masks, not flags: defaults with one flag undoes that flag's change (see Attack, Dash, Run).
+	reset         = defaults,
+	remove        = defaults | movementSpeed,
+	resetToDefaults = defaults | movementSpeed,
+	attackCostAdd = defaults | movementSpeed,
+	cooldown      = defaults | movementSpeed,
+	consumeCost   = defaults | hitCount,
+	costAdd       = defaults | attackSpeed,
+	comboAmount   = defaults | attackSpeed
 }

@@ -82,7 +82,7 @@ public class Attack : Ability
 	public Attack(AttackComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		base._charStates = CharState.attack;
+		base._charStates = (int)CharState.attack;
 		inputDir = component.inputDirection;
 		_hitEffectMask = 0;
 		hitOtherEffectMask = 0;
@@ -282,7 +282,7 @@ public class Attack : Ability
 		}
 		if (tauntAfterFinished)
 		{
-			attacker.nextAbilStateMask = CharState.taunt;
+			attacker.nextAbilStateMask = (int)CharState.taunt;
 		}
 		if (attacker.isBossParry)
 		{
@@ -411,12 +411,12 @@ public class Attack : Ability
 			}
 			else if (Masks.MaskContainsAny(attacker.abilIntentAndValidMask, (CharState)48))
 			{
-				attacker.nextAbilStateMask = (CharState)48;
+				attacker.nextAbilStateMask = (int)(CharState)48;
 				endAfterApply = true;
 			}
 			else if (Masks.MaskContainsAny(attacker.abilIntentAndValidMask, CharState.dash))
 			{
-				attacker.nextAbilStateMask = CharState.dash;
+				attacker.nextAbilStateMask = (int)CharState.dash;
 				endAfterApply = true;
 			}
 			else if (Masks.MaskContainsAny(attacker.abilIntentAndValidMask, CharState.attack) && !Keys.lastUserAttackInWindow && !Keys.lastUserAttackWasLauncher)
@@ -580,7 +580,7 @@ public class Attack : Ability
 		return -1;
 	}
 
-	public int FindHits(bool keepCurrentHits)
+	public int FindHits(bool keepCurrentHits = false)
 	{
 		if (!keepCurrentHits)
 		{

@@ -1,4 +1,3 @@
-using MovementEffects;
 using UnityEngine;
 
 //Returned from Attack Hit Blocking(When attacker hits a fist)

@@ -4,5 +4,7 @@
 public enum CharFacing
 {
 	left,
-	right
+	right,
+	Left = left,
+	Right = right
 }

@@ -287,7 +287,7 @@ public class ComboCounter
     /// Types 0, 1 and 2 select small, medium and large point values, finish values when IsFinish is
     /// true; other types add nothing but still refresh the meter.
     /// </summary>
-    public void IncDamgePoint(int type, bool IsFinish)
+    public void IncDamgePoint(int type, bool IsFinish = false)
     {
         if (dmgMeter != null)
         {

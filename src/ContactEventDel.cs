@@ -8,5 +8,6 @@ public delegate void ContactEventDel(ContactEventType type, GameObject other, Ve
 public enum ContactEventType
 {
 	add,
-	remove
+	remove,
+	Enter = add
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Holoville.HOTween;
 using System.Collections.Generic;
 
 public class Countdown : Action{

@@ -145,7 +145,7 @@ public class DeadReplacement : PhysicsActor, IDamageable, IResetable {
                             filter.CopyToHitInfo(ref info);
                             info.attacker = this;
                             info.attackAbil = null;
-                            info.victim = (IDamageable)actor;
+                            info.victim = actor;
                             // Flips the filter's horizontal force to push the victim away from the
                             // side it was struck on.
                             info.forceVect.x *= (normal.x > 0.0f ? -1.0f : 1.0f);

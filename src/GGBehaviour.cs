@@ -332,7 +332,7 @@ public class GGBehaviour : Actor, IDamageable
 		// auto mode until EndStrugglePush.
 		hit.forceVect = new Vector3(-500f, 15f, 0f);
 		hit.jumpOffHit = false;
-		hit.hitEffectMask = Hittable.HitEffect.FLASH;
+		hit.hitEffectMask = (int)HitEffect.knockback;
 		hit.time = Time.time;
 		hit.victim = Player.instance;
 		Player.instance.TakeHit(hit);

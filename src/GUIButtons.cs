@@ -14,5 +14,7 @@ public enum GUIButtons
 	X = 6,
 	Y = 7,
 	start = 8,
-	back = 9
+	back = 9,
+	NONE = none,
+	MouseClick = mouseLeft
 }

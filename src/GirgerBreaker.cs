@@ -21,7 +21,7 @@ public class GirgerBreaker : MonoBehaviour
             hit.attacker = gg;
             hit.forceMode = ForceMode.VelocityChange;
             br.TakeHit(hit);
-            for (int i = 0; i < br.pieces.Count; i++)
+            for (int i = 0; i < br.pieces.Length; i++)
             {
                 
                 // Pieces get their own random push after the break, in addition to the hit force.

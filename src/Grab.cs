@@ -37,7 +37,7 @@ public class Grab : Attack
 	public Grab(GrabComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		_charStates = CharState.grab;
+		_charStates = (int)CharState.grab;
 		requireStunnedVictim = component.requireStunnedVictim;
 		leadUpEndFrame = component.leadUpEndFrame;
 		moveVictimDuration = component.moveVictimDuration;

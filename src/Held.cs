@@ -9,7 +9,7 @@ public class Held : Ability
 	public Held(HeldComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		_charStates = CharState.held;
+		_charStates = (int)CharState.held;
 	}
 
 	public override void Start()

@@ -41,7 +41,7 @@ public class Hit : Ability
 	public Hit(HitComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		_charStates = CharState.hit;
+		_charStates = (int)CharState.hit;
 		triggeringHitsMask = 0;
 		if (component.triggeringHits != null)
 		{

@@ -11,5 +11,9 @@ public enum HitOtherEffect
 	ricochetOffEnemies = 16,
 	stunEnemies = 32,
 	knockDownEnemies = 64,
-	slowVictimAtPeak = 128
+	slowVictimAtPeak = 128,
+	// Callers put these in hitEffectMask, where they are read as HitEffect flags.
+	launch = (int)HitEffect.launch,
+	heavyFlinch = (int)HitEffect.smash,
+	fragFlinch = (int)HitEffect.collision
 }

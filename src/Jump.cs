@@ -31,7 +31,7 @@ public class Jump : Ability
 	public Jump(JumpComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		_charStates = CharState.jump;
+		_charStates = (int)CharState.jump;
 		enemy = attacker as Enemy;
 		launchHeight = component.launchHeight;
 		minDistance = component.minDistance;

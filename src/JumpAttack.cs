@@ -23,7 +23,7 @@ public class JumpAttack : Attack
 	public JumpAttack(JumpAttackComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		_charStates = CharState.jumpAttack;
+		_charStates = (int)CharState.jumpAttack;
 		jumpVector = component.jumpVector;
 		effectName = component.effectName;
 		jumpFrame = component.jumpFrame;

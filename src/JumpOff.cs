@@ -16,7 +16,7 @@ public class JumpOff : Jump
 	public JumpOff(JumpOffComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		_charStates = CharState.jumpOff;
+		_charStates = (int)CharState.jumpOff;
 		checkPoint = component.checkPoint;
 		distanceToWall = component.distanceToWall;
 		checkLayerMask = (int)component.checkLayers;

@@ -13,7 +13,7 @@ public class Land : Ability
 	public Land(LandComponent component, Character attacker, tk2dSpriteAnimator animator)
 		: base(component, attacker, animator)
 	{
-		_charStates = CharState.land;
+		_charStates = (int)CharState.land;
 		fallDistanceRange[0] = component.fallDistanceRange[0];
 		fallDistanceRange[1] = component.fallDistanceRange[1];
 		// Looked up once in the constructor, so the Fall ability must already exist on the

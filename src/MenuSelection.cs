@@ -132,7 +132,7 @@ public class MenuSelection : MonoBehaviour
 		
 	}
 	
-	public void UnhighlightOthers(GUIButton button)
+	public void UnhighlightOthers(GUIButton button = null)
 	{
 		foreach(GUIButton otherButton in menuButtons)
 		{

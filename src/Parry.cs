@@ -28,7 +28,7 @@ public class Parry : Ability{
 	
 	public Parry( ParryComponent component, Character attacker, tk2dSpriteAnimator animator ) 
 		: base( component, attacker, animator ){
-		_charStates = CharState.parry;
+		_charStates = (int)CharState.parry;
 		
 		// Hit effects are OR-ed into one bit mask, so duplicates in the list have no extra effect
 		// and a null list yields zero.

@@ -59,7 +59,7 @@ public class Pickup : Actor
 		}
     }
 
-	public virtual void SetActive(bool val,bool floating,bool noDecay,float decayTime)
+	public virtual void SetActive(bool val,bool floating = false,bool noDecay = false,float decayTime = 0f)
     {
         gameObject.SetActive(val);
 

@@ -21,7 +21,7 @@ public class PileDriverAttack : Attack{
 	
 	public PileDriverAttack( PileDriverAttackComponent component, Character attacker, tk2dSpriteAnimator animator ) 
 	: base( component, attacker, animator ){
-		_charStates = CharState.special;
+		_charStates = (int)CharState.special;
 		smashDownForce = component.smashDownForce;
 		grabFrame = component.grabFrame;
 		grabPoint = component.grabPoint;

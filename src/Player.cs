@@ -237,7 +237,7 @@ public class Player : Character
   /// </summary>
   private void WarpPlayerHandler(Trigger t)
   {
-    if (t.state != Trigger.State.activated)
+    if (t.state != TriggerState.touch)
       return;
     Vector3 newPos = Vector3.zero;
     bool flag = false;
@@ -635,7 +635,7 @@ public class Player : Character
   private void warnAgainstForParry(IncomingAttack _incoming)
   {
     this.curIncoming = _incoming;
-    if ((Character.Facing) this.facing == Character.Facing.right)
+    if ((CharFacing) this.facing == CharFacing.right)
       this.StartCoroutine(this.parry.parryIndicatorRightAnimation());
     else
       this.StartCoroutine(this.parry.parryIndicatorLeftAnimation());
@@ -798,7 +798,7 @@ public class Player : Character
   {
     if (!Level.instance.isTaskComplete)
       return;
-    this._abilIntentAndValidMask = (int) CharAbil.pause;
+    this._abilIntentAndValidMask = (int) CharState.idle;
   }
 
   protected override IEnumerator Invincible(float time)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ExtentionMethods;
 
 /// <summary>
 /// Charging attack that pushes forward each physics step and stuns the attacker when it runs into a
@@ -19,7 +18,7 @@ public class RamAttack : Attack {
 	
 	public RamAttack( RamAttackComponent component, Character attacker, tk2dSpriteAnimator animator )
 	: base( component, attacker, animator ){
-		_charStates = CharState.busy;
+		_charStates = (int)CharState.busy;
 		
 		blockingLayers = component.blockingLayers.value;
 		ramSpeed = component.ramSpeed;
@@ -191,7 +190,7 @@ public class RamAttackSupervisor : Attack {
 	
 	public RamAttackSupervisor( RamAttackComponent component, Character attacker, tk2dSpriteAnimator animator )
 	: base( component, attacker, animator ){
-		_charStates = CharState.busy;
+		_charStates = (int)CharState.busy;
 		
 		blockingLayers = component.blockingLayers.value;
 		ramSpeed = component.ramSpeed;

@@ -22,7 +22,7 @@ public class Reaction : Ability{
 					Character attacker, 
 					tk2dSpriteAnimator animator )
 	:base( component, attacker, animator ){
-		_charStates = CharState.reaction;
+		_charStates = (int)CharState.reaction;
 		stimuliTypeMask = 0;
 		if( component.validStimuliTypes != null ){
 			foreach( StimulusType type in component.validStimuliTypes ){

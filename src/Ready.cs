@@ -10,7 +10,7 @@ public class Ready : Ability{
 	
 	public Ready( ReadyComponent component, Character attacker, tk2dSpriteAnimator animator )
 	: base( component, attacker, animator ){
-		_charStates = CharState.ready;
+		_charStates = (int)CharState.ready;
 		altAnimationName = component.alternativeAnimationName;
 		altAnimationName.Add( component.animationName );
 	}

@@ -8,5 +8,8 @@ public enum SwipeType
 {
 	neither = 0,
 	left = 1 << 2,
-	right = 1 << 6
+	right = 1 << 6,
+	// Swipe sets basic for the left mouse button and taunt for the right one.
+	basic = left,
+	taunt = right
 }

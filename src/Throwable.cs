@@ -230,7 +230,7 @@ public class Throwable : PhysicsActor, IDamageable
                             HitInfo hit = new HitInfo();
                             hit.attacker = this;
                             hit.victim = actor;
-                            hit.hitEffectMask = (actor is Player) ? HitEffect.blade : HitEffect.smash;
+                            hit.hitEffectMask = (int)((actor is Player) ? HitEffect.blade : HitEffect.smash);
                             hit.hitPoint = closestP;
                             hit.forceMode = ForceMode.Impulse;
                             hit.forceVect = (toClosestP.normalized * hitSpeed);

@@ -70,7 +70,7 @@ public class TimerText : MonoBehaviour, IResetable
     void OnTriggerTouch(Trigger t)
     {
 
-        if (t.state == Trigger.TriggerState.TOUCHED)
+        if (t.state == TriggerState.touch)
         {
             checkTriggered = true;
             // Each coin drop adds 10 seconds of bonus; actualTimeLeft works out to drops*10 -

@@ -100,7 +100,7 @@ public class TrackClientDamageable : TrackClient, IDamageable {
 				// The attacker is null when the other object has no Actor.
 				info.attacker = col.gameObject.GetComponent<Actor>();
 				info.victim = this;
-				info.hitEffectMask = (int)(HitEffectTypes.PROJECTILE);
+				info.hitEffectMask = (int)(HitEffect.collision);
 				TakeHit(info);
 				
 			}

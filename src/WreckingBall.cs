@@ -133,7 +133,7 @@ public class WreckingBall : PhysicsHazard
 
     private void BreakOffTriggerHandler(Trigger t)
     {
-        if(t.state == Trigger.State.touchEnter)
+        if(t.state == TriggerState.touch)
             BreakOff();
     }
 }

@@ -60,7 +60,7 @@ public class mainMenuAnimation : MonoBehaviour
     this.miniChunks.transform.localScale /= 3f;
     LeanTween.scale(this.miniChunks.gameObject, localScale, 0.4f).setEase(LeanTweenType.easeOutExpo);
     // Null clears every highlight until startShake selects the first button.
-    this.selection.UnhighlightOthers((MenuSelection.MenuButton) null);
+    this.selection.UnhighlightOthers((GUIButton) null);
     this.brickExplosion.Play();
   }
 

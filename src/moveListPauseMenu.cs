@@ -142,7 +142,7 @@ public class moveListPauseMenu : MonoBehaviour
       while (enumerator.MoveNext())
         enumerator.Current.SetActive(false);
     }
-    this.pauseMenuSelection.UnhighlightOthers((MenuSelection.MenuButton) null);
+    this.pauseMenuSelection.UnhighlightOthers((GUIButton) null);
     this.pauseMenuSelection.enabled = false;
     using (List<GameObject>.Enumerator enumerator = this.comboObject.GetEnumerator())
     {
@@ -171,7 +171,7 @@ public class moveListPauseMenu : MonoBehaviour
     }
     this.pauseMenuMovement.menuOn = false;
     this.pauseMenuSelection.enabled = true;
-    this.pauseMenuSelection.UnhighlightExceptForButtonAndAnimate((MenuSelection.MenuButton) this.resumeButton);
+    this.pauseMenuSelection.UnhighlightExceptForButtonAndAnimate((GUIButton) this.resumeButton);
     using (List<GameObject>.Enumerator enumerator = this.comboObject.GetEnumerator())
     {
       while (enumerator.MoveNext())

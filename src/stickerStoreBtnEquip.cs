@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using tk2dRuntime.TileMap;
 
 
 /// <summary>

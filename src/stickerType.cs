@@ -6,5 +6,7 @@ using UnityEngine;
 public enum stickerType
 {
 	ability,
-	perk
+	perk,
+	// The store button of the pair; the other one is perk.
+	equip = ability
 }

@@ -1,0 +1,266 @@
+// Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal bool m_ActiveSelf = true;
+        internal bool m_Keep;
+        internal bool m_Destroying;
+        private Transform m_Transform;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, true) { }
+
+        public GameObject(string name, params Type[] components) : this(name, true)
+        {
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        internal GameObject(string name, bool register)
+        {
+            this.name = name;
+            m_Transform = new Transform();
+            m_Transform.m_GameObject = this;
+            m_Components.Add(m_Transform);
+            PlayerLoop.Register(this);
+        }
+
+        public Transform transform { get { return m_Transform; } }
+        public GameObject gameObject { get { return this; } }
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool activeSelf { get { return m_ActiveSelf; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_Destroyed) return false;
+                for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
+                    if (!t.m_GameObject.m_ActiveSelf) return false;
+                return true;
+            }
+        }
+
+        public bool CompareTag(string tag) { return this.tag == tag; }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value || m_Destroyed) return;
+            bool was = activeInHierarchy;
+            m_ActiveSelf = value;
+            PlayerLoop.ActiveChanged(this, was);
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform)) return m_Transform;
+            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            c.m_GameObject = this;
+            m_Components.Add(c);
+            if (activeInHierarchy) PlayerLoop.Wake(c);
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_Components)
+                if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+
+        // By class name, as the script names are.
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_Components)
+                for (Type t = c.GetType(); t != null; t = t.BaseType)
+                    if (!c.m_Destroyed && t.Name == type) return c;
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            foreach (Component c in m_Components)
+                if (!c.m_Destroyed && c is T t) list.Add(t);
+            return list.ToArray();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            var list = new List<Component>();
+            foreach (Component c in m_Components)
+                if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
+            return list.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+
+        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return null;
+            Component c = GetComponent(type);
+            if (c != null) return c;
+            foreach (Transform child in m_Transform.m_Children)
+            {
+                c = child.m_GameObject.GetComponentInChildren(type, includeInactive);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            CollectInChildren(typeof(T), includeInactive, c => list.Add((T)(object)c));
+            return list.ToArray();
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var list = new List<Component>();
+            CollectInChildren(type, includeInactive, list.Add);
+            return list.ToArray();
+        }
+
+        private void CollectInChildren(Type type, bool includeInactive, Action<Component> add)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            foreach (Component c in m_Components)
+                if (!c.m_Destroyed && type.IsInstanceOfType(c)) add(c);
+            foreach (Transform child in m_Transform.m_Children)
+                child.m_GameObject.CollectInChildren(type, includeInactive, add);
+        }
+
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+
+        public Component GetComponentInParent(Type type)
+        {
+            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
+            {
+                if (!t.m_GameObject.activeInHierarchy) continue;
+                Component c = t.m_GameObject.GetComponent(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
+                if (includeInactive || t.m_GameObject.activeInHierarchy) list.AddRange(t.m_GameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+
+        // Calls the named method, public or private, on every component of this object that has it.
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = activeInHierarchy && Deliver(methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
+
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
+                if (t.m_GameObject.activeInHierarchy) received |= t.m_GameObject.Deliver(methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+
+        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = activeInHierarchy && Broadcast(methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+
+        private bool Broadcast(string methodName, object value)
+        {
+            if (!activeInHierarchy) return false;
+            bool received = Deliver(methodName, value);
+            foreach (Transform child in m_Transform.m_Children.ToArray())
+                received |= child.m_GameObject.Broadcast(methodName, value);
+            return received;
+        }
+
+        private bool Deliver(string methodName, object value)
+        {
+            bool received = false;
+            foreach (Component c in m_Components.ToArray())
+                if (!c.m_Destroyed) received |= PlayerLoop.Send(c, methodName, value, value != null);
+            return received;
+        }
+
+        // Active objects only; "a/b" is a path from a root.
+        public static GameObject Find(string name)
+        {
+            string trimmed = name.TrimStart('/');
+            int slash = trimmed.IndexOf('/');
+            foreach (GameObject go in PlayerLoop.AllGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (slash < 0)
+                {
+                    if (go.name == trimmed && (!name.StartsWith("/") || (object)go.transform.parent == null)) return go;
+                }
+                else if ((object)go.transform.parent == null && go.name == trimmed.Substring(0, slash))
+                {
+                    Transform t = go.transform.Find(trimmed.Substring(slash + 1));
+                    if ((object)t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in PlayerLoop.AllGameObjects())
+                if (go.activeInHierarchy && go.tag == tag) return go;
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            var list = new List<GameObject>();
+            foreach (GameObject go in PlayerLoop.AllGameObjects())
+                if (go.activeInHierarchy && go.tag == tag) list.Add(go);
+            return list.ToArray();
+        }
+    }
+}

@@ -1,0 +1,559 @@
+// Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
+// The frame loop: the host (Program.Main, the tests) steps frames; each frame sends the
+// MonoBehaviour messages by name (public or private, found by reflection, cached per type)
+// and runs coroutines, Invokes and delayed destroys.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class PlayerLoop
+    {
+        /// <summary>Unscaled seconds per frame; Time.deltaTime is FrameTime * Time.timeScale.</summary>
+        public const float FrameTime = 1f / 60f;
+
+        /// <summary>True while Frame() runs (Destroy then waits for the end of the frame).</summary>
+        public static bool InFrame { get; private set; }
+
+        /// <summary>Set by Quit() / Application.Quit(); a host stops stepping when it sees it.</summary>
+        public static bool QuitRequested { get; private set; }
+
+        /// <summary>Exceptions thrown by messages and coroutines; like Unity they are logged and the frame goes on.</summary>
+        public static readonly List<Exception> Errors = new List<Exception>();
+
+        private static readonly List<GameObject> s_Objects = new List<GameObject>();
+        private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+        private static readonly List<Invocation> s_Invokes = new List<Invocation>();
+        private static readonly List<KeyValuePair<Object, double>> s_Destroys = new List<KeyValuePair<Object, double>>();
+        private static readonly Dictionary<(Type, string, bool, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, bool, Type), MethodInfo>();
+        private static Action<float> s_PhysicsSimulate;
+        private static bool s_PhysicsLooked;
+
+        private sealed class Invocation
+        {
+            public MonoBehaviour owner;
+            public string method;
+            public double time;
+            public float rate;
+            public bool cancelled;
+        }
+
+        // ---------------------------------------------------------------- host entry
+
+        /// <summary>
+        /// One frame: a pending scene load, Start of newly enabled components, the fixed steps that are
+        /// due (FixedUpdate, Physics.Simulate(fixedDeltaTime), WaitForFixedUpdate), Start again for
+        /// anything new, Update, Invokes and coroutines, LateUpdate, WaitForEndOfFrame, delayed destroys.
+        /// </summary>
+        public static void Frame()
+        {
+            if (InFrame) throw new InvalidOperationException("PlayerLoop.Frame called from inside a frame.");
+            InFrame = true;
+            try
+            {
+                Time.s_FrameCount++;
+                Time.s_UnscaledDeltaTime = FrameTime;
+                Time.s_UnscaledTime += FrameTime;
+                Time.s_DeltaTime = FrameTime * Time.timeScale;
+                Time.s_Time += Time.s_DeltaTime;
+
+                SceneManager.ProcessPendingLoad();
+                StartPass();
+
+                float step = Time.fixedDeltaTime;
+                while (step > 0f && Time.s_FixedTime + step <= Time.s_Time + 1e-6)
+                {
+                    Time.s_FixedTime += step;
+                    Time.s_InFixedStep = true;
+                    try
+                    {
+                        MessagePass("FixedUpdate");
+                        Simulate(step);
+                        CoroutinePass(Phase.Fixed);
+                    }
+                    finally { Time.s_InFixedStep = false; }
+                }
+
+                StartPass();
+                MessagePass("Update");
+                InvokePass();
+                CoroutinePass(Phase.Update);
+                MessagePass("LateUpdate");
+                CoroutinePass(Phase.EndOfFrame);
+                DestroyPass();
+            }
+            finally { InFrame = false; }
+        }
+
+        public static void Run(int frames)
+        {
+            for (int i = 0; i < frames; i++) Frame();
+        }
+
+        /// <summary>
+        /// Steps ceil(seconds / FrameTime) frames: seconds of the loop's own (unscaled) clock, which
+        /// is game time while Time.timeScale is 1. Ends even when the game is paused.
+        /// </summary>
+        public static void RunFor(float seconds)
+        {
+            Run(Mathf.CeilToInt(seconds / FrameTime - 1e-4f));
+        }
+
+        /// <summary>Steps frames until done() is true (checked before each frame); false if maxFrames ran out first.</summary>
+        public static bool RunUntil(Func<bool> done, int maxFrames = 100000)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (done()) return true;
+                Frame();
+            }
+            return done();
+        }
+
+        /// <summary>
+        /// A fresh start of the program: destroys every object (kept ones too, with their OnDisable and
+        /// OnDestroy), drops coroutines, Invokes, the scene registry and sceneLoaded handlers, resets
+        /// Time, physics settings and the cursor, and reloads PlayerPrefs from its file. Tests call it first.
+        /// </summary>
+        public static void Reset()
+        {
+            InFrame = false;
+            foreach (GameObject go in AllGameObjects())
+                if ((object)go.transform.parent == null) DestroyNow(go);
+            s_Objects.Clear();
+            s_Coroutines.Clear();
+            s_Invokes.Clear();
+            s_Destroys.Clear();
+            Time.Reset();
+            SceneManager.Reset();
+            Physics.ResetState();
+            Cursor.visible = true;
+            Cursor.lockState = CursorLockMode.None;
+            Application.targetFrameRate = -1;
+            PlayerPrefs.Load();
+            QuitRequested = false;
+            Errors.Clear();
+        }
+
+        /// <summary>Sends OnApplicationQuit to every active object and sets QuitRequested.</summary>
+        public static void Quit()
+        {
+            if (QuitRequested) return;
+            QuitRequested = true;
+            foreach (GameObject go in AllGameObjects())
+                if (go.activeInHierarchy)
+                    foreach (Component c in go.m_Components.ToArray())
+                        if (!c.m_Destroyed) Send(c, "OnApplicationQuit", null, false);
+            PlayerPrefs.Save();
+        }
+
+        // ---------------------------------------------------------------- objects
+
+        internal static void Register(GameObject go) { s_Objects.Add(go); }
+
+        internal static GameObject[] AllGameObjects() { return s_Objects.ToArray(); }
+
+        private static bool IsEnabled(Component c) { return !(c is Behaviour b) || b.enabled; }
+
+        // Awake once, then OnEnable if enabled; only for an object active in the hierarchy.
+        internal static void Wake(Component c)
+        {
+            GameObject go = c.m_GameObject;
+            if (c.m_Destroyed || !go.activeInHierarchy) return;
+            if (!c.m_Awoken)
+            {
+                c.m_Awoken = true;
+                Send(c, "Awake", null, false);
+            }
+            if (!c.m_Destroyed && !c.m_OnEnableSent && IsEnabled(c) && go.activeInHierarchy)
+            {
+                c.m_OnEnableSent = true;
+                Send(c, "OnEnable", null, false);
+            }
+        }
+
+        internal static void ActiveChanged(GameObject go, bool wasActive)
+        {
+            bool now = go.activeInHierarchy;
+            if (!wasActive && now) ActivateTree(go);
+            else if (wasActive && !now) DeactivateTree(go);
+        }
+
+        internal static void ActivateTree(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (!go.activeInHierarchy) return;
+                Wake(c);
+            }
+            foreach (Transform child in go.transform.m_Children.ToArray())
+                if (child.m_GameObject.m_ActiveSelf && go.activeInHierarchy) ActivateTree(child.m_GameObject);
+        }
+
+        // Coroutines stop when the object goes inactive, as in Unity.
+        private static void DeactivateTree(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (c is MonoBehaviour mb) StopCoroutines(mb, null);
+                if (c.m_OnEnableSent && !c.m_Destroyed)
+                {
+                    c.m_OnEnableSent = false;
+                    Send(c, "OnDisable", null, false);
+                }
+            }
+            foreach (Transform child in go.transform.m_Children.ToArray())
+                if (child.m_GameObject.m_ActiveSelf) DeactivateTree(child.m_GameObject);
+        }
+
+        internal static void EnabledChanged(Behaviour b)
+        {
+            if (b.m_Destroyed || (object)b.m_GameObject == null || !b.m_GameObject.activeInHierarchy) return;
+            if (b.enabled) Wake(b);
+            else if (b.m_OnEnableSent)
+            {
+                b.m_OnEnableSent = false;
+                Send(b, "OnDisable", null, false);
+            }
+        }
+
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            s_Destroys.Add(new KeyValuePair<Object, double>(obj, Time.Now + Math.Max(0f, delay)));
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj.m_Destroyed) return;
+            if (obj is GameObject go) DestroyGameObject(go);
+            else if (obj is Transform)
+                Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. Destroy the game object instead.");
+            else if (obj is Component c) DestroyComponent(c);
+            else obj.m_Destroyed = true;
+        }
+
+        private static void CollectTree(GameObject go, List<GameObject> into)
+        {
+            into.Add(go);
+            foreach (Transform child in go.transform.m_Children) CollectTree(child.m_GameObject, into);
+        }
+
+        private static void DestroyGameObject(GameObject go)
+        {
+            if (go.m_Destroying) return;
+            var tree = new List<GameObject>();
+            CollectTree(go, tree);
+            foreach (GameObject g in tree) g.m_Destroying = true;
+            foreach (GameObject g in tree)
+                foreach (Component c in g.m_Components.ToArray())
+                    if (c.m_OnEnableSent)
+                    {
+                        c.m_OnEnableSent = false;
+                        Send(c, "OnDisable", null, false);
+                    }
+            foreach (GameObject g in tree)
+                foreach (Component c in g.m_Components.ToArray())
+                    if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy", null, false);
+            Transform parent = go.transform.m_Parent;
+            if ((object)parent != null) parent.m_Children.Remove(go.transform);
+            foreach (GameObject g in tree)
+            {
+                foreach (Component c in g.m_Components)
+                {
+                    c.m_Destroyed = true;
+                    if (c is MonoBehaviour mb) Forget(mb);
+                }
+                g.m_Destroyed = true;
+                s_Objects.Remove(g);
+            }
+        }
+
+        private static void DestroyComponent(Component c)
+        {
+            if (c.m_OnEnableSent)
+            {
+                c.m_OnEnableSent = false;
+                Send(c, "OnDisable", null, false);
+            }
+            if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy", null, false);
+            c.m_GameObject.m_Components.Remove(c);
+            c.m_Destroyed = true;
+            if (c is MonoBehaviour mb) Forget(mb);
+        }
+
+        private static void Forget(MonoBehaviour mb)
+        {
+            StopCoroutines(mb, null);
+            CancelInvokes(mb, null);
+        }
+
+        private static void DestroyPass()
+        {
+            if (s_Destroys.Count == 0) return;
+            double now = Time.s_Time;
+            var due = new List<Object>();
+            s_Destroys.RemoveAll(kv =>
+            {
+                if (kv.Value > now + 1e-9) return false;
+                due.Add(kv.Key);
+                return true;
+            });
+            foreach (Object o in due) DestroyNow(o);
+        }
+
+        // ---------------------------------------------------------------- messages
+
+        private static void StartPass()
+        {
+            foreach (GameObject go in AllGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (c.m_Destroyed || c.m_Started || !c.m_Awoken || !IsEnabled(c) || !go.activeInHierarchy) continue;
+                    c.m_Started = true;
+                    Send(c, "Start", null, false);
+                }
+            }
+        }
+
+        private static void MessagePass(string message)
+        {
+            foreach (GameObject go in AllGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (c.m_Destroyed || !c.m_Started || !IsEnabled(c) || !go.activeInHierarchy) continue;
+                    Send(c, message, null, false);
+                }
+            }
+        }
+
+        // To every enabled component of the active objects (OnLevelWasLoaded).
+        internal static void Broadcast(string message, object arg)
+        {
+            foreach (GameObject go in AllGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.m_Components.ToArray())
+                    if (!c.m_Destroyed && IsEnabled(c) && go.activeInHierarchy) Send(c, message, arg, true);
+            }
+        }
+
+        private static void Simulate(float step)
+        {
+            if (!s_PhysicsLooked)
+            {
+                s_PhysicsLooked = true;
+                Type physics = typeof(PlayerLoop).Assembly.GetType("UnityEngine.Physics");
+                MethodInfo m = physics == null ? null : physics.GetMethod("Simulate", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(float) }, null);
+                if (m != null) s_PhysicsSimulate = (Action<float>)Delegate.CreateDelegate(typeof(Action<float>), m);
+            }
+            if (s_PhysicsSimulate == null) return;
+            try { s_PhysicsSimulate(step); }
+            catch (Exception e) { Report(e, "Physics.Simulate"); }
+        }
+
+        /// <summary>
+        /// Calls the named method (public or private, declared anywhere up the class chain) on c.
+        /// With an argument a one-parameter method is preferred, a parameterless one is taken too.
+        /// A method returning IEnumerator runs as a coroutine. False when c has no such method.
+        /// </summary>
+        internal static bool Send(Component c, string method, object arg, bool hasArg)
+        {
+            MethodInfo m = FindMethod(c.GetType(), method, hasArg, hasArg && arg != null ? arg.GetType() : null);
+            if (m == null) return false;
+            ParameterInfo[] ps = m.GetParameters();
+            object[] args = null;
+            if (ps.Length == 1)
+            {
+                Type pt = ps[0].ParameterType;
+                args = new[] { arg ?? (pt.IsValueType ? Activator.CreateInstance(pt) : null) };
+            }
+            try
+            {
+                object result = m.Invoke(c, args);
+                if (result is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Report(e.InnerException ?? e, c.GetType().Name + "." + method);
+            }
+            return true;
+        }
+
+        internal static MethodInfo FindMethod(Type type, string name, bool hasArg, Type argType)
+        {
+            var key = (type, name, hasArg, argType);
+            MethodInfo found;
+            if (s_Methods.TryGetValue(key, out found)) return found;
+            MethodInfo fallback = null;
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = type; t != null && t != typeof(Object) && found == null; t = t.BaseType)
+            {
+                foreach (MethodInfo m in t.GetMethods(flags))
+                {
+                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (!hasArg)
+                    {
+                        if (ps.Length == 0) { found = m; break; }
+                    }
+                    else if (ps.Length == 1 && (argType == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsAssignableFrom(argType)))
+                    {
+                        found = m;
+                        break;
+                    }
+                    else if (ps.Length == 0 && fallback == null) fallback = m;
+                }
+            }
+            found = found ?? fallback;
+            s_Methods[key] = found;
+            return found;
+        }
+
+        private static void Report(Exception e, string where)
+        {
+            Errors.Add(e);
+            Console.Error.WriteLine("Exception in " + where + ": " + e);
+        }
+
+        // ---------------------------------------------------------------- coroutines
+
+        private enum Phase { Update, Fixed, EndOfFrame }
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            if (routine == null)
+            {
+                Debug.LogError("StartCoroutine: routine is null");
+                return null;
+            }
+            if (owner.m_Destroyed || !owner.gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                return null;
+            }
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            co.m_Stack.Push(routine);
+            s_Coroutines.Add(co);
+            Step(co);
+            return co;
+        }
+
+        // Runs the coroutine to its next yield; a yielded IEnumerator (and so a CustomYieldInstruction) runs nested.
+        private static void Step(Coroutine co)
+        {
+            while (!co.m_Done)
+            {
+                if (co.m_Stack.Count == 0)
+                {
+                    co.m_Done = true;
+                    // Whoever waits on this coroutine goes on at once, as in Unity.
+                    foreach (Coroutine waiter in s_Coroutines.ToArray())
+                        if (!waiter.m_Done && waiter.m_Wait == (object)co) Step(waiter);
+                    return;
+                }
+                IEnumerator top = co.m_Stack.Peek();
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e)
+                {
+                    Report(e, co.m_Owner.GetType().Name + " coroutine");
+                    co.m_Done = true;
+                    return;
+                }
+                if (co.m_Done) return;
+                if (!more)
+                {
+                    co.m_Stack.Pop();
+                    continue;
+                }
+                object y = top.Current;
+                if (y is IEnumerator nested)
+                {
+                    co.m_Stack.Push(nested);
+                    continue;
+                }
+                co.m_Wait = y;
+                co.m_YieldFrame = Time.frameCount;
+                if (y is WaitForSeconds w) co.m_WaitUntil = Time.Now + w.seconds;
+                return;
+            }
+        }
+
+        private static bool Ready(Coroutine co, Phase phase)
+        {
+            object y = co.m_Wait;
+            if (y is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
+            if (y is WaitForFixedUpdate) return phase == Phase.Fixed;
+            if (phase != Phase.Update) return false;
+            if (y is Coroutine other) return other.m_Done;
+            if (y is AsyncOperation op) return op.isDone;
+            if (co.m_YieldFrame >= Time.frameCount) return false;
+            if (y is WaitForSeconds) return Time.s_Time >= co.m_WaitUntil - 1e-7;
+            return true;
+        }
+
+        private static void CoroutinePass(Phase phase)
+        {
+            if (s_Coroutines.Count == 0) return;
+            foreach (Coroutine co in s_Coroutines.ToArray())
+            {
+                if (co.m_Done) continue;
+                if (co.m_Owner.m_Destroyed || !co.m_Owner.gameObject.activeInHierarchy)
+                {
+                    co.m_Done = true;
+                    continue;
+                }
+                if (Ready(co, phase)) Step(co);
+            }
+            s_Coroutines.RemoveAll(c => c.m_Done);
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        {
+            foreach (Coroutine co in s_Coroutines)
+                if ((object)co.m_Owner == owner && (which == null || which(co))) co.m_Done = true;
+        }
+
+        // ---------------------------------------------------------------- Invoke
+
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
+        {
+            if (owner.m_Destroyed) return;
+            s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.Now + delay, rate = rate });
+        }
+
+        internal static void CancelInvokes(MonoBehaviour owner, string method)
+        {
+            foreach (Invocation inv in s_Invokes)
+                if ((object)inv.owner == owner && (method == null || inv.method == method)) inv.cancelled = true;
+        }
+
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            foreach (Invocation inv in s_Invokes)
+                if (!inv.cancelled && (object)inv.owner == owner && (method == null || inv.method == method)) return true;
+            return false;
+        }
+
+        private static void InvokePass()
+        {
+            if (s_Invokes.Count == 0) return;
+            foreach (Invocation inv in s_Invokes.ToArray())
+            {
+                if (inv.cancelled || inv.owner.m_Destroyed || Time.s_Time < inv.time - 1e-7) continue;
+                if (inv.rate >= 0f) inv.time += Math.Max(inv.rate, FrameTime * 0.5f);
+                else inv.cancelled = true;
+                if (!Send(inv.owner, inv.method, null, false))
+                    Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
+            }
+            s_Invokes.RemoveAll(i => i.cancelled || i.owner.m_Destroyed);
+        }
+    }
+}

@@ -1,0 +1,149 @@
+// Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
+// Nothing reaches a device: a source "plays" its clip for the clip's length (scaled by pitch,
+// in unscaled time) and reports it through isPlaying and time.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AudioRolloffMode
+    {
+        Logarithmic = 0,
+        Linear = 1,
+        Custom = 2,
+    }
+
+    public class AudioClip : Object
+    {
+        int sampleCount;
+        int sampleRate;
+
+        /// <summary>Makes a clip of lengthSamples samples per channel at frequency samples a second.</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            if (lengthSamples <= 0) throw new System.ArgumentException("Length of created clip must be larger than 0");
+            if (channels <= 0) throw new System.ArgumentException("Number of channels in created clip must be greater than 0");
+            if (frequency <= 0) throw new System.ArgumentException("Frequency in created clip must be greater than 0");
+            var clip = new AudioClip { sampleCount = lengthSamples, sampleRate = frequency };
+            clip.name = name;
+            return clip;
+        }
+
+        public float length { get { return sampleRate > 0 ? (float)sampleCount / sampleRate : 0f; } }
+        public int samples { get { return sampleCount; } }
+        public int frequency { get { return sampleRate; } }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        AudioClip _clip;
+        float _volume = 1f, _pitch = 1f;
+        // Playback is not copied by Instantiate.
+        [System.NonSerialized] float _time;
+        [System.NonSerialized] bool playing, paused;
+        [System.NonSerialized] int startFrame = -1;
+        // Each PlayOneShot still sounding: seconds left and the frame it started in.
+        readonly List<KeyValuePair<float, int>> oneShots = new List<KeyValuePair<float, int>>();
+
+        public bool loop;
+        public bool mute;
+        public bool playOnAwake = true;
+        public bool ignoreListenerVolume;
+        public float spatialBlend;
+        public float panStereo;
+        public float spread;
+        public float dopplerLevel = 1f;
+        public float minDistance = 1f;
+        public float maxDistance = 500f;
+        public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
+
+        public AudioClip clip
+        {
+            get { return _clip; }
+            set
+            {
+                if (value == _clip) return;
+                StopMain();
+                _clip = value;
+            }
+        }
+
+        public float volume { get { return _volume; } set { _volume = Mathf.Clamp01(value); } }
+        public float pitch { get { return _pitch; } set { _pitch = Mathf.Clamp(value, -3f, 3f); } }
+
+        /// <summary>Playback position in seconds within the clip.</summary>
+        public float time
+        {
+            get { return _time; }
+            set { _time = _clip == null ? 0f : Mathf.Clamp(value, 0f, _clip.length); }
+        }
+
+        public bool isPlaying { get { return !paused && (playing || oneShots.Count > 0); } }
+
+        public void Play()
+        {
+            if (_clip == null || !isActiveAndEnabled) return;
+            // Restarts a clip that is sounding; otherwise starts where time points (0, a position
+            // set before, or where Pause left it).
+            if (playing && !paused || _time >= _clip.length) _time = 0f;
+            playing = true;
+            paused = false;
+            startFrame = Time.frameCount;
+        }
+
+        public void Stop()
+        {
+            StopMain();
+            oneShots.Clear();
+        }
+
+        public void Pause() { if (playing || oneShots.Count > 0) paused = true; }
+
+        public void UnPause() { paused = false; }
+
+        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null || !isActiveAndEnabled || clip.length <= 0f) return;
+            oneShots.Add(new KeyValuePair<float, int>(clip.length, Time.frameCount));
+            paused = false;
+        }
+
+        void StopMain()
+        {
+            playing = false;
+            paused = false;
+            _time = 0f;
+        }
+
+        void OnEnable()
+        {
+            if (playOnAwake && _clip != null) Play();
+        }
+
+        void OnDisable() { Stop(); }
+
+        void Update()
+        {
+            if (paused) return;
+            float step = Time.unscaledDeltaTime * Mathf.Abs(_pitch);
+            // What starts this frame is heard from the next one on.
+            for (int i = oneShots.Count - 1; i >= 0; i--)
+            {
+                if (oneShots[i].Value == Time.frameCount) continue;
+                float left = oneShots[i].Key - step;
+                if (left <= 1e-5f) oneShots.RemoveAt(i);
+                else oneShots[i] = new KeyValuePair<float, int>(left, oneShots[i].Value);
+            }
+            if (!playing || startFrame == Time.frameCount) return;
+            float len = _clip.length;
+            if (len <= 0f) { StopMain(); return; }
+            _time += _pitch >= 0f ? step : -step;
+            if (_time >= len - 1e-5f || _time < 0f)
+            {
+                if (loop) _time = Mathf.Repeat(_time, len);
+                else StopMain();
+            }
+        }
+    }
+}

@@ -1,0 +1,1 @@
+namespace UnityEngine { } namespace UnityEngine.SceneManagement { } namespace UnityEngine.UI { } namespace Steamworks { }
