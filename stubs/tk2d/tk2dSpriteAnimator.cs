@@ -90,8 +90,12 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
     public void Play(string name) { Play(GetClipByName(name)); }
 
-    /// <summary>Starts the clip from its first frame, also when it is already playing.</summary>
-    public void Play(tk2dSpriteAnimationClip clip) { Play(clip, 0f, 0f); }
+    /// <summary>Starts the clip from its first frame; a clip already playing goes on (PlayFromFrame restarts it).</summary>
+    public void Play(tk2dSpriteAnimationClip clip)
+    {
+        if (clip != currentClip || !playing || paused)
+            Play(clip, 0f, 0f);
+    }
 
     /// <summary>Starts the clip clipStartTime seconds in, at overrideFps when above 0.</summary>
     public void Play(tk2dSpriteAnimationClip clip, float clipStartTime, float overrideFps)
