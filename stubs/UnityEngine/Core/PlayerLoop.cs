@@ -29,8 +29,6 @@ namespace UnityEngine
         private static readonly List<Invocation> s_Invokes = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, double>> s_Destroys = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<(Type, string, bool, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, bool, Type), MethodInfo>();
-        private static Action<float> s_PhysicsSimulate;
-        private static bool s_PhysicsLooked;
 
         private sealed class Invocation
         {
@@ -46,7 +44,7 @@ namespace UnityEngine
         /// <summary>
         /// One frame: a pending scene load, Start of newly enabled components, the fixed steps that are
         /// due (FixedUpdate, Physics.Simulate(fixedDeltaTime), WaitForFixedUpdate), Start again for
-        /// anything new, Update, Invokes and coroutines, LateUpdate, WaitForEndOfFrame, delayed destroys.
+        /// anything new, Update, Invokes and coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, delayed destroys.
         /// </summary>
         public static void Frame()
         {
@@ -82,6 +80,7 @@ namespace UnityEngine
                 InvokePass();
                 CoroutinePass(Phase.Update);
                 MessagePass("LateUpdate");
+                Event.Dispatch(() => MessagePass("OnGUI"));
                 CoroutinePass(Phase.EndOfFrame);
                 DestroyPass();
             }
@@ -116,7 +115,7 @@ namespace UnityEngine
         /// <summary>
         /// A fresh start of the program: destroys every object (kept ones too, with their OnDisable and
         /// OnDestroy), drops coroutines, Invokes, the scene registry and sceneLoaded handlers, resets
-        /// Time, physics settings and the cursor, and reloads PlayerPrefs from its file. Tests call it first.
+        /// Time, input, physics settings and the cursor, and reloads PlayerPrefs from its file. Tests call it first.
         /// </summary>
         public static void Reset()
         {
@@ -134,6 +133,7 @@ namespace UnityEngine
             Cursor.lockState = CursorLockMode.None;
             Application.targetFrameRate = -1;
             PlayerPrefs.Load();
+            Input.Reset();
             QuitRequested = false;
             Errors.Clear();
         }
@@ -346,15 +346,7 @@ namespace UnityEngine
 
         private static void Simulate(float step)
         {
-            if (!s_PhysicsLooked)
-            {
-                s_PhysicsLooked = true;
-                Type physics = typeof(PlayerLoop).Assembly.GetType("UnityEngine.Physics");
-                MethodInfo m = physics == null ? null : physics.GetMethod("Simulate", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(float) }, null);
-                if (m != null) s_PhysicsSimulate = (Action<float>)Delegate.CreateDelegate(typeof(Action<float>), m);
-            }
-            if (s_PhysicsSimulate == null) return;
-            try { s_PhysicsSimulate(step); }
+            try { Physics.Simulate(step); }
             catch (Exception e) { Report(e, "Physics.Simulate"); }
         }
 
