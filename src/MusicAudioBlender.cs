@@ -48,10 +48,10 @@ public class MusicAudioTrack{
 	}
 	public void Init(){
 		_source = MusicAudioBlender.instance.gameObject.AddComponent<AudioSource>();
-		// MusicVolume is read as a 0-10 setting; for example a track volume of 0.8 with a setting
-		// of 5 plays at 0.4.
-		float vol = SteamPlayerPrefs.GetInt("MusicVolume",10);
-		source.volume = volume * vol/10;
+		// MusicVolume is the 0-100 setting of the music options; for example a track volume of 0.8
+		// with a setting of 50 plays at 0.4.
+		float vol = SteamPlayerPrefs.GetInt("MusicVolume",100);
+		source.volume = volume * vol/100;
         source.pitch = pitch;
 		source.clip = clip;
 		source.loop = loop;
@@ -78,7 +78,7 @@ public class MusicAudioTrack{
 	public void Update(){
 		if(volumeFadeElapsed >= 0){
 			// The fade stops early once volume leaves 0..overallVolumeRange[1], which is the
-			// MusicVolume setting divided by 10, so a fade target above that setting is cut off.
+			// MusicVolume setting divided by 100, so a fade target above that setting is cut off.
 			if(volumeFadeElapsed <= volumeFadeDuration && 
 				volume >= 0 && volume <= MusicAudioBlender.instance.overallVolumeRange[1]){
 				// The volume setter writes the faded value straight to the source, so the
@@ -215,9 +215,9 @@ public class MusicAudioBlender : MonoBehaviour {
 			track.Init();
 		}
 
-		int val = SteamPlayerPrefs.GetInt("MusicVolume",10);
-		// This is the upper volume bound used by track fades; MusicVolume 10 gives 1.0.
-		overallVolumeRange[1] = val / 10.0f;
+		int val = SteamPlayerPrefs.GetInt("MusicVolume",100);
+		// This is the upper volume bound used by track fades; MusicVolume 100 gives 1.0.
+		overallVolumeRange[1] = val / 100.0f;
 	}
 	void Start(){
 		foreach(MusicBlendProperty prop in blendProperties){

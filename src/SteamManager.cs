@@ -53,6 +53,8 @@ public class SteamManager : MonoBehaviour
         }
         instance = this;
         DontDestroyOnLoad(gameObject);
+        // The settings' cloud file is written when the game quits; this object lives until then.
+        gameObject.AddComponent<SteamPlayerPrefsSaveOnExit>();
 
         initialized = SteamAPI.Init();
         if (!initialized)

@@ -27,5 +27,7 @@ public static class Program
         var go = new GameObject("Splash");
         GUITexture logo = go.AddComponent<GUITexture>();
         go.AddComponent<SplashScreen>().logoSplash = logo;
+        // The first scene applies the saved display settings.
+        go.AddComponent<GraphicsSetting>();
     }
 }
