@@ -213,6 +213,7 @@ public struct SpriteRepeater {
 	/// </summary>
 	public void ClearSprites(){
 		sprites = new int[0];
+		_repeatCount = 0;
 		_sheetIndex = -1;
 		_spriteIndex = -1;
 	}
