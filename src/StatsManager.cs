@@ -265,13 +265,13 @@ public class StatsManager : MonoBehaviour
         {
             Show();
             currentTime = totalCount * tickTime;
+            currentCount = totalCount;
+            UpdateText();
         }
 
         public bool isCountDone()
         {
-            // True once the shown count is no more than the total, which the cap in Update always
-            // holds.
-            return currentCount <= totalCount;
+            return currentCount >= totalCount;
         }
     } 
 
