@@ -134,8 +134,8 @@ public class Crane : Actor, IDamageable
 		{
 			engineSoundPlayer.loop = true;
 			engineSoundPlayer.Play();
-			engineSoundPlayer.volume = AudioManager.Instance.SoundVolume;
-			moveSoundPlayer.volume = AudioManager.Instance.SoundVolume;
+			engineSoundPlayer.volume = AudioManager.Instance.SoundVolume / 100f;
+			moveSoundPlayer.volume = AudioManager.Instance.SoundVolume / 100f;
 		}
 		_defaultHealth = _health;
 		_defaultPosition = transform.position;

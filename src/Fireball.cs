@@ -65,7 +65,7 @@ public class Fireball : Throwable
                 closestP = actor.GetComponent<Collider>().ClosestPointOnBounds(base.transform.position);
                 toClosestP = closestP - base.transform.position;
                 d = actor as IDamageable;
-                HitInfo hit = default(HitInfo);
+                HitInfo hit = new HitInfo();
                 hit.attacker = this;
                 hit.victim = actor;
                 hit.time = Time.time;
@@ -175,7 +175,7 @@ public class Fireball : Throwable
                     closestP = actor.GetComponent<Collider>().ClosestPointOnBounds(base.transform.position);
                     toClosestP = closestP - base.transform.position;
                     d = actor as IDamageable;
-                    HitInfo hit = default(HitInfo);
+                    HitInfo hit = new HitInfo();
                     hit.attacker = this;
                     hit.victim = actor;
                     hit.hitEffectMask = (int)HitEffect.knockback;
