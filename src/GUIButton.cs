@@ -100,9 +100,11 @@ public class GUIButton : GUIComponent
         // The start position is saved before any punch tween so SetUnhighlight can snap back to
         // it.
         startLocalPos = transform.localPosition;
-        // Each OnStart call adds ButtonEventHandler again, so repeated starts can call ApplyAction
+        // Each OnStart call adds the handlers again, so repeated starts can call ApplyAction
         // more than once per event.
         OnButtonEvent += ButtonEventHandler;
+        OnMouseEvent += MouseEventHandler;
+        OnFocusChange += FocusChangeHandler;
         sprite = GetComponent<tk2dBaseSprite>();
         spriteAnimator = this.GetComponent<tk2dSpriteAnimator>();
 
