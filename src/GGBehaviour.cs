@@ -120,9 +120,7 @@ public class GGBehaviour : Actor, IDamageable
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
-        // The loop checks life, but TakeHit lowers health instead; this loop exits only if life is
-        // changed elsewhere.
-        while (life > 0)
+        while (health > 0)
         {
             if (!anim.IsPlaying("GGSpawnGirder") && !anim.IsPlaying("GGBreakGirder"))
             {

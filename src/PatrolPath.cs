@@ -127,7 +127,8 @@ public class PatrolPath : FollowPath
 
 	public override bool GoalStillValid()
 	{
-		bool flag = base.GoalStillValid();
+		// Goal's lock check, not FollowPath's, whose end-of-path test ended the patrol at its end node.
+		bool flag = !Masks.MaskContainsAny(attacker.currentStateMask, CharState.hardLockState);
 		// Patrol gives way once the attacker is hit, reacting, or its current goal state includes
 		// seeking, attacking or clearing.
 		if (flag && (!attacker.hitTaken && !Masks.MaskContainsAny(attacker.abilIntentAndValidMask, CharState.reaction)))

@@ -1,0 +1,297 @@
+// Job 19, enemy AI and path finding: an enemy in a level seeks the player, runs to them and
+// attacks; the path manager's A* search over node connections and the region links.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class Job19EnemyAiTests : GameTest
+{
+    [Fact]
+    public void Enemy_seeks_the_player_runs_to_them_and_attacks()
+    {
+        Player player = J7Scene.BuildLevel();
+        player.transform.position = new Vector3(-3f, 0.5f, 0f);
+        Enemy enemy = J7Scene.BuildEnemy(new Vector3(3f, 0.5f, 0f));
+        var seek = enemy.gameObject.AddComponent<SeekTargetComponent>();
+        seek.priority = 1;
+        seek.targets = new List<PhysicsActor>();
+        seek.startSeekingRange = 10f;
+        seek.defaultSeekLayers = 1 << 12;
+        seek.blockingLayers = 1 << LayerMask.NameToLayer("Wall");
+        var attack = enemy.gameObject.AddComponent<AttackTargetComponent>();
+        attack.priority = 2;
+        attack.targets = new Actor[0];
+        attack.farRange = 1.5f;
+        attack.closeRange = 0f;
+        attack.charStates = new[] { CharState.attack };
+
+        PlayerLoop.Run(3);
+        Assert.Equal((int)GoalState.seekTarget, enemy.currentGoalState);
+        Assert.Equal(CharFacing.left, enemy.facing);
+
+        bool attacked = PlayerLoop.RunUntil(() => enemy.currentStateMask == (int)CharState.attack, 600);
+        Assert.True(attacked);
+        Assert.Equal((int)GoalState.attackTarget, enemy.currentGoalState);
+        Assert.Equal("Attack", enemy.transform.Find("Animator").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+        Assert.InRange(enemy.transform.position.x - player.transform.position.x, 0f, 1.6f);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void Enemy_attacks_only_when_its_goal_queues_it_with_the_player_between_the_ranges()
+    {
+        Player player = J7Scene.BuildLevel();
+        player.transform.position = new Vector3(-3f, 0.5f, 0f);
+        Enemy enemy = J7Scene.BuildEnemy(new Vector3(3f, 0.5f, 0f));
+        enemy.gameObject.AddComponent<IdleComponent>();
+        var attack = enemy.gameObject.AddComponent<AttackTargetComponent>();
+        attack.priority = 2;
+        attack.targets = new Actor[0];
+        attack.farRange = 4f;
+        attack.closeRange = 1f;
+        attack.charStates = new[] { CharState.attack };
+
+        // 6 apart, past farRange: the attack ability is there and valid, but nothing queues it.
+        PlayerLoop.RunFor(2f);
+        Assert.Equal((int)GoalState.idle, enemy.currentGoalState);
+        Assert.NotEqual((int)CharState.attack, enemy.currentStateMask);
+        Assert.True(Masks.MaskContainsAny(enemy.abilValidMask, CharState.attack));
+
+        player.transform.position = new Vector3(enemy.transform.position.x - 2.5f, 0.5f, 0f);
+        Assert.True(PlayerLoop.RunUntil(() => enemy.currentStateMask == (int)CharState.attack, 120));
+        Assert.Equal((int)GoalState.attackTarget, enemy.currentGoalState);
+        Assert.Equal(CharFacing.left, enemy.facing);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void Patrolling_enemy_turns_at_each_end_node_it_touches()
+    {
+        Player player = J7Scene.BuildLevel();
+        player.transform.position = new Vector3(-15f, 0.5f, 0f);
+        PathNode west = Node("west", -4f, 0.5f), east = Node("east", 4f, 0.5f);
+        Link(west, east, CharState.run);
+        Link(east, west, CharState.run);
+        new GameObject("paths").AddComponent<PathManager>();
+        Enemy enemy = J7Scene.BuildEnemy(new Vector3(1f, 0.5f, 0f));
+        var patrol = enemy.gameObject.AddComponent<PatrolPathComponent>();
+        patrol.startNode = west;
+        patrol.endNode = east;
+        patrol.pauseCharStates = new CharState[0];
+
+        PlayerLoop.Run(3);
+        Assert.Equal((int)GoalState.patrolPath, enemy.currentGoalState);
+        Assert.Equal(CharFacing.left, enemy.facing);    // nearer the east end: the east-to-west leg
+
+        var turns = new List<string>();
+        CharFacing last = enemy.facing;
+        float minX = float.MaxValue, maxX = float.MinValue;
+        PlayerLoop.RunUntil(() =>
+        {
+            minX = Mathf.Min(minX, enemy.transform.position.x);
+            maxX = Mathf.Max(maxX, enemy.transform.position.x);
+            if (enemy.facing != last)
+            {
+                turns.Add(enemy.currentNode == null ? "none" : enemy.currentNode.name);
+                last = enemy.facing;
+            }
+            return turns.Count == 3;
+        }, 2400);
+
+        Assert.Equal(new[] { "west", "east", "west" }, turns);
+        Assert.InRange(minX, -5.5f, -3f);
+        Assert.InRange(maxX, 3f, 5.5f);
+        Assert.Equal((int)GoalState.patrolPath, enemy.currentGoalState);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void Path_finding_takes_the_shortest_active_route_and_gives_null_when_unreachable()
+    {
+        // a(0,0) - b(5,0) - d(10,0) is 10 long; a - c(5,4) - d is about 12.8; e is cut off.
+        PathNode a = Node("a", 0, 0), b = Node("b", 5, 0), c = Node("c", 5, 4), d = Node("d", 10, 0), e = Node("e", 20, 0);
+        Link(a, b, CharState.run); Link(b, d, CharState.run);
+        Link(a, c, CharState.run); Link(c, d, CharState.jump);
+        Link(e, a, CharState.run);                  // one way: e reaches a, a never reaches e
+        Trigger gate = new GameObject("gate").AddComponent<Trigger>();
+        b.connections[0].deActivatingTriggers.Add(gate);
+        new GameObject("paths").AddComponent<PathManager>();
+        PlayerLoop.Frame();
+
+        Assert.Equal(new[] { "a", "b", "d" }, Route(PathManager.FindPath(a, d)));
+        Assert.Empty(PathManager.FindPath(a, a));
+        Assert.Null(PathManager.FindPath(a, e));
+        Assert.Equal(new[] { "e", "a", "b" }, Route(PathManager.FindPath(e, b)));
+
+        // The gate closes b -> d, so the route goes over c, and the reset opens it again.
+        gate.Touch();
+        List<PathNodeConnection> around = PathManager.FindPath(a, d);
+        Assert.Equal(new[] { "a", "c", "d" }, Route(around));
+        Assert.Equal((int)CharState.jump, around[1].stateMask);
+        PathManager.Reset();
+        Assert.Equal(new[] { "a", "b", "d" }, Route(PathManager.FindPath(a, d)));
+
+        Assert.Same(b, PathManager.ClosestNodeToPoint(new Vector3(6f, 1f, 0f)));
+        List<PathNodeConnection> back = PathManager.ReversePath(PathManager.FindPath(a, d));
+        Assert.Equal(new[] { "d", "b", "a" }, Route(back));
+    }
+
+    [Fact]
+    public void Regions_are_connected_only_along_active_links()
+    {
+        PathRegion left = Region("left", 0f), right = Region("right", 10f), far = Region("far", 30f);
+        left.connections = new[] { new PathRegionConnection { toRegion = right } };
+        right.connections = new PathRegionConnection[0];
+        new GameObject("paths").AddComponent<PathManager>();
+        PlayerLoop.Frame();
+
+        var inLeft = new Vector3(1f, 0f, 0f);
+        var inRight = new Vector3(11f, 0f, 0f);
+        Assert.True(PathManager.PointsInConnectedRegion(inLeft, new Vector3(-1f, 0f, 0f)));
+        Assert.True(PathManager.PointsInConnectedRegion(inLeft, inRight));
+        Assert.False(PathManager.PointsInConnectedRegion(inRight, inLeft));   // links are one way
+        Assert.False(PathManager.PointsInConnectedRegion(inLeft, new Vector3(30f, 0f, 0f)));
+        Assert.False(PathManager.PointsInConnectedRegion(inLeft, new Vector3(50f, 0f, 0f)));
+        left.connections[0].active = false;
+        Assert.False(PathManager.PointsInConnectedRegion(inLeft, inRight));
+        Assert.Equal(far.uuid, PathManager.GetRegionFromPoint(new Vector3(31f, 1f, 0f)));
+    }
+
+    private static string[] Route(List<PathNodeConnection> path)
+    {
+        var names = new List<string>();
+        if (path.Count > 0) names.Add(path[0].fromNode.name);
+        foreach (PathNodeConnection c in path) names.Add(c.toNode.name);
+        return names.ToArray();
+    }
+
+    private static PathNode Node(string name, float x, float y)
+    {
+        var go = new GameObject(name);
+        go.transform.position = new Vector3(x, y, 0f);
+        go.AddComponent<BoxCollider>();
+        return go.AddComponent<PathNode>();
+    }
+
+    private static void Link(PathNode from, PathNode to, CharState state)
+    {
+        var c = new PathNodeConnection { toNode = to };
+        c.states.Add(state);
+        from.connections.Add(c);
+    }
+
+    private static PathRegion Region(string name, float x)
+    {
+        var go = new GameObject(name);
+        go.transform.position = new Vector3(x, 0f, 0f);
+        PathRegion r = go.AddComponent<PathRegion>();
+        r.size = new Vector3(8f, 4f, 2f);
+        return r;
+    }
+}
+
+/// <summary>Scene builders for the enemy, spawning and boss tests (jobs 19 to 21).</summary>
+internal static class J7Scene
+{
+    // A level as a scene holds it: camera, level, combat manager, a floor and the player.
+    internal static Player BuildLevel()
+    {
+        var cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        var combat = new GameObject("CombatManager").AddComponent<CombatManager>();
+        combat.perk = new GameObject("perk");
+        combat.perkAnimation = Animator(combat.perk, "Perk");
+        combat.perkText = new GameObject("perkText");
+        combat.perkSprite = combat.perkAnimation.GetComponent<tk2dSprite>();
+        new GameObject("PickupManager").AddComponent<PickupManager>();
+        new GameObject("GUIManager").AddComponent<GUIManager>();
+        EffectManager.instance = null;
+        new GameObject("EffectManager").AddComponent<EffectManager>().effectSpritePrefabs = new List<EffectSprite>();
+
+        var floor = new GameObject("Floor");
+        floor.layer = LayerMask.NameToLayer("Wall");
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 2f);
+
+        GameObject go = CharacterObject("Player", new Vector3(0f, 0.5f, 0f), 12, "Idle");
+        Animator(go, "Indicator").gameObject.name = "StruggleIndicator";
+        Player player = go.AddComponent<Player>();
+        player._defaultHealth = 100;
+        player.groundLayers = 1 << LayerMask.NameToLayer("Wall");
+        player.tauntEffect = new GameObject("taunt").AddComponent<ParticleSystem>();
+        ParryComponent parry = AddAbility<ParryComponent>(go, "Idle", 1);
+        parry.attackSounds = new AudioClip[0];
+        parry.parryIndicatorLeft = Animator(go, "Left").GetComponent<tk2dSprite>();
+        parry.parryIndicatorRight = Animator(go, "Right").GetComponent<tk2dSprite>();
+        AddAbility<AbilityComponent>(go, "Idle", 0);
+
+        // Last, so its Awake finds the managers as it would in a loaded scene.
+        var level = new GameObject("Level").AddComponent<Level>();
+        level.camController = cam.AddComponent<CameraController>();
+        level.dims = new Vector3(40f, 20f, 2f);
+        level.colliderThickness = 1f;
+        level.stickers = new List<int>();
+        return player;
+    }
+
+    // A prefab stays inactive, out of the scene's searches, as an asset would.
+    internal static Enemy BuildEnemy(Vector3 at, bool prefab = false)
+    {
+        GameObject go = CharacterObject("Enemy", at, 11, "Idle", "Run", "Attack", "Dead");
+        if (prefab) go.SetActive(false);
+        Enemy enemy = go.AddComponent<Enemy>();
+        enemy._defaultHealth = 30;
+        enemy.chanceToBlock = 0f;
+        enemy.groundLayers = 1 << LayerMask.NameToLayer("Wall");
+        AddAbility<AbilityComponent>(go, "Idle", 0);
+        RunComponent run = AddAbility<RunComponent>(go, "Run", 5);
+        run.standardForce = 3f;
+        run.pushFrames = new[] { 0, 1, 2, 3 };
+        AttackComponent attack = AddAbility<AttackComponent>(go, "Attack", 10);
+        attack.cooldown = 1f;
+        attack.strikeSounds = new AudioClip[0];
+        DeadComponent dead = AddAbility<DeadComponent>(go, "Dead", 20);
+        dead.corpseTime = 0.2f;
+        dead.fadeTime = 0.5f;
+        return enemy;
+    }
+
+    internal static GameObject CharacterObject(string name, Vector3 at, int layer, params string[] clips)
+    {
+        var go = new GameObject(name);
+        go.tag = "Character";
+        go.layer = layer;
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>();
+        Rigidbody body = go.AddComponent<Rigidbody>();
+        body.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionZ;
+        Animator(go, clips);
+        return go;
+    }
+
+    internal static tk2dSpriteAnimator Animator(GameObject owner, params string[] clips)
+    {
+        var go = new GameObject("Animator");
+        go.transform.parent = owner.transform;
+        go.transform.localPosition = Vector3.zero;
+        go.AddComponent<tk2dSprite>();
+        tk2dSpriteAnimator animator = go.AddComponent<tk2dSpriteAnimator>();
+        var made = new tk2dSpriteAnimationClip[clips.Length];
+        for (int i = 0; i < clips.Length; i++)
+            made[i] = new tk2dSpriteAnimationClip(clips[i], 8f, i == 0 ? tk2dSpriteAnimationClip.WrapMode.Loop : tk2dSpriteAnimationClip.WrapMode.Once, 0, 0, 0, 0);
+        animator.Library = new tk2dSpriteAnimation(made);
+        return animator;
+    }
+
+    internal static T AddAbility<T>(GameObject go, string clip, int priority) where T : AbilityComponent
+    {
+        T c = go.AddComponent<T>();
+        c.animationName = clip;
+        c.priority = priority;
+        c.startSounds = new AudioClip[0];
+        c.modifyAbility = new ModifyAbility();
+        return c;
+    }
+}
