@@ -107,13 +107,12 @@ public class Ability {
     {
         get
         {
+            // The clip length in seconds: a 12 fps clip with 6 frames gives 0.5.
             if (durationChanged)
             {
-                // This is frames per second divided by frame count, which is the inverse of the
-                // clip length in seconds; a 12 fps clip with 6 frames gives 2.
-                return newFPS/animClip.frames.Length;
+                return animClip.frames.Length / newFPS;
             }
-            return animClip.fps / animClip.frames.Length;
+            return animClip.frames.Length / animClip.fps;
         }
     }
     public float startTime

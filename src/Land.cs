@@ -23,8 +23,9 @@ public class Land : Ability
 
 	public override bool CheckAbilIsValid()
 	{
-		// Straight-line distance, so horizontal travel counts along with the drop.
+		// Straight-line distance, so horizontal travel counts along with the drop. The fall or jump
+		// has already finished when the next ability is picked, so its state is the previous one.
 		float magnitude = (fallAbil.startLoc - attacker.transform.position).magnitude;
-		return Masks.MaskContainsAny(attacker.currentStateMask, CharState.fall | CharState.jump) && !attacker.isHeld && attacker.grounded && magnitude >= fallDistanceRange[0] && magnitude <= fallDistanceRange[1];
+		return Masks.MaskContainsAny(attacker.currentStateMask | attacker.previousStateMask, CharState.fall | CharState.jump) && !attacker.isHeld && attacker.grounded && magnitude >= fallDistanceRange[0] && magnitude <= fallDistanceRange[1];
 	}
 }
