@@ -4,14 +4,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Scenes;
 
 public class Job01StartTests : GameTest
 {
     public Job01StartTests()
     {
-        Keys.active = true;
-        Keys.paused = false;
-        Level.dialogPaused = false;
+        Scenes.KeysOn();
     }
 
     [Fact]
@@ -54,11 +53,11 @@ public class Job01StartTests : GameTest
         string loaded = null;
         SceneManager.sceneLoaded += (scene, mode) => loaded = scene.name;
 
-        Press(KeyCode.Return);
+        Tap(KeyCode.Return);
         AutoFade fade = Object.FindObjectOfType<AutoFade>();   // made from the prefab on first use
         Assert.True(AutoFade.Fading);
         Assert.True(fade.fannyScript.fannyTop.gameObject.activeSelf);
-        Press(KeyCode.Return);                                 // a press while fading loads nothing more
+        Tap(KeyCode.Return);                                   // a press while fading loads nothing more
         float darkest = 0f;
         Assert.True(PlayerLoop.RunUntil(() => { darkest = Mathf.Max(darkest, fade.fadeSprite.color.a); return loaded != null; }, 300));
 
@@ -98,7 +97,7 @@ public class Job01StartTests : GameTest
         SceneManager.LoadScene(1);
         PlayerLoop.Run(5);
 
-        Press(KeyCode.Return);
+        Tap(KeyCode.Return);
         Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().buildIndex != 1, 300));
 
         Assert.Equal(expected, SceneManager.GetActiveScene().name);
@@ -118,7 +117,7 @@ public class Job01StartTests : GameTest
         SceneManager.RegisterScene(6, "Level6", BuildCamera);
         SceneManager.LoadScene(1);
         PlayerLoop.Run(5);
-        Press(KeyCode.Return);
+        Tap(KeyCode.Return);
         Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 4, 300));
         float arrived = Time.time;
 
@@ -170,19 +169,9 @@ public class Job01StartTests : GameTest
         return tile;
     }
 
-    private static void Press(KeyCode key)
-    {
-        Input.Press(key);
-        PlayerLoop.Frame();
-        Input.Release(key);
-        PlayerLoop.Frame();
-    }
-
     private static void BuildCamera()
     {
-        var go = new GameObject("Main Camera");
-        go.tag = "MainCamera";
-        go.AddComponent<Camera>().orthographic = true;
+        Scenes.MainCamera().orthographic = true;
     }
 
     // The main menu as its scene holds it: camera, key bindings, the GUI manager and one button.

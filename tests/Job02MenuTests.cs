@@ -9,9 +9,7 @@ public class Job02MenuTests : GameTest
 {
     public Job02MenuTests()
     {
-        Keys.active = true;
-        Keys.paused = false;
-        Level.dialogPaused = false;
+        Scenes.KeysOn();
     }
 
     private class Menu
@@ -253,10 +251,7 @@ public class Job02MenuTests : GameTest
 
     private static void Tap(KeyCode key)
     {
-        Input.Press(key);
-        PlayerLoop.Frame();
-        Input.Release(key);
-        PlayerLoop.Run(2);
+        Scenes.Tap(key, framesAfter: 2);
     }
 
     private static tk2dSprite Sprite(GameObject go)

@@ -2,11 +2,9 @@
 // MenuSelection on the options camera, sub-menu buttons opening the music and sound cameras with
 // their option controllers, the mute toggles), driven by pad input through the frame loop.
 using System.Collections.Generic;
-using System.Reflection.Emit;
-using I2.Loc;
-using TMPro;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class Job03SoundOptionsTests : GameTest
 {
@@ -118,30 +116,11 @@ public class Job03SoundOptionsTests : GameTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
-    // A fresh program: the world, the input and the saved settings as loaded at start.
+    // A fresh program: the world, the input and the saved settings as loaded at start; back on B.
     private static void FreshStart()
     {
-        PlayerLoop.Reset();
-        Input.Reset();
-        RerunTypeInitializer(typeof(SteamPlayerPrefs));
-        SteamPlayerPrefs.SetString("ControllerType", "Xbox");
-        Keys.keyList.Clear();
-        Keys.keyList[Keys.KeyEnum.accept] = new List<string> { "Xbox_Button_A" };
+        Scenes.FreshStart();
         Keys.keyList[Keys.KeyEnum.back] = new List<string> { "Xbox_Button_B" };
-        Keys.active = true;
-        Level.instance = null;
-        Level.dialogPaused = false;
-        LocalizationManager.CurrentLanguage = "English";
-    }
-
-    // TypeInitializer.Invoke runs a type initializer only once; a direct call runs it again.
-    private static void RerunTypeInitializer(System.Type type)
-    {
-        var method = new DynamicMethod("Rerun", null, System.Type.EmptyTypes, typeof(GameTest).Module, true);
-        ILGenerator il = method.GetILGenerator();
-        il.Emit(OpCodes.Call, type.TypeInitializer);
-        il.Emit(OpCodes.Ret);
-        ((System.Action)method.CreateDelegate(typeof(System.Action)))();
     }
 
     // Options camera with its menu: music, sound (sub-menu buttons), music toggle, sound toggle.
@@ -201,31 +180,5 @@ public class Job03SoundOptionsTests : GameTest
         go.AddComponent<tk2dSprite>();
         go.AddComponent<BoxCollider>();
         return go.AddComponent(type);
-    }
-
-    private static TextMeshPro Text()
-    {
-        return new GameObject("Text").AddComponent<TextMeshPro>();
-    }
-
-    private static AudioClip Clip(string name)
-    {
-        return AudioClip.Create(name, 44100 * 60, 1, 44100, false);
-    }
-
-    private static void Press(string button)
-    {
-        Input.PressButton(button);
-        PlayerLoop.Frame();
-        Input.ReleaseButton(button);
-        PlayerLoop.Run(3);
-    }
-
-    private static void Nudge(string axis, float value)
-    {
-        Input.SetAxis(axis, value);
-        PlayerLoop.Frame();
-        Input.SetAxis(axis, 0f);
-        PlayerLoop.Run(20);
     }
 }

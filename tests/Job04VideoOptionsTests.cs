@@ -1,12 +1,9 @@
 // Job 4: the video options. A menu as the scene holds it (GUIManager, MenuSelection with the
 // quality, resolution, window mode and apply buttons) driven by pad input through the frame loop;
 // the settings are applied by Apply and again at the next start by GraphicsSetting.
-using System.Collections.Generic;
-using System.Reflection.Emit;
-using I2.Loc;
-using TMPro;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class Job04VideoOptionsTests : GameTest
 {
@@ -23,7 +20,7 @@ public class Job04VideoOptionsTests : GameTest
         quality.textBox = Text();
         resolution.textBox = Text();
         window.textBox = Text();
-        Menu(quality, resolution, window, Button<ApplyButton>());
+        Menu("VideoMenu", quality, resolution, window, Button<ApplyButton>());
         PlayerLoop.Run(20);
         Assert.Equal("Simple", quality.textBox.text);
         Assert.Equal("1280x1024", resolution.textBox.text);
@@ -70,7 +67,7 @@ public class Job04VideoOptionsTests : GameTest
         var resolution = Button<ScreenResolutionButton>();
         quality.textBox = Text();
         resolution.textBox = Text();
-        Menu(quality, resolution);
+        Menu("VideoMenu", quality, resolution);
         PlayerLoop.Run(20);
         Assert.Equal("Fantastic", quality.textBox.text);
         Assert.Equal(5, SteamPlayerPrefs.GetInt("qualitySettingIndex"));
@@ -102,7 +99,7 @@ public class Job04VideoOptionsTests : GameTest
         fullscreen.otherButton = windowed;
         windowed.otherButton = fullscreen;
         fullscreen.isToggle = windowed.isToggle = true;
-        Menu(fullscreen, windowed, Button<ApplyButton>());
+        Menu("VideoMenu", fullscreen, windowed, Button<ApplyButton>());
         PlayerLoop.Run(2);
         Assert.True(fullscreen.toggleState);
         Assert.False(windowed.toggleState);
@@ -120,69 +117,11 @@ public class Job04VideoOptionsTests : GameTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
+    // A fresh program on a 1920x1080 full screen at the top quality.
     private static void FreshStart()
     {
-        PlayerLoop.Reset();
-        Input.Reset();
-        RerunTypeInitializer(typeof(SteamPlayerPrefs));
-        SteamPlayerPrefs.SetString("ControllerType", "Xbox");
-        Keys.keyList.Clear();
-        Keys.keyList[Keys.KeyEnum.accept] = new List<string> { "Xbox_Button_A" };
-        Keys.active = true;
-        Level.instance = null;
-        Level.dialogPaused = false;
-        LocalizationManager.CurrentLanguage = "English";
+        Scenes.FreshStart();
         Screen.SetResolution(1920, 1080, true);
         QualitySettings.SetQualityLevel(5, true);
-    }
-
-    // TypeInitializer.Invoke runs a type initializer only once; a direct call runs it again.
-    private static void RerunTypeInitializer(System.Type type)
-    {
-        var method = new DynamicMethod("Rerun", null, System.Type.EmptyTypes, typeof(GameTest).Module, true);
-        ILGenerator il = method.GetILGenerator();
-        il.Emit(OpCodes.Call, type.TypeInitializer);
-        il.Emit(OpCodes.Ret);
-        ((System.Action)method.CreateDelegate(typeof(System.Action)))();
-    }
-
-    private static void Menu(params GUIButton[] buttons)
-    {
-        var menu = new GameObject("VideoMenu").AddComponent<MenuSelection>();
-        menu.upDownKeys = true;
-        foreach (GUIButton b in buttons)
-        {
-            b.menuSelection = menu;
-            menu.menuButtons.Add(b);
-        }
-        new GameObject("GUI").AddComponent<GUIManager>().operateSolo = true;
-    }
-
-    private static T Button<T>() where T : GUIButton
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.AddComponent<tk2dSprite>();
-        return go.AddComponent<T>();
-    }
-
-    private static TextMeshPro Text()
-    {
-        return new GameObject("Text").AddComponent<TextMeshPro>();
-    }
-
-    private static void Press(string button)
-    {
-        Input.PressButton(button);
-        PlayerLoop.Frame();
-        Input.ReleaseButton(button);
-        PlayerLoop.Run(3);
-    }
-
-    private static void Nudge(string axis, float value)
-    {
-        Input.SetAxis(axis, value);
-        PlayerLoop.Frame();
-        Input.SetAxis(axis, 0f);
-        PlayerLoop.Run(20);
     }
 }

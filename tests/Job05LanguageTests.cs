@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 public class Job05LanguageTests : GameTest
 {
@@ -16,7 +17,7 @@ public class Job05LanguageTests : GameTest
     {
         try
         {
-            Start();
+            Scenes.PadMenuInput();
             var language = Button<LanguageButton>();
             language.textBox = new GameObject("Label").AddComponent<TextMeshPro>();
             language.languageList = new List<LanguageButton.LanguageSet>
@@ -26,7 +27,7 @@ public class Job05LanguageTests : GameTest
             var apply = Button<ApplyButton>();
             apply.isLanguage = true;
             apply.brickButtons = new mainMenuButtonAnimation[0];
-            Menu(language, apply);
+            Menu("LanguageMenu", language, apply);
             var dropdownObject = new GameObject("WindowModes");
             Dropdown dropdown = dropdownObject.AddComponent<Dropdown>();
             dropdownObject.AddComponent<LocalizeDropdown>()._Terms = new List<string> { "Menu/Fullscreen", "Menu/Windowed" };
@@ -61,7 +62,7 @@ public class Job05LanguageTests : GameTest
     {
         try
         {
-            Start();
+            Scenes.PadMenuInput();
             var setter = new GameObject("Flag").AddComponent<SetLanguage>();
             setter._Language = "Chinese";
             setter.ApplyLanguage();
@@ -77,7 +78,7 @@ public class Job05LanguageTests : GameTest
             var language = Button<LanguageButton>();
             language.textBox = new GameObject("Label").AddComponent<TextMeshPro>();
             language.languageList = new List<LanguageButton.LanguageSet> { Set("German", "Deutsch"), Set("Spanish", "Español") };
-            Menu(language);
+            Menu("LanguageMenu", language);
             PlayerLoop.Run(20);
             Assert.Equal("Deutsch", language.textBox.text);
             Nudge("Xbox_Axis_LAHorizontal", -1f);
@@ -100,7 +101,7 @@ public class Job05LanguageTests : GameTest
         CultureInfo culture = CultureInfo.CurrentCulture, uiCulture = CultureInfo.CurrentUICulture;
         try
         {
-            Start();
+            Scenes.PadMenuInput();
             new GameObject("Culture").AddComponent<AutoChangeCultureInfo>();
             PlayerLoop.Frame();
             Assert.Equal("en", CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
@@ -126,55 +127,8 @@ public class Job05LanguageTests : GameTest
         }
     }
 
-    private static void Start()
-    {
-        Input.Reset();
-        SteamPlayerPrefs.SetString("ControllerType", "Xbox");
-        Keys.keyList.Clear();
-        Keys.keyList[Keys.KeyEnum.accept] = new List<string> { "Xbox_Button_A" };
-        Keys.active = true;
-        Level.instance = null;
-        Level.dialogPaused = false;
-        LocalizationManager.CurrentLanguage = "English";
-    }
-
     private static LanguageButton.LanguageSet Set(string language, string shown)
     {
         return new LanguageButton.LanguageSet { language = language, displayText = shown };
-    }
-
-    private static void Menu(params GUIButton[] buttons)
-    {
-        var menu = new GameObject("LanguageMenu").AddComponent<MenuSelection>();
-        menu.upDownKeys = true;
-        foreach (GUIButton b in buttons)
-        {
-            b.menuSelection = menu;
-            menu.menuButtons.Add(b);
-        }
-        new GameObject("GUI").AddComponent<GUIManager>().operateSolo = true;
-    }
-
-    private static T Button<T>() where T : GUIButton
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.AddComponent<tk2dSprite>();
-        return go.AddComponent<T>();
-    }
-
-    private static void Press(string button)
-    {
-        Input.PressButton(button);
-        PlayerLoop.Frame();
-        Input.ReleaseButton(button);
-        PlayerLoop.Run(3);
-    }
-
-    private static void Nudge(string axis, float value)
-    {
-        Input.SetAxis(axis, value);
-        PlayerLoop.Frame();
-        Input.SetAxis(axis, 0f);
-        PlayerLoop.Run(20);
     }
 }

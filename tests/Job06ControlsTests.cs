@@ -2,14 +2,13 @@
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Scenes;
 
 public class Job06ControlsTests : GameTest, System.IDisposable
 {
     public Job06ControlsTests()
     {
-        Keys.active = true;
-        Keys.paused = false;
-        Level.dialogPaused = false;
+        Scenes.KeysOn();
         SteamPlayerPrefs.DeleteAll();
     }
 
@@ -62,14 +61,6 @@ public class Job06ControlsTests : GameTest, System.IDisposable
         b.KeybindManager = keybinds;
         b.error = Text(b);
         return b;
-    }
-
-    private static void Tap(KeyCode key)
-    {
-        Input.Press(key);
-        PlayerLoop.Frame();
-        Input.Release(key);
-        PlayerLoop.Frame();
     }
 
     [Fact]
@@ -209,9 +200,7 @@ public class Job06ControlsTests : GameTest, System.IDisposable
         }
         finally
         {
-            Keys.active = true;
-            Keys.paused = false;
-            Level.dialogPaused = false;
+            Scenes.KeysOn();
         }
         var combo = new KeyPressFilter { pressType = KeyPressFilter.KeyState.combination, key = Keys.KeyEnum.attack, key2 = Keys.KeyEnum.smashAttack };
         Assert.False(combo.IsValid());

@@ -6,23 +6,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Scenes;
 
 public class Job07MapTests : GameTest
 {
     static readonly tk2dSpriteCollectionData Sprites = new tk2dSpriteCollectionData(
         "Level01", "Level12", "HouseBroken", "Trophy", "Tile_01", "Tile_02", "Tile_03", "TileBroken_02",
         "Tile_12", "Tile_13", "Tile_14", "TileBroken_12");
-
-    static void FreshSave()
-    {
-        SteamPlayerPrefs.DeleteAll();
-        SaveManager.clearDictionary();
-        SaveManager.levelStickers.Clear();
-        SaveManager.init();
-        Keys.keyList.Clear();
-        Keys.keyList[Keys.KeyEnum.accept] = new List<string> { "Keyboard_Key_return" };
-        Keys.keyList[Keys.KeyEnum.back] = new List<string> { "Keyboard_Key_escape" };
-    }
 
     static T Add<T>(GameObject go, string frame) where T : GUIButton
     {
@@ -46,9 +36,7 @@ public class Job07MapTests : GameTest
     // are listed last level first, as completeLevel and the level list count them.
     static newMapManager BuildMap(params (string frame, string name, int[] ids)[] worlds)
     {
-        var cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>().orthographicSize = 3f;
+        Scenes.MainCamera().orthographicSize = 3f;
 
         var root = new GameObject("Map");
         root.SetActive(false);
@@ -111,14 +99,6 @@ public class Job07MapTests : GameTest
         selection.menuButtons = new List<GUIButton>(map.mainSelection);
         root.SetActive(true);
         return map;
-    }
-
-    static void Tap(KeyCode key)
-    {
-        Input.Press(key);
-        PlayerLoop.Frame();
-        Input.Release(key);
-        PlayerLoop.Frame();
     }
 
     [Fact]

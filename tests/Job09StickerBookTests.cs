@@ -10,16 +10,11 @@ public class Job09StickerBookTests : GameTest
     static readonly tk2dSpriteCollectionData Sprites = new tk2dSpriteCollectionData(
         "blankFrame", "Sticker_07", "Sticker_08", "Sticker_12", "Big_07", "Big_12", "Back");
 
+    // An empty save with the book's tutorial seen; the keys to browse it.
     static void FreshSave()
     {
-        SteamPlayerPrefs.DeleteAll();
-        SaveManager.clearDictionary();
-        SaveManager.levelStickers.Clear();
+        Scenes.FreshSave();
         SteamPlayerPrefs.SetInt("TutorialBook", 1);
-        SaveManager.init();
-        Keys.keyList.Clear();
-        Keys.keyList[Keys.KeyEnum.accept] = new List<string> { "Keyboard_Key_return" };
-        Keys.keyList[Keys.KeyEnum.back] = new List<string> { "Keyboard_Key_escape" };
         Keys.keyList[Keys.KeyEnum.moveRight] = new List<string> { "Keyboard_Key_d" };
         Keys.keyList[Keys.KeyEnum.moveLeft] = new List<string> { "Keyboard_Key_a" };
     }

@@ -13,17 +13,12 @@ public class Job10StoreTests : GameTest
         "PurchaseCardsLocked", "PurchaseCheck", "PurchaseCart", "PurchaseLock", "Rage_01", "Rage_02", "Heal_01",
         "Heal_02", "Tab");
 
+    // An empty save holding the coins, past the tutorial; the keys to shop with.
     static void FreshSave(int coins)
     {
-        SteamPlayerPrefs.DeleteAll();
-        SaveManager.clearDictionary();
-        SaveManager.levelStickers.Clear();
-        SaveManager.init();
+        Scenes.FreshSave();
         SaveManager.setCoins(coins);
         SteamPlayerPrefs.SetInt("DoneTutorial", 1);
-        Keys.keyList.Clear();
-        Keys.keyList[Keys.KeyEnum.accept] = new List<string> { "Keyboard_Key_return" };
-        Keys.keyList[Keys.KeyEnum.back] = new List<string> { "Keyboard_Key_escape" };
         Keys.keyList[Keys.KeyEnum.moveRight] = new List<string> { "Keyboard_Key_d" };
     }
 
@@ -147,10 +142,7 @@ public class Job10StoreTests : GameTest
 
     static void Tap(KeyCode key)
     {
-        Input.Press(key);
-        PlayerLoop.Frame();
-        Input.Release(key);
-        PlayerLoop.Run(3);
+        Scenes.Tap(key, framesAfter: 3);
     }
 
     static SelectionListNew List(stickerStoreManager store) { return store.abilitySub.selectionList; }

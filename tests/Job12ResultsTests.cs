@@ -8,20 +8,14 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Scenes;
 
 public class Job12ResultsTests : GameTest
 {
-    public Job12ResultsTests() { FreshProfile(); }
+    public Job12ResultsTests() { Scenes.FreshProfile(); }
 
     private static readonly tk2dSpriteCollectionData Sprites = new tk2dSpriteCollectionData(
         "blankFrame", "CookieBronze", "CookieSilver", "CookieGold", "TrophyBronze", "TrophySilver", "TrophyGold");
-
-    private static T Add<T>(string name, Transform parent) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.parent = parent;
-        return go.AddComponent<T>();
-    }
 
     private static tk2dSprite Medal(string name, Transform parent)
     {
@@ -76,14 +70,6 @@ public class Job12ResultsTests : GameTest
         type.GetField("affected").SetValue(skipAction, stats);
         skipAction.triggers.Add(new TriggerLink { trigger = skip, triggerState = TriggerState.touch });
         root.SetActive(true);
-    }
-
-    // A new profile: no saved progress, no Steam stats or leaderboard scores.
-    internal static void FreshProfile()
-    {
-        SteamAPI.ClientRunning = true;
-        System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "steam_userstats.json"));
-        SteamPlayerPrefs.DeleteAll();
     }
 
     // What level 11 leaves behind when it is completed.

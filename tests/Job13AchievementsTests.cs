@@ -1,5 +1,5 @@
 // Job 13, achievements and lifetime stats: the game's counters and unlocks in a running level (the
-// level of Job15LevelFlowTests plus a combo achievement and a crate), reaching the Steamworks
+// level of Scenes.FlowLevel plus a combo achievement and a crate), reaching the Steamworks
 // stand-in through the real SteamManager, and read back after a fresh start.
 using Steamworks;
 using UnityEngine;
@@ -18,7 +18,7 @@ public class Job13AchievementsTests : GameTest
 
     private static void BuildLevel()
     {
-        Job15LevelFlowTests.BuildLevel();
+        Scenes.FlowLevel();
         Object.FindObjectOfType<Player>().maxComboLevel = 150;
 
         GameObject combo = Inactive("Combo5");
@@ -51,7 +51,7 @@ public class Job13AchievementsTests : GameTest
 
     private static void StartLevel()
     {
-        Job12ResultsTests.FreshProfile();
+        Scenes.FreshProfile();
         SaveManager.clearDictionary();
         SaveManager.init();
         SceneManager.RegisterScene(11, "Level_11", BuildLevel);

@@ -4,7 +4,6 @@
 // GUIManager.
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection.Emit;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -114,23 +113,13 @@ public class Job14SaveDataTests : GameTest
         PlayerLoop.Reset();
         Input.Reset();
         SteamAPI.ClientRunning = steam;
-        RerunTypeInitializer(typeof(SteamPlayerPrefs));
-        RerunTypeInitializer(typeof(SaveManager));
+        Scenes.RerunTypeInitializer(typeof(SteamPlayerPrefs));
+        Scenes.RerunTypeInitializer(typeof(SaveManager));
         Keys.keyList.Clear();
         Keys.keyList[Keys.KeyEnum.accept] = new List<string> { "Xbox_Button_A" };
         Keys.active = true;
         Level.instance = null;
         Level.dialogPaused = false;
-    }
-
-    // TypeInitializer.Invoke runs a type initializer only once; a direct call runs it again.
-    private static void RerunTypeInitializer(System.Type type)
-    {
-        var method = new DynamicMethod("Rerun", null, System.Type.EmptyTypes, typeof(GameTest).Module, true);
-        ILGenerator il = method.GetILGenerator();
-        il.Emit(OpCodes.Call, type.TypeInitializer);
-        il.Emit(OpCodes.Ret);
-        ((System.Action)method.CreateDelegate(typeof(System.Action)))();
     }
 
     // The main menu: GUIManager (which loads the save) and a menu holding the quit button.

@@ -10,9 +10,9 @@ public class Job19EnemyAiTests : GameTest
     [Fact]
     public void Enemy_seeks_the_player_runs_to_them_and_attacks()
     {
-        Player player = J7Scene.BuildLevel();
+        Player player = Scenes.EnemyLevel();
         player.transform.position = new Vector3(-3f, 0.5f, 0f);
-        Enemy enemy = J7Scene.BuildEnemy(new Vector3(3f, 0.5f, 0f));
+        Enemy enemy = Scenes.BuildEnemy(new Vector3(3f, 0.5f, 0f));
         var seek = enemy.gameObject.AddComponent<SeekTargetComponent>();
         seek.priority = 1;
         seek.targets = new List<PhysicsActor>();
@@ -41,9 +41,9 @@ public class Job19EnemyAiTests : GameTest
     [Fact]
     public void Enemy_attacks_only_when_its_goal_queues_it_with_the_player_between_the_ranges()
     {
-        Player player = J7Scene.BuildLevel();
+        Player player = Scenes.EnemyLevel();
         player.transform.position = new Vector3(-3f, 0.5f, 0f);
-        Enemy enemy = J7Scene.BuildEnemy(new Vector3(3f, 0.5f, 0f));
+        Enemy enemy = Scenes.BuildEnemy(new Vector3(3f, 0.5f, 0f));
         enemy.gameObject.AddComponent<IdleComponent>();
         var attack = enemy.gameObject.AddComponent<AttackTargetComponent>();
         attack.priority = 2;
@@ -68,13 +68,13 @@ public class Job19EnemyAiTests : GameTest
     [Fact]
     public void Patrolling_enemy_turns_at_each_end_node_it_touches()
     {
-        Player player = J7Scene.BuildLevel();
+        Player player = Scenes.EnemyLevel();
         player.transform.position = new Vector3(-15f, 0.5f, 0f);
         PathNode west = Node("west", -4f, 0.5f), east = Node("east", 4f, 0.5f);
         Link(west, east, CharState.run);
         Link(east, west, CharState.run);
         new GameObject("paths").AddComponent<PathManager>();
-        Enemy enemy = J7Scene.BuildEnemy(new Vector3(1f, 0.5f, 0f));
+        Enemy enemy = Scenes.BuildEnemy(new Vector3(1f, 0.5f, 0f));
         var patrol = enemy.gameObject.AddComponent<PatrolPathComponent>();
         patrol.startNode = west;
         patrol.endNode = east;
@@ -188,110 +188,5 @@ public class Job19EnemyAiTests : GameTest
         PathRegion r = go.AddComponent<PathRegion>();
         r.size = new Vector3(8f, 4f, 2f);
         return r;
-    }
-}
-
-/// <summary>Scene builders for the enemy, spawning and boss tests (jobs 19 to 21).</summary>
-internal static class J7Scene
-{
-    // A level as a scene holds it: camera, level, combat manager, a floor and the player.
-    internal static Player BuildLevel()
-    {
-        var cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-        var combat = new GameObject("CombatManager").AddComponent<CombatManager>();
-        combat.perk = new GameObject("perk");
-        combat.perkAnimation = Animator(combat.perk, "Perk");
-        combat.perkText = new GameObject("perkText");
-        combat.perkSprite = combat.perkAnimation.GetComponent<tk2dSprite>();
-        new GameObject("PickupManager").AddComponent<PickupManager>();
-        new GameObject("GUIManager").AddComponent<GUIManager>();
-        EffectManager.instance = null;
-        new GameObject("EffectManager").AddComponent<EffectManager>().effectSpritePrefabs = new List<EffectSprite>();
-
-        var floor = new GameObject("Floor");
-        floor.layer = LayerMask.NameToLayer("Wall");
-        floor.transform.position = new Vector3(0f, -0.5f, 0f);
-        floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 2f);
-
-        GameObject go = CharacterObject("Player", new Vector3(0f, 0.5f, 0f), 12, "Idle");
-        Animator(go, "Indicator").gameObject.name = "StruggleIndicator";
-        Player player = go.AddComponent<Player>();
-        player._defaultHealth = 100;
-        player.groundLayers = 1 << LayerMask.NameToLayer("Wall");
-        player.tauntEffect = new GameObject("taunt").AddComponent<ParticleSystem>();
-        ParryComponent parry = AddAbility<ParryComponent>(go, "Idle", 1);
-        parry.attackSounds = new AudioClip[0];
-        parry.parryIndicatorLeft = Animator(go, "Left").GetComponent<tk2dSprite>();
-        parry.parryIndicatorRight = Animator(go, "Right").GetComponent<tk2dSprite>();
-        AddAbility<AbilityComponent>(go, "Idle", 0);
-
-        // Last, so its Awake finds the managers as it would in a loaded scene.
-        var level = new GameObject("Level").AddComponent<Level>();
-        level.camController = cam.AddComponent<CameraController>();
-        level.dims = new Vector3(40f, 20f, 2f);
-        level.colliderThickness = 1f;
-        level.stickers = new List<int>();
-        return player;
-    }
-
-    // A prefab stays inactive, out of the scene's searches, as an asset would.
-    internal static Enemy BuildEnemy(Vector3 at, bool prefab = false)
-    {
-        GameObject go = CharacterObject("Enemy", at, 11, "Idle", "Run", "Attack", "Dead");
-        if (prefab) go.SetActive(false);
-        Enemy enemy = go.AddComponent<Enemy>();
-        enemy._defaultHealth = 30;
-        enemy.chanceToBlock = 0f;
-        enemy.groundLayers = 1 << LayerMask.NameToLayer("Wall");
-        AddAbility<AbilityComponent>(go, "Idle", 0);
-        RunComponent run = AddAbility<RunComponent>(go, "Run", 5);
-        run.standardForce = 3f;
-        run.pushFrames = new[] { 0, 1, 2, 3 };
-        AttackComponent attack = AddAbility<AttackComponent>(go, "Attack", 10);
-        attack.cooldown = 1f;
-        attack.strikeSounds = new AudioClip[0];
-        DeadComponent dead = AddAbility<DeadComponent>(go, "Dead", 20);
-        dead.corpseTime = 0.2f;
-        dead.fadeTime = 0.5f;
-        return enemy;
-    }
-
-    internal static GameObject CharacterObject(string name, Vector3 at, int layer, params string[] clips)
-    {
-        var go = new GameObject(name);
-        go.tag = "Character";
-        go.layer = layer;
-        go.transform.position = at;
-        go.AddComponent<BoxCollider>();
-        Rigidbody body = go.AddComponent<Rigidbody>();
-        body.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionZ;
-        Animator(go, clips);
-        return go;
-    }
-
-    internal static tk2dSpriteAnimator Animator(GameObject owner, params string[] clips)
-    {
-        var go = new GameObject("Animator");
-        go.transform.parent = owner.transform;
-        go.transform.localPosition = Vector3.zero;
-        go.AddComponent<tk2dSprite>();
-        tk2dSpriteAnimator animator = go.AddComponent<tk2dSpriteAnimator>();
-        var made = new tk2dSpriteAnimationClip[clips.Length];
-        for (int i = 0; i < clips.Length; i++)
-            made[i] = new tk2dSpriteAnimationClip(clips[i], 8f, i == 0 ? tk2dSpriteAnimationClip.WrapMode.Loop : tk2dSpriteAnimationClip.WrapMode.Once, 0, 0, 0, 0);
-        animator.Library = new tk2dSpriteAnimation(made);
-        return animator;
-    }
-
-    internal static T AddAbility<T>(GameObject go, string clip, int priority) where T : AbilityComponent
-    {
-        T c = go.AddComponent<T>();
-        c.animationName = clip;
-        c.priority = priority;
-        c.startSounds = new AudioClip[0];
-        c.modifyAbility = new ModifyAbility();
-        return c;
     }
 }

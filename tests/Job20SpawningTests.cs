@@ -10,7 +10,7 @@ public class Job20SpawningTests : GameTest
     [Fact]
     public void Spawn_point_spawns_at_level_start_and_respawns_a_killed_enemy_once()
     {
-        Player player = J7Scene.BuildLevel();
+        Player player = Scenes.EnemyLevel();
         player.transform.position = new Vector3(-15f, 0.5f, 0f);
         SpawnPoint point = SpawnPointAt(new Vector3(5f, 0.5f, 0f));
         point.maxSpawns = 2;
@@ -44,7 +44,7 @@ public class Job20SpawningTests : GameTest
     [Fact]
     public void A_switched_off_point_or_a_blocked_area_holds_the_spawn()
     {
-        J7Scene.BuildLevel().transform.position = new Vector3(-15f, 0.5f, 0f);
+        Scenes.EnemyLevel().transform.position = new Vector3(-15f, 0.5f, 0f);
         SpawnPoint point = SpawnPointAt(new Vector3(5f, 0.5f, 0f));
         point.on = false;
         var blocker = new GameObject("crate");
@@ -74,7 +74,7 @@ public class Job20SpawningTests : GameTest
     [Fact]
     public void Despawn_zone_returns_the_enemies_inside_it_to_their_point_when_its_trigger_goes_off()
     {
-        J7Scene.BuildLevel().transform.position = new Vector3(-15f, 0.5f, 0f);
+        Scenes.EnemyLevel().transform.position = new Vector3(-15f, 0.5f, 0f);
         SpawnPoint inside = SpawnPointAt(new Vector3(5f, 0.5f, 0f));
         SpawnPoint outside = SpawnPointAt(new Vector3(-5f, 0.5f, 0f));
         Trigger room = new GameObject("room").AddComponent<Trigger>();
@@ -138,7 +138,7 @@ public class Job20SpawningTests : GameTest
 
     private static SpawnPoint SpawnPointAt(Vector3 at)
     {
-        Enemy prefab = J7Scene.BuildEnemy(Vector3.zero, prefab: true);
+        Enemy prefab = Scenes.BuildEnemy(Vector3.zero, prefab: true);
         var go = new GameObject("SpawnPoint");
         go.transform.position = at;
         SpawnPoint point = go.AddComponent<SpawnPoint>();

@@ -10,10 +10,10 @@ public class Job21BossTests : GameTest
     [Fact]
     public void Boss_wakes_attacks_the_player_in_range_and_dies_on_its_last_hit()
     {
-        Player player = J7Scene.BuildLevel();
+        Player player = Scenes.EnemyLevel();
         player.transform.position = new Vector3(0f, 0.5f, 0f);
         var putties = new GameObject("putties").AddComponent<SpawnPoint>();
-        putties.objectPrefab = J7Scene.BuildEnemy(Vector3.zero, prefab: true).gameObject;
+        putties.objectPrefab = Scenes.BuildEnemy(Vector3.zero, prefab: true).gameObject;
         putties.maxObjects = 1;
         putties.spawnOnLevelStart = false;
         putties.on = false;
@@ -64,7 +64,7 @@ public class Job21BossTests : GameTest
     [Fact]
     public void Walking_boss_takes_full_damage_only_in_its_taunt_window_and_falls_each_quarter()
     {
-        Player player = J7Scene.BuildLevel();
+        Player player = Scenes.EnemyLevel();
         player.transform.position = new Vector3(-8f, 0.5f, 0f);
         var go = new GameObject("Boss");
         go.transform.position = new Vector3(2f, 1f, 0f);
@@ -78,7 +78,7 @@ public class Job21BossTests : GameTest
         boss.walkAnimationName = "Walk";
         boss.tauntAnimationName = "Taunt";
         boss._anim = Clips(go, "GGEntry", "GGPunch", "GGGroundPound", "GGFall");
-        boss._animSprite = J7Scene.Animator(go, "Walk", "Ready", "Hit", "Stun", "Taunt");
+        boss._animSprite = Scenes.Animator(go, "Walk", "Ready", "Hit", "Stun", "Taunt");
         boss.rigid = go.AddComponent<Rigidbody>();
         boss.coll = go.AddComponent<BoxCollider>();
         boss.lifebar = new GameObject("lifebar").AddComponent<tk2dClippedSprite>();
@@ -137,14 +137,14 @@ public class Job21BossTests : GameTest
     [Fact]
     public void Hammer_boss_hides_behind_a_putty_wave_at_three_quarters_and_returns_when_it_is_cleared()
     {
-        Player player = J7Scene.BuildLevel();
+        Player player = Scenes.EnemyLevel();
         player.transform.position = new Vector3(-10f, 0.5f, 0f);
         var wave = new System.Collections.Generic.List<SpawnPoint>();
         for (int i = 0; i < 3; i++)
         {
             var point = new GameObject("wave" + i).AddComponent<SpawnPoint>();
             point.transform.position = new Vector3(-4f + 3f * i, 0.5f, 0f);
-            point.objectPrefab = J7Scene.BuildEnemy(Vector3.zero, prefab: true).gameObject;
+            point.objectPrefab = Scenes.BuildEnemy(Vector3.zero, prefab: true).gameObject;
             point.maxObjects = 1;
             point.checkArea = new Vector4(0f, 0f, 0f, 0.4f);
             point.on = false;

@@ -1,10 +1,9 @@
 // Job 22, pickups and currency: a level holding a PickupManager whose pickup sets Level.Start caches,
 // a PickupAction that spawns them when its trigger is touched, and the player collecting them.
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Scenes;
 
 public class Job22PickupsTests : GameTest
 {
@@ -14,83 +13,6 @@ public class Job22PickupsTests : GameTest
         SaveManager.clearDictionary();
         SaveManager.init();
         SaveManager.ResetLevelTemps();
-    }
-
-    internal static T Add<T>(string name, Transform parent = null) where T : Component
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent;
-        return go.AddComponent<T>();
-    }
-
-    private static void Animator(string name, Transform parent)
-    {
-        tk2dSprite sprite = Add<tk2dSprite>(name, parent);
-        sprite.SetSprite(new tk2dSpriteCollectionData("a", "b"), 0);
-        sprite.gameObject.AddComponent<tk2dSpriteAnimator>().Library =
-            new tk2dSpriteAnimation(new tk2dSpriteAnimationClip("Idle", 10, tk2dSpriteAnimationClip.WrapMode.Once, 0, 1));
-    }
-
-    // The prefab a pickup set names: inactive like an asset, a body and a renderer.
-    internal static T Prefab<T>(string name) where T : Pickup
-    {
-        var go = new GameObject(name);
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<SphereCollider>().isTrigger = true;
-        go.AddComponent<Rigidbody>().useGravity = false;
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
-    // Camera, effects, combat manager, player at the origin, the pickup manager, then the level.
-    internal static Player BuildLevel(params PickupSet[] sets)
-    {
-        Add<EffectManager>("EffectManager").effectSpritePrefabs = new List<EffectSprite>();
-        Add<GUIManager>("GUIManager");
-        CombatManager combat = Add<CombatManager>("CombatManager");
-        combat.perk = new GameObject("Perk");
-        combat.perkText = new GameObject("PerkText");
-        combat.perkSprite = Add<tk2dSprite>("PerkSprite", combat.perk.transform);
-        Animator("PerkAnimation", combat.perk.transform);
-        combat.perkAnimation = combat.perk.GetComponentInChildren<tk2dSpriteAnimator>();
-        var floor = new GameObject("Floor");
-        floor.layer = 8;
-        floor.transform.position = new Vector3(0f, -0.5f, 0f);
-        floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 2f);
-        var playerGo = new GameObject("Player");
-        playerGo.AddComponent<Rigidbody>();
-        playerGo.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
-        Animator("Animator", playerGo.transform);
-        Animator("StruggleIndicator", playerGo.transform);
-        Ability<AbilityComponent>(playerGo, 0);
-        ParryComponent parry = Ability<ParryComponent>(playerGo, 10);
-        parry.parryIndicatorLeft = Add<tk2dSprite>("ParryLeft", playerGo.transform);
-        parry.parryIndicatorRight = Add<tk2dSprite>("ParryRight", playerGo.transform);
-        Player player = playerGo.AddComponent<Player>();
-        player.groundLayers = 1 << 8;
-        player._defaultHealth = 100;
-        player.tauntEffect = Add<ParticleSystem>("Taunt", playerGo.transform);
-        Add<PickupManager>("PickupManager").pickupSets = sets;
-        var levelGo = new GameObject("Level");
-        levelGo.SetActive(false);
-        Level level = levelGo.AddComponent<Level>();
-        level.stickers = new List<int>();
-        level.camController = Add<CameraController>("Main Camera");
-        level.camController.gameObject.AddComponent<Camera>();
-        levelGo.SetActive(true);
-        return player;
-    }
-
-    private static T Ability<T>(GameObject go, int priority) where T : AbilityComponent
-    {
-        T a = go.AddComponent<T>();
-        a.animationName = "Idle";
-        a.priority = priority;
-        a.modifyAbility = new ModifyAbility();
-        foreach (FieldInfo f in typeof(T).GetFields())   // serialized arrays load empty, not null
-            if (f.FieldType.IsArray && f.GetValue(a) == null)
-                f.SetValue(a, System.Array.CreateInstance(f.FieldType.GetElementType(), 0));
-        return a;
     }
 
     private static PickupSet Set(string name, Pickup prefab, int max)
@@ -115,7 +37,7 @@ public class Job22PickupsTests : GameTest
     {
         CurrencyPickup coin = Prefab<CurrencyPickup>("Coin");
         coin.currency = 5;
-        Player player = BuildLevel(Set("ComboCoin-Small", coin, 4));
+        Player player = Scenes.PickupLevel(Set("ComboCoin-Small", coin, 4));
         player.currencyCountText = Add<TMPro.TextMeshPro>("CoinText");
         currencyPickupAnimation hud = Add<currencyPickupAnimation>("CoinHud");
         hud.currencyBar = new GameObject("Bar");
@@ -166,7 +88,7 @@ public class Job22PickupsTests : GameTest
     public void A_pickup_waits_out_pauses_then_blinks_and_goes_and_a_floating_one_holds_still()
     {
         CurrencyPickup coin = Prefab<CurrencyPickup>("Coin");
-        BuildLevel(Set("ComboCoin-Small", coin, 2));
+        Scenes.PickupLevel(Set("ComboCoin-Small", coin, 2));
         PlayerLoop.Run(2);
         Pickup fading = PickupManager.instance.FloatingPickUps("ComboCoin-Small", new Vector3(8f, 1f, 0f), false, false, 1f);
         Pickup kept = PickupManager.instance.FloatingPickUps("ComboCoin-Small", new Vector3(-8f, 1f, 0f), true, true, 1f);
@@ -195,7 +117,7 @@ public class Job22PickupsTests : GameTest
         HealthPickup fruit = Prefab<HealthPickup>("Fruit");
         fruit.health = 10;
         fruit.fruitNumber = 3;
-        Player player = BuildLevel(Set("HealthPickup-Medium", fruit, 2));
+        Player player = Scenes.PickupLevel(Set("HealthPickup-Medium", fruit, 2));
         PlayerLoop.Run(2);
         player.health = 40;
 
@@ -226,7 +148,7 @@ public class Job22PickupsTests : GameTest
     public void A_spawn_entry_waits_its_delay_spaces_its_spawns_and_is_refilled_only_by_a_reset()
     {
         CurrencyPickup coin = Prefab<CurrencyPickup>("Coin");
-        BuildLevel(Set("ComboCoin-Small", coin, 6));
+        Scenes.PickupLevel(Set("ComboCoin-Small", coin, 6));
         Trigger chest = Spawner(new Vector3(10f, 1f, 0f), new PickupSpawn { pickupName = "ComboCoin-Small", numToSpawn = 2, delay = 0.5f, timeBetweenSpawns = 0.5f, useGravity = false });
         PickupAction action = Object.FindObjectOfType<PickupAction>();
         PlayerLoop.Run(2);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
-using static Job22PickupsTests;   // the level with its player and the Add/Prefab helpers
+using static Scenes;
 
 public class Job23BreakablesTests : GameTest
 {
@@ -83,7 +83,7 @@ public class Job23BreakablesTests : GameTest
     public void A_thrown_rock_smashes_the_spawned_crate_into_fragments_and_coins()
     {
         Crate(out BreakablePiece[] pieces);
-        BuildLevel(Coins());
+        Scenes.PickupLevel(Coins());
         PlayerLoop.Run(3);
         Breakable crate = Object.FindObjectOfType<Breakable>();
         Assert.NotNull(crate);

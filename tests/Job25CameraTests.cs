@@ -203,10 +203,9 @@ public class Job25CameraTests : GameTest
     [InlineData(ScreenAnchorType.center, 0f, 0f, 0f)]
     public void Screen_anchors_sit_on_the_edges_of_the_view(ScreenAnchorType type, float x, float y, float pullX)
     {
-        var camGo = new GameObject("Main Camera");
-        camGo.tag = "MainCamera";
+        Camera camera = Scenes.MainCamera();
+        GameObject camGo = camera.gameObject;
         camGo.transform.position = new Vector3(5, 5, -10);
-        Camera camera = camGo.AddComponent<Camera>();
         camera.aspect = 2f;
         var go = new GameObject("Anchor");
         go.transform.parent = camGo.transform;
@@ -222,9 +221,7 @@ public class Job25CameraTests : GameTest
     [Fact]
     public void Shake_actions_punch_the_main_camera_and_let_it_settle()
     {
-        var camGo = new GameObject("Main Camera");
-        camGo.tag = "MainCamera";
-        camGo.AddComponent<Camera>();
+        GameObject camGo = Scenes.MainCamera().gameObject;
         cameraEffectAdditions effects = camGo.AddComponent<cameraEffectAdditions>();
         effects.stickerHitEnnEffect = new GameObject("Hit").AddComponent<ParticleSystem>();
         effects.preStickerHitEff = new GameObject("PreHit").AddComponent<ParticleSystem>();

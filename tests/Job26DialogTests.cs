@@ -1,93 +1,64 @@
 // Job 26, dialog and prompts: the player walks into a dialog trigger, the box slides in and types
 // its text, accept pages and closes it; the dialog's show and hide triggers drive a control prompt.
+// The scenes are built asleep and woken together, as after a scene load.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class Job26DialogTests : GameTest
 {
-    // Built inactive and woken together, so Awake sees the fields set, as after a scene load.
-    private static readonly List<GameObject> built = new List<GameObject>();
-
-    private static T Add<T>(string name, Transform parent = null) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        built.Add(go);
-        if (parent != null) go.transform.parent = parent;
-        return go.AddComponent<T>();
-    }
-
-    private static T Link<T>(T action, Trigger trigger) where T : Action
-    {
-        action.triggers.Add(new TriggerLink { trigger = trigger, triggerState = TriggerState.touch });
-        return action;
-    }
-
-    private static void Tap(KeyCode key)
-    {
-        Input.Press(key);
-        PlayerLoop.Frame();
-        Input.Release(key);
-        PlayerLoop.Frame();
-    }
-
     [Fact]
     public void Walking_into_a_dialog_shows_its_boxes_accept_pages_and_closes_and_the_prompt_follows()
     {
-        foreach (string device in new[] { "Keyboard", "Xbox", "ControllerType" }) SteamPlayerPrefs.DeleteKey(device);
-        Object.Instantiate(Resources.Load("CustomKeyBinds"));
-        Keys.active = true;
-        Keys.paused = false;
-        Level.dialogPaused = false;
+        Scenes.DefaultKeys();
 
-        Camera cam = Add<Camera>("Main Camera");
+        Camera cam = AddAsleep<Camera>("Main Camera");
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0, 0, -10);
         ControlsPromptForCamera prompt = cam.gameObject.AddComponent<ControlsPromptForCamera>();
-        prompt.parentTransform = Add<tk2dSprite>("PromptPanel", cam.transform);
+        prompt.parentTransform = AddAsleep<tk2dSprite>("PromptPanel", cam.transform);
         prompt.parentTransform.transform.localPosition = new Vector3(-20, -4, 5);
-        prompt.preInputText = Add<TextMeshPro>("Pre", prompt.parentTransform.transform);
-        prompt.inputText1 = Add<TextMeshPro>("Text1", prompt.parentTransform.transform);
-        prompt.inputText2 = Add<TextMeshPro>("Text2", prompt.parentTransform.transform);
-        prompt.inputSprite1 = Add<tk2dSprite>("Sprite1", prompt.parentTransform.transform);
-        prompt.inputSprite2 = Add<tk2dSprite>("Sprite2", prompt.parentTransform.transform);
+        prompt.preInputText = AddAsleep<TextMeshPro>("Pre", prompt.parentTransform.transform);
+        prompt.inputText1 = AddAsleep<TextMeshPro>("Text1", prompt.parentTransform.transform);
+        prompt.inputText2 = AddAsleep<TextMeshPro>("Text2", prompt.parentTransform.transform);
+        prompt.inputSprite1 = AddAsleep<tk2dSprite>("Sprite1", prompt.parentTransform.transform);
+        prompt.inputSprite2 = AddAsleep<tk2dSprite>("Sprite2", prompt.parentTransform.transform);
         prompt.inputSprite2.SetSprite(new tk2dSpriteCollectionData("blank", "Xbox_A"), 0);
 
-        Player player = Add<Player>("Player");
+        Player player = AddAsleep<Player>("Player");
         player.enabled = false;                  // only its body walks in here
         player.gameObject.AddComponent<Rigidbody>().useGravity = false;
         player.gameObject.AddComponent<BoxCollider>();
         player.health = 3;
-        DialogTrigger zone = Add<DialogTrigger>("DialogZone");
+        DialogTrigger zone = AddAsleep<DialogTrigger>("DialogZone");
         zone.transform.position = new Vector3(10, 0, 0);
         zone.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        TriggerByKeyPress accept = Add<TriggerByKeyPress>("Accept");
+        TriggerByKeyPress accept = AddAsleep<TriggerByKeyPress>("Accept");
         accept.keyFilters.Add(new KeyPressFilter { key = Keys.KeyEnum.accept });
 
-        ActiveDialog dialog = Add<ActiveDialog>("Dialog");
-        Transform bubble = Add<Transform>("Bubble", cam.transform);
-        dialog.speakerSprite = Add<tk2dSprite>("Speaker", bubble);
+        ActiveDialog dialog = AddAsleep<ActiveDialog>("Dialog");
+        Transform bubble = AddAsleep<Transform>("Bubble", cam.transform);
+        dialog.speakerSprite = AddAsleep<tk2dSprite>("Speaker", bubble);
         dialog.speakerSprite.SetSprite(new tk2dSpriteCollectionData("Girl", "Boss"), 0);
-        dialog.text = Add<TextMeshPro>("Text", bubble);
-        dialog.showBoxReference = Add<Trigger>("DialogShown");
-        dialog.hideBoxReference = Add<Trigger>("DialogHidden");
+        dialog.text = AddAsleep<TextMeshPro>("Text", bubble);
+        dialog.showBoxReference = AddAsleep<Trigger>("DialogShown");
+        dialog.hideBoxReference = AddAsleep<Trigger>("DialogHidden");
         dialog.currentDialogBoxes = new List<DialogBox>
         {
             new DialogBox { frame = "Boss", key = "Menu/Cutscene02" },
             new DialogBox { frame = "Girl", key = "Menu/Locked" },
         };
         Link(Link(dialog, zone), accept);
-        TriggerByDialogEnd ended = Add<TriggerByDialogEnd>("DialogEnded");
+        TriggerByDialogEnd ended = AddAsleep<TriggerByDialogEnd>("DialogEnded");
         ended.Dialogs.Add(dialog);
-        PromptAction show = Link(Add<PromptAction>("ShowPrompt"), dialog.showBoxReference);
+        PromptAction show = Link(AddAsleep<PromptAction>("ShowPrompt"), dialog.showBoxReference);
         show.preinstructions = "Menu/Select";
         show.instructions = "Menu/Buy";
         show.inputName2 = "A";
-        Link(Add<PromptActionEnd>("HidePrompt"), dialog.hideBoxReference);
-        for (int i = built.Count - 1; i >= 0; i--) built[i].SetActive(true);
-        built.Clear();
+        Link(AddAsleep<PromptActionEnd>("HidePrompt"), dialog.hideBoxReference);
+        Scenes.WakeAll();
         PlayerLoop.Frame();
         string first = I2.Loc.ScriptLocalization.Get("Menu/Cutscene02");
         string second = I2.Loc.ScriptLocalization.Get("Menu/Locked");
@@ -130,25 +101,24 @@ public class Job26DialogTests : GameTest
         I2.Loc.LocalizationManager.CurrentLanguage = "English";
         try
         {
-            Player player = Add<Player>("Player");
+            Player player = AddAsleep<Player>("Player");
             player.enabled = false;
-            Announcer announcer = Add<Announcer>("Announcer");
-            announcer.sprite = Add<tk2dSprite>("Sprite", announcer.transform);
+            Announcer announcer = AddAsleep<Announcer>("Announcer");
+            announcer.sprite = AddAsleep<tk2dSprite>("Sprite", announcer.transform);
             announcer.sprite.SetSprite(new tk2dSpriteCollectionData("blank", "Nice", "Great"), 0);
-            announcer.textMeshPro = Add<TextMeshPro>("Text", announcer.transform);
+            announcer.textMeshPro = AddAsleep<TextMeshPro>("Text", announcer.transform);
             announcer.type = AnnouncerType.comboHits;
             announcer.announcements = new[]
             {
                 new Announcer.Announcement { spriteName = "Nice", triggerLevel = 5 },
                 new Announcer.Announcement { spriteName = "Great", triggerLevel = 10 },
             };
-            tk2dSpriteAnimator anim = Add<tk2dSpriteAnimator>("Hint");
+            tk2dSpriteAnimator anim = AddAsleep<tk2dSpriteAnimator>("Hint");
             anim.Library = new tk2dSpriteAnimation(new tk2dSpriteAnimationClip("Bob", 10, tk2dSpriteAnimationClip.WrapMode.Loop, 0));
             anim.gameObject.AddComponent<MeshRenderer>();
             HintArrow hint = anim.gameObject.AddComponent<HintArrow>();
             hint.TimeBeforeShow = 1f;
-            for (int i = built.Count - 1; i >= 0; i--) built[i].SetActive(true);
-            built.Clear();
+            Scenes.WakeAll();
             PlayerLoop.Frame();
             GameObject shown = announcer.sprite.gameObject;
 

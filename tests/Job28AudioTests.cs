@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Scenes;
 
 public class Job28AudioTests : GameTest
 {
@@ -160,10 +161,5 @@ public class Job28AudioTests : GameTest
         var track = new MusicAudioTrack { name = name, clip = Clip(name), volume = volume, pitch = 1f, loop = true };
         track.blendPropertyLinks.Add(new MusicBlendLink { property = property, volumeCurve = curve, affectPitch = false });
         return track;
-    }
-
-    private static AudioClip Clip(string name)
-    {
-        return AudioClip.Create(name, 44100 * 60, 1, 44100, false);
     }
 }
