@@ -34,7 +34,7 @@ namespace I2.Loc
             set
             {
                 InitializeIfNeeded();
-                int index = FindLanguage(value, true);
+                int index = FindLanguage(value);
                 if (index >= 0 && mLanguages[index] != mCurrentLanguage)
                 {
                     SetLanguageAndCode(index);
@@ -57,7 +57,7 @@ namespace I2.Loc
         {
             if (mTerms != null) return;
             Load(Path.Combine(AppContext.BaseDirectory, DataFile));
-            int index = FindLanguage(PlayerPrefs.GetString(LanguagePref, string.Empty), true);
+            int index = FindLanguage(PlayerPrefs.GetString(LanguagePref, string.Empty));
             SetLanguageAndCode(index >= 0 ? index : 0);
         }
 
@@ -98,13 +98,13 @@ namespace I2.Loc
             if (mChangeCultureInfo) SetCurrentCultureInfo();
         }
 
-        // Exact name first; with allowDiscardingRegion, "Chinese" and "Chinese (Taiwan)" also match
-        // "Chinese (Simplified)".
-        static int FindLanguage(string language, bool allowDiscardingRegion)
+        // Exact name first; then the region is discarded: "Chinese" and "Chinese (Taiwan)" also
+        // match "Chinese (Simplified)".
+        static int FindLanguage(string language)
         {
             if (string.IsNullOrEmpty(language)) return -1;
             int index = mLanguages.IndexOf(language);
-            if (index >= 0 || !allowDiscardingRegion) return index;
+            if (index >= 0) return index;
             string baseName = WithoutRegion(language);
             return mLanguages.FindIndex(l => WithoutRegion(l) == baseName);
         }
@@ -115,11 +115,11 @@ namespace I2.Loc
             return (open < 0 ? language : language.Substring(0, open)).Trim();
         }
 
-        public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true, bool SkipDisabled = true)
+        // The game always lets the region be discarded and the data load.
+        public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true)
         {
-            if (Initialize) InitializeIfNeeded();
-            if (mTerms == null) return false;
-            return FindLanguage(Language, AllowDiscartingRegion) >= 0;
+            InitializeIfNeeded();
+            return FindLanguage(Language) >= 0;
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace I2.Loc
         }
 
         /// <summary>Tells every localized object to translate again, through OnLocalizeEvent.</summary>
-        public static void LocalizeAll(bool Force = false)
+        public static void LocalizeAll(bool Force)
         {
             if (OnLocalizeEvent != null) OnLocalizeEvent();
         }

@@ -116,7 +116,6 @@ public static class LeanTween
             case TweenAction.SCALE: return tr.localScale;
             case TweenAction.SCALE_X: return new Vector3(tr.localScale.x, 0f, 0f);
             case TweenAction.SCALE_Y: return new Vector3(tr.localScale.y, 0f, 0f);
-            case TweenAction.SCALE_Z: return new Vector3(tr.localScale.z, 0f, 0f);
             case TweenAction.ROTATE_Z: return new Vector3(tr.eulerAngles.z, 0f, 0f);
             case TweenAction.ALPHA: return new Vector3(GetColor(tr).a, 0f, 0f);
             default: return Vector3.zero;
@@ -139,7 +138,6 @@ public static class LeanTween
             case TweenAction.SCALE: tr.localScale = v; break;
             case TweenAction.SCALE_X: p = tr.localScale; p.x = v.x; tr.localScale = p; break;
             case TweenAction.SCALE_Y: p = tr.localScale; p.y = v.x; tr.localScale = p; break;
-            case TweenAction.SCALE_Z: p = tr.localScale; p.z = v.x; tr.localScale = p; break;
             case TweenAction.ROTATE_Z: p = tr.eulerAngles; p.z = v.x; tr.eulerAngles = p; break;
             case TweenAction.ALPHA:
                 Color c = GetColor(tr);

@@ -63,7 +63,6 @@ namespace Steamworks
     public enum EResult
     {
         k_EResultOK = 1,
-        k_EResultFail = 2,
     }
 
     // A handler for a result Steam broadcasts (not tied to one call).

@@ -19,24 +19,19 @@ namespace Steamworks
 
     public enum ELeaderboardSortMethod
     {
-        k_ELeaderboardSortMethodNone = 0,
         k_ELeaderboardSortMethodAscending = 1,
         k_ELeaderboardSortMethodDescending = 2,
     }
 
     public enum ELeaderboardDisplayType
     {
-        k_ELeaderboardDisplayTypeNone = 0,
         k_ELeaderboardDisplayTypeNumeric = 1,
         k_ELeaderboardDisplayTypeTimeSeconds = 2,
-        k_ELeaderboardDisplayTypeTimeMilliSeconds = 3,
     }
 
     public enum ELeaderboardUploadScoreMethod
     {
-        k_ELeaderboardUploadScoreMethodNone = 0,
         k_ELeaderboardUploadScoreMethodKeepBest = 1,
-        k_ELeaderboardUploadScoreMethodForceUpdate = 2,
     }
 
     public struct UserStatsReceived_t
@@ -56,7 +51,6 @@ namespace Steamworks
         {
             public string Name;
             public ELeaderboardSortMethod Sort;
-            public ELeaderboardDisplayType Display;
             public int? Score;
         }
 
@@ -173,7 +167,7 @@ namespace Steamworks
             int index = stored.Leaderboards.FindIndex(b => b.Name == pchLeaderboardName);
             if (index < 0)
             {
-                stored.Leaderboards.Add(new Board { Name = pchLeaderboardName, Sort = eLeaderboardSortMethod, Display = eLeaderboardDisplayType });
+                stored.Leaderboards.Add(new Board { Name = pchLeaderboardName, Sort = eLeaderboardSortMethod });
                 index = stored.Leaderboards.Count - 1;
                 WriteFile();
             }
@@ -190,7 +184,6 @@ namespace Steamworks
             if (!SteamAPI.initialized || index >= (ulong)stored.Leaderboards.Count) return new SteamAPICall_t(0);
             Board board = stored.Leaderboards[(int)index];
             bool better = board.Score == null
-                || eLeaderboardUploadScoreMethod != ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest
                 || (board.Sort == ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending ? nScore < board.Score : nScore > board.Score);
             if (better)
             {

@@ -1,13 +1,8 @@
 // Stand-in for Unity UI (UnityEngine.UI): a plain headless replacement, not the package.
 namespace UnityEngine.UI
 {
+    // The game only names the type (src/TMPro's Rebuild parameter), none of its members.
     public enum CanvasUpdate
     {
-        Prelayout = 0,
-        Layout = 1,
-        PostLayout = 2,
-        PreRender = 3,
-        LatePreRender = 4,
-        MaxUpdateValue = 5
     }
 }

@@ -17,13 +17,7 @@ namespace UnityEngine.UI
 
         public List<OptionData> options = new List<OptionData>();
 
-        /// <summary>Index of the selected option.</summary>
-        public int value;
-
-        /// <summary>Keeps the selected index inside the current options after they were rebuilt.</summary>
-        public void RefreshShownValue()
-        {
-            value = options.Count == 0 ? 0 : Mathf.Clamp(value, 0, options.Count - 1);
-        }
+        // Would redraw the selected option; nothing is drawn and the game reads no selection.
+        public void RefreshShownValue() { }
     }
 }

@@ -13,8 +13,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour, tk2dRuntime.ISpriteCollect
     [SerializeField] int sortingOrder;
     [NonSerialized] Renderer cachedRenderer;
 
-    public tk2dSpriteCollectionData Collection { get { return collection; } }
-
     /// <summary>Any id is kept, valid in the collection or not.</summary>
     public int spriteId { get { return _spriteId; } set { _spriteId = value; } }
 

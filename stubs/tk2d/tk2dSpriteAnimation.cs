@@ -5,26 +5,18 @@ using System;
 [Serializable]
 public class tk2dSpriteAnimationFrame
 {
-    // Null means the animator's sprite keeps its own collection.
-    public tk2dSpriteCollectionData spriteCollection;
     public int spriteId;
-    // Reaching this frame fires tk2dSpriteAnimator.AnimationEventTriggered.
-    public bool triggerEvent;
 }
 
 [Serializable]
 public class tk2dSpriteAnimationClip
 {
-    public enum WrapMode { Loop, LoopSection, Once, PingPong, RandomFrame, RandomLoop, Single }
+    public enum WrapMode { Loop = 0, Once = 2 }
 
     public string name = "Default";
     public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
     public float fps = 30f;
-    // First frame of the looped part for LoopSection.
-    public int loopStart;
     public WrapMode wrapMode = WrapMode.Loop;
-
-    public tk2dSpriteAnimationClip() { }
 
     /// <summary>A clip showing the given sprite ids in order.</summary>
     public tk2dSpriteAnimationClip(string name, float fps, WrapMode wrapMode, params int[] spriteIds)
@@ -42,8 +34,6 @@ public class tk2dSpriteAnimationClip
 public class tk2dSpriteAnimation : UnityEngine.Object
 {
     public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
-
-    public tk2dSpriteAnimation() { }
 
     public tk2dSpriteAnimation(params tk2dSpriteAnimationClip[] clips) { this.clips = clips; }
 

@@ -7,12 +7,8 @@ using UnityEngine;
 public class tk2dSpriteAnimator : MonoBehaviour
 {
     [SerializeField] tk2dSpriteAnimation library;
-    [SerializeField] int defaultClipId;
-    public bool playAutomatically;
 
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
-    // Fired on reaching a frame whose triggerEvent is set.
-    public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int> AnimationEventTriggered;
     // Fired when the shown frame changes while playing or through SetFrame; not for a clip's
     // start frame.
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int> AnimationFrameChanged;
@@ -29,8 +25,8 @@ public class tk2dSpriteAnimator : MonoBehaviour
     [NonSerialized] int version;        // bumped by Play, SetFrame, Stop and Pause so a callback ends the stepping
 
     public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
-    public int DefaultClipId { get { return defaultClipId; } set { defaultClipId = value; } }
-    public tk2dSpriteAnimationClip DefaultClip { get { return library != null ? library.GetClipById(defaultClipId) : null; } }
+    // The library's first clip: nothing chooses another default.
+    public tk2dSpriteAnimationClip DefaultClip { get { return library != null ? library.GetClipById(0) : null; } }
 
     public tk2dBaseSprite Sprite
     {
@@ -71,12 +67,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         sprite = GetComponent<tk2dBaseSprite>();
     }
 
-    void Start()
-    {
-        if (playAutomatically && !playing)
-            Play(DefaultClip);
-    }
-
     public tk2dSpriteAnimationClip GetClipByName(string name)
     {
         return library != null ? library.GetClipByName(name) : null;
@@ -110,15 +100,9 @@ public class tk2dSpriteAnimator : MonoBehaviour
         paused = false;
         timing = true;
         elapsed = 0f;
-        int n = clip.frames.Length;
-        if (n == 0)
+        if (clip.frames.Length == 0)
             return;
-        if (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single)
-            ShowFrame(0, false);
-        else if (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.RandomFrame)
-            ShowFrame(UnityEngine.Random.Range(0, n), false);
-        else
-            ShowFrame(FrameAt(clip, (int)clipTime), false);
+        ShowFrame(FrameAt(clip, (int)clipTime), false);
     }
 
     /// <summary>Plays the current clip starting at the given frame.</summary>
@@ -177,9 +161,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
         float dt = Time.deltaTime;
         elapsed += dt;
         tk2dSpriteAnimationClip clip = currentClip;
-        if (!playing || clip == null || clip.frames.Length == 0
-            || clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single
-            || clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.RandomFrame)
+        if (!playing || clip == null || clip.frames.Length == 0)
             return;
 
         float target = clipTime + dt * clipFps;
@@ -206,23 +188,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
     static int FrameAt(tk2dSpriteAnimationClip clip, int step)
     {
         int n = clip.frames.Length;
-        switch (clip.wrapMode)
-        {
-            case tk2dSpriteAnimationClip.WrapMode.LoopSection:
-                int start = Mathf.Clamp(clip.loopStart, 0, n - 1);
-                return step < n ? step : start + (step - start) % (n - start);
-            case tk2dSpriteAnimationClip.WrapMode.Once:
-                return Mathf.Min(step, n - 1);
-            case tk2dSpriteAnimationClip.WrapMode.PingPong:
-                if (n < 2)
-                    return 0;
-                int p = step % (2 * n - 2);
-                return p < n ? p : 2 * n - 2 - p;
-            case tk2dSpriteAnimationClip.WrapMode.RandomLoop:
-                return UnityEngine.Random.Range(0, n);
-            default:
-                return step % n;
-        }
+        return clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once ? Mathf.Min(step, n - 1) : step % n;
     }
 
     void ShowFrame(int index, bool report)
@@ -234,18 +200,10 @@ public class tk2dSpriteAnimator : MonoBehaviour
         if (f == null)
             return;
         if (Sprite != null)
-        {
-            if (f.spriteCollection != null)
-                Sprite.SetSprite(f.spriteCollection, f.spriteId);
-            else
-                Sprite.SetSprite(f.spriteId);
-        }
+            Sprite.SetSprite(f.spriteId);
         if (!report)
             return;
-        int v = version;
         if (changed && AnimationFrameChanged != null)
             AnimationFrameChanged(this, clip, index);
-        if (version == v && f.triggerEvent && AnimationEventTriggered != null)
-            AnimationEventTriggered(this, clip, index);
     }
 }

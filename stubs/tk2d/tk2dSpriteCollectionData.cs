@@ -20,8 +20,6 @@ public class tk2dSpriteCollectionData : UnityEngine.Object
 {
     public tk2dSpriteDefinition[] spriteDefinitions = new tk2dSpriteDefinition[0];
 
-    public tk2dSpriteCollectionData() { }
-
     public tk2dSpriteCollectionData(params string[] spriteNames)
     {
         spriteDefinitions = new tk2dSpriteDefinition[spriteNames.Length];

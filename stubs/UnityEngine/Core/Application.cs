@@ -18,7 +18,6 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
         public static int targetFrameRate { get; set; } = -1;

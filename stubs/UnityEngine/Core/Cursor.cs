@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
 namespace UnityEngine
 {
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

@@ -16,7 +16,7 @@ namespace UnityEngine
             typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
         private static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
-        public static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        public static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject;
@@ -37,26 +37,8 @@ namespace UnityEngine
             if (Resources.IsTemplate(srcGo)) clone.m_ActiveSelf = true;
 
             Transform src = srcGo.transform, dst = clone.transform;
-            if ((object)parent != null)
-            {
-                dst.m_Parent = parent;
-                parent.m_Children.Add(dst);
-                if (position.HasValue)
-                {
-                    dst.position = position.Value;
-                    dst.rotation = rotation.Value;
-                }
-                else if (worldSpace)
-                {
-                    dst.position = src.position;
-                    dst.rotation = src.rotation;
-                }
-            }
-            else
-            {
-                dst.m_LocalPosition = position.HasValue ? position.Value : src.position;
-                dst.m_LocalRotation = rotation.HasValue ? rotation.Value : src.rotation;
-            }
+            dst.m_LocalPosition = position.HasValue ? position.Value : src.position;
+            dst.m_LocalRotation = rotation.HasValue ? rotation.Value : src.rotation;
 
             if (clone.activeInHierarchy) PlayerLoop.ActivateTree(clone);
             return original is Component c ? map[c] : clone;
@@ -68,7 +50,6 @@ namespace UnityEngine
             go.m_ActiveSelf = src.m_ActiveSelf;
             go.tag = src.tag;
             go.layer = src.layer;
-            go.hideFlags = src.hideFlags;
             map[src] = go;
             Transform st = src.transform, dt = go.transform;
             map[st] = dt;

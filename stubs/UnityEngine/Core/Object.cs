@@ -19,10 +19,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return m_InstanceID; }
-
         public static bool operator ==(Object x, Object y)
         {
             bool xNull = (object)x == null || x.m_Destroyed;
@@ -43,27 +39,18 @@ namespace UnityEngine
 
         public override int GetHashCode() { return m_InstanceID; }
 
+        // src/TMPro's ITextElement counts on every object having it.
+        public int GetInstanceID() { return m_InstanceID; }
+
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         // Copy of a GameObject (with children and components) or of a component's GameObject,
         // named "X(Clone)"; other objects are copied field by field.
-        public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null, null); }
+        public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Cloner.Instantiate(original, null, false, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null, null); }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
+            return Cloner.Instantiate(original, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
@@ -71,18 +58,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
         // Inside a frame the object goes at the end of the frame (or after t seconds of game time);
@@ -95,8 +70,6 @@ namespace UnityEngine
         }
 
         public static void DestroyImmediate(Object obj) { if ((object)obj != null) PlayerLoop.DestroyNow(obj); }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         // Only root objects are kept, as in Unity.
         public static void DontDestroyOnLoad(Object target)

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
 // The frame loop: the host (Program.Main, the tests) steps frames; each frame sends the
 // MonoBehaviour messages by name (public or private, found by reflection, cached per type)
-// and runs coroutines, Invokes and delayed destroys.
+// and runs coroutines and delayed destroys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,25 +26,15 @@ namespace UnityEngine
 
         private static readonly List<GameObject> s_Objects = new List<GameObject>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<Invocation> s_Invokes = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, double>> s_Destroys = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<(Type, string, bool, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, bool, Type), MethodInfo>();
-
-        private sealed class Invocation
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public double time;
-            public float rate;
-            public bool cancelled;
-        }
 
         // ---------------------------------------------------------------- host entry
 
         /// <summary>
         /// One frame: a pending scene load, Start of newly enabled components, the fixed steps that are
         /// due (FixedUpdate, Physics.Simulate(fixedDeltaTime), WaitForFixedUpdate), Start again for
-        /// anything new, Update, Invokes and coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, delayed destroys.
+        /// anything new, Update, coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, delayed destroys.
         /// </summary>
         public static void Frame()
         {
@@ -77,7 +67,6 @@ namespace UnityEngine
 
                 StartPass();
                 MessagePass("Update");
-                InvokePass();
                 CoroutinePass(Phase.Update);
                 MessagePass("LateUpdate");
                 Event.Dispatch(() => MessagePass("OnGUI"));
@@ -114,7 +103,7 @@ namespace UnityEngine
 
         /// <summary>
         /// A fresh start of the program: destroys every object (kept ones too, with their OnDisable and
-        /// OnDestroy), drops coroutines, Invokes, the scene registry and sceneLoaded handlers, resets
+        /// OnDestroy), drops coroutines, the scene registry and sceneLoaded handlers, resets
         /// Time, input, physics settings and the cursor, and reloads PlayerPrefs from its file. Tests call it first.
         /// </summary>
         public static void Reset()
@@ -124,7 +113,6 @@ namespace UnityEngine
                 if ((object)go.transform.parent == null) DestroyNow(go);
             s_Objects.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_Destroys.Clear();
             Time.Reset();
             SceneManager.Reset();
@@ -264,7 +252,7 @@ namespace UnityEngine
                 foreach (Component c in g.m_Components)
                 {
                     c.m_Destroyed = true;
-                    if (c is MonoBehaviour mb) Forget(mb);
+                    if (c is MonoBehaviour mb) StopCoroutines(mb, null);
                 }
                 g.m_Destroyed = true;
                 s_Objects.Remove(g);
@@ -281,13 +269,7 @@ namespace UnityEngine
             if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy", null, false);
             c.m_GameObject.m_Components.Remove(c);
             c.m_Destroyed = true;
-            if (c is MonoBehaviour mb) Forget(mb);
-        }
-
-        private static void Forget(MonoBehaviour mb)
-        {
-            StopCoroutines(mb, null);
-            CancelInvokes(mb, null);
+            if (c is MonoBehaviour mb) StopCoroutines(mb, null);
         }
 
         private static void DestroyPass()
@@ -369,7 +351,7 @@ namespace UnityEngine
             try
             {
                 object result = m.Invoke(c, args);
-                if (result is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e, null);
+                if (result is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException e)
             {
@@ -418,7 +400,7 @@ namespace UnityEngine
 
         private enum Phase { Update, Fixed, EndOfFrame }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -430,7 +412,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Step(co);
@@ -511,41 +493,6 @@ namespace UnityEngine
         {
             foreach (Coroutine co in s_Coroutines)
                 if ((object)co.m_Owner == owner && (which == null || which(co))) co.m_Done = true;
-        }
-
-        // ---------------------------------------------------------------- Invoke
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
-        {
-            if (owner.m_Destroyed) return;
-            s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.Now + delay, rate = rate });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            foreach (Invocation inv in s_Invokes)
-                if ((object)inv.owner == owner && (method == null || inv.method == method)) inv.cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (Invocation inv in s_Invokes)
-                if (!inv.cancelled && (object)inv.owner == owner && (method == null || inv.method == method)) return true;
-            return false;
-        }
-
-        private static void InvokePass()
-        {
-            if (s_Invokes.Count == 0) return;
-            foreach (Invocation inv in s_Invokes.ToArray())
-            {
-                if (inv.cancelled || inv.owner.m_Destroyed || Time.s_Time < inv.time - 1e-7) continue;
-                if (inv.rate >= 0f) inv.time += Math.Max(inv.rate, FrameTime * 0.5f);
-                else inv.cancelled = true;
-                if (!Send(inv.owner, inv.method, null, false))
-                    Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
-            }
-            s_Invokes.RemoveAll(i => i.cancelled || i.owner.m_Destroyed);
         }
     }
 }

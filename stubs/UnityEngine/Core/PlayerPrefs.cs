@@ -2,7 +2,6 @@
 // Kept in PlayerPrefs.json under Application.persistentDataPath; every change is written through,
 // so values last from one run to the next. Loaded on first use and on PlayerLoop.Reset().
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 

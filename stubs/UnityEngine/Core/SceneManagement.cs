@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -23,11 +23,7 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_Name; } }
         public int buildIndex { get { return m_BuildIndex; } }
-        public bool isLoaded { get { return true; } }
-        public bool IsValid() { return true; }
 
-        public static bool operator ==(Scene a, Scene b) { return a.Equals(b); }
-        public static bool operator !=(Scene a, Scene b) { return !a.Equals(b); }
         public bool Equals(Scene other) { return m_BuildIndex == other.m_BuildIndex && m_Name == other.m_Name; }
         public override bool Equals(object other) { return other is Scene s && Equals(s); }
         public override int GetHashCode() { return m_BuildIndex ^ m_Name.GetHashCode(); }
@@ -44,7 +40,6 @@ namespace UnityEngine.SceneManagement
         private sealed class PendingLoad
         {
             public int index;
-            public LoadSceneMode mode;
             public AsyncOperation operation;
         }
 
@@ -69,9 +64,6 @@ namespace UnityEngine.SceneManagement
             return index;
         }
 
-        public static int sceneCount { get { return 1; } }
-        public static int sceneCountInBuildSettings { get { return s_Scenes.Count; } }
-
         public static Scene GetActiveScene()
         {
             Entry e;
@@ -80,19 +72,11 @@ namespace UnityEngine.SceneManagement
 
         // Loads happen at the start of the next frame, as in Unity. A name not registered yet is
         // registered at the next free index; an unknown index is an error.
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Queue(IndexOf(sceneName), mode); }
+        public static void LoadScene(string sceneName) { Queue(IndexOf(sceneName)); }
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Queue(sceneBuildIndex, mode); }
+        public static void LoadScene(int sceneBuildIndex) { Queue(sceneBuildIndex); }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            return Queue(IndexOf(sceneName), mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            return Queue(sceneBuildIndex, mode);
-        }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Queue(sceneBuildIndex); }
 
         private static int IndexOf(string sceneName)
         {
@@ -101,7 +85,7 @@ namespace UnityEngine.SceneManagement
             return RegisterScene(sceneName);
         }
 
-        private static AsyncOperation Queue(int index, LoadSceneMode mode)
+        private static AsyncOperation Queue(int index)
         {
             if (!s_Scenes.ContainsKey(index))
             {
@@ -109,7 +93,7 @@ namespace UnityEngine.SceneManagement
                 return null;
             }
             var op = new AsyncOperation();
-            s_Pending = new PendingLoad { index = index, mode = mode, operation = op };
+            s_Pending = new PendingLoad { index = index, operation = op };
             return op;
         }
 
@@ -117,22 +101,14 @@ namespace UnityEngine.SceneManagement
         {
             PendingLoad p = s_Pending;
             if (p == null) return;
-            if (!p.operation.allowSceneActivation)
-            {
-                p.operation.progressValue = 0.9f;
-                return;
-            }
             s_Pending = null;
-            if (p.mode == LoadSceneMode.Single)
-            {
-                foreach (GameObject go in PlayerLoop.AllGameObjects())
-                    if ((object)go.transform.parent == null && !go.m_Keep) PlayerLoop.DestroyNow(go);
-                s_ActiveIndex = p.index;
-            }
+            foreach (GameObject go in PlayerLoop.AllGameObjects())
+                if ((object)go.transform.parent == null && !go.m_Keep) PlayerLoop.DestroyNow(go);
+            s_ActiveIndex = p.index;
             Entry e = s_Scenes[p.index];
             if (e.builder != null) e.builder();
             Scene scene = new Scene(p.index, e.name);
-            if (sceneLoaded != null) sceneLoaded(scene, p.mode);
+            if (sceneLoaded != null) sceneLoaded(scene, LoadSceneMode.Single);
             PlayerLoop.Broadcast("OnLevelWasLoaded", p.index);
             p.operation.Complete();
         }

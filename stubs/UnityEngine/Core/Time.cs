@@ -16,7 +16,6 @@ namespace UnityEngine
         // Inside FixedUpdate (and the physics step) time and deltaTime are the fixed ones, as in Unity.
         public static float time { get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); } }
         public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
-        public static float smoothDeltaTime { get { return s_DeltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get { return (float)s_FixedTime; } }
         public static float unscaledTime { get { return (float)s_UnscaledTime; } }

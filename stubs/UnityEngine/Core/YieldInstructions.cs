@@ -51,19 +51,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-        internal float progressValue;
 
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : progressValue; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             done = true;
-            progressValue = 1f;
-            if (completed != null) completed(this);
         }
     }
 }

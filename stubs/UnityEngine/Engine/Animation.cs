@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
 // Legacy Animation: clips have a name and a length and animate nothing; a playing state runs for
-// its clip's length in scaled time and then stops (or loops, ping-pongs, clamps by wrap mode).
+// its clip's length in scaled time and then stops (or loops, by wrap mode).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,10 +9,7 @@ namespace UnityEngine
     {
         Default = 0,
         Once = 1,
-        Clamp = 1,
         Loop = 2,
-        PingPong = 4,
-        ClampForever = 8,
     }
 
     public enum PlayMode
@@ -40,17 +37,10 @@ namespace UnityEngine
         public string name { get; set; }
         public bool enabled { get; set; }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
         public float weight { get; set; }
         public WrapMode wrapMode { get; set; }
 
         public float length { get { return clip != null ? clip.length : 0f; } }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
 
         internal WrapMode EffectiveWrap
         {
@@ -78,8 +68,6 @@ namespace UnityEngine
         [System.NonSerialized] List<AnimationState> stateList;
         AnimationClip _clip;
         WrapMode _wrapMode = WrapMode.Default;
-
-        public bool playAutomatically = true;
 
         List<AnimationState> states
         {
@@ -222,7 +210,7 @@ namespace UnityEngine
 
         void OnEnable()
         {
-            if (playAutomatically && _clip != null) Play();
+            if (_clip != null) Play();
         }
 
         void OnDisable() { Stop(); }
@@ -240,15 +228,12 @@ namespace UnityEngine
                     if (s.fadeRate < 0f && s.weight <= 0f) { s.Stop(); continue; }
                     if (s.fadeRate > 0f && s.weight >= 1f) s.fadeRate = 0f;
                 }
-                s.time += dt * s.speed;
+                s.time += dt;
                 float len = s.length;
                 switch (s.EffectiveWrap)
                 {
                     case WrapMode.Loop:
                         if (len > 0f) s.time = Mathf.Repeat(s.time, len);
-                        break;
-                    case WrapMode.PingPong:
-                    case WrapMode.ClampForever:
                         break;
                     default:
                         if (s.time >= len - 1e-5f || s.time < 0f) s.Stop();
@@ -286,19 +271,11 @@ namespace UnityEngine
     {
         Keyframe[] _keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get { return (Keyframe[])_keys.Clone(); }
-            set
-            {
-                _keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                System.Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
-            }
+            _keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            System.Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
         }
-
-        public int length { get { return _keys.Length; } }
 
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {

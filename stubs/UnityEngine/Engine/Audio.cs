@@ -1,15 +1,12 @@
 // Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
 // Nothing reaches a device: a source "plays" its clip for the clip's length (scaled by pitch,
 // in unscaled time) and reports it through isPlaying and time.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public enum AudioRolloffMode
     {
         Logarithmic = 0,
         Linear = 1,
-        Custom = 2,
     }
 
     public class AudioClip : Object
@@ -29,8 +26,6 @@ namespace UnityEngine
         }
 
         public float length { get { return sampleRate > 0 ? (float)sampleCount / sampleRate : 0f; } }
-        public int samples { get { return sampleCount; } }
-        public int frequency { get { return sampleRate; } }
     }
 
     public class AudioSource : Behaviour
@@ -41,14 +36,11 @@ namespace UnityEngine
         [System.NonSerialized] float _time;
         [System.NonSerialized] bool playing, paused;
         [System.NonSerialized] int startFrame = -1;
-        // Each PlayOneShot still sounding: seconds left and the frame it started in.
-        readonly List<KeyValuePair<float, int>> oneShots = new List<KeyValuePair<float, int>>();
 
         public bool loop;
         public bool mute;
         public bool playOnAwake = true;
         public bool ignoreListenerVolume;
-        public float spatialBlend;
         public float panStereo;
         public float spread;
         public float dopplerLevel = 1f;
@@ -77,7 +69,7 @@ namespace UnityEngine
             set { _time = _clip == null ? 0f : Mathf.Clamp(value, 0f, _clip.length); }
         }
 
-        public bool isPlaying { get { return !paused && (playing || oneShots.Count > 0); } }
+        public bool isPlaying { get { return !paused && playing; } }
 
         public void Play()
         {
@@ -90,24 +82,9 @@ namespace UnityEngine
             startFrame = Time.frameCount;
         }
 
-        public void Stop()
-        {
-            StopMain();
-            oneShots.Clear();
-        }
+        public void Stop() { StopMain(); }
 
-        public void Pause() { if (playing || oneShots.Count > 0) paused = true; }
-
-        public void UnPause() { paused = false; }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null || !isActiveAndEnabled || clip.length <= 0f) return;
-            oneShots.Add(new KeyValuePair<float, int>(clip.length, Time.frameCount));
-            paused = false;
-        }
+        public void Pause() { if (playing) paused = true; }
 
         void StopMain()
         {
@@ -128,13 +105,6 @@ namespace UnityEngine
             if (paused) return;
             float step = Time.unscaledDeltaTime * Mathf.Abs(_pitch);
             // What starts this frame is heard from the next one on.
-            for (int i = oneShots.Count - 1; i >= 0; i--)
-            {
-                if (oneShots[i].Value == Time.frameCount) continue;
-                float left = oneShots[i].Key - step;
-                if (left <= 1e-5f) oneShots.RemoveAt(i);
-                else oneShots[i] = new KeyValuePair<float, int>(left, oneShots[i].Value);
-            }
             if (!playing || startFrame == Time.frameCount) return;
             float len = _clip.length;
             if (len <= 0f) { StopMain(); return; }

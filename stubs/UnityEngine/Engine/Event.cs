@@ -10,7 +10,6 @@ namespace UnityEngine
         KeyDown = 4,
         KeyUp = 5,
         Repaint = 7,
-        Layout = 8,
     }
 
     public class Event

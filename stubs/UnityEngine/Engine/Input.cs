@@ -25,7 +25,7 @@ namespace UnityEngine
 
         // ---- feeding, for tests and hosts ----
 
-        /// <summary>Presses a key, a mouse button (Mouse0..) or a joystick button; keyboard keys also make a KeyDown GUI event.</summary>
+        /// <summary>Presses a key or a mouse button (Mouse0..); keyboard keys also make a KeyDown GUI event.</summary>
         public static void Press(KeyCode key)
         {
             if (Down(Get(keys, key)) && key < KeyCode.Mouse0) Event.Queue(EventType.KeyDown, key);
@@ -154,8 +154,9 @@ namespace UnityEngine
             }
         }
 
-        // Key names as the engine spells them ("a", "1", "up", "left shift", "[1]", "f1",
-        // "joystick button 0", "mouse 0"); an unknown name throws as in the engine.
+        // Key names as the engine spells them ("a", "up", "left shift", "f1"): the ones a binding
+        // can hold, i.e. the default bindings' names and the lower-case KeyCode names (arrows without
+        // "Arrow") that KeybindButton saves; an unknown name throws as in the engine.
         static Dictionary<string, KeyCode> names;
 
         static KeyCode KeyFromName(string name)
@@ -164,31 +165,13 @@ namespace UnityEngine
             {
                 var n = new Dictionary<string, KeyCode>();
                 for (char c = 'a'; c <= 'z'; c++) n[c.ToString()] = KeyCode.A + (c - 'a');
-                for (int i = 0; i <= 9; i++)
-                {
-                    n[i.ToString()] = KeyCode.Alpha0 + i;
-                    n["[" + i + "]"] = KeyCode.Keypad0 + i;
-                }
                 for (int i = 1; i <= 15; i++) n["f" + i] = KeyCode.F1 + (i - 1);
-                for (int i = 0; i <= 6; i++) n["mouse " + i] = KeyCode.Mouse0 + i;
-                for (int i = 0; i <= 19; i++)
-                {
-                    n["joystick button " + i] = KeyCode.JoystickButton0 + i;
-                    n["joystick 1 button " + i] = KeyCode.Joystick1Button0 + i;
-                }
                 string[] named = {
                     "up", "UpArrow", "down", "DownArrow", "left", "LeftArrow", "right", "RightArrow",
-                    "space", "Space", "return", "Return", "enter", "KeypadEnter", "escape", "Escape",
+                    "space", "Space", "return", "Return", "escape", "Escape",
                     "backspace", "Backspace", "tab", "Tab", "delete", "Delete", "insert", "Insert",
-                    "home", "Home", "end", "End", "page up", "PageUp", "page down", "PageDown",
-                    "left shift", "LeftShift", "right shift", "RightShift", "left ctrl", "LeftControl",
-                    "right ctrl", "RightControl", "left alt", "LeftAlt", "right alt", "RightAlt",
-                    "left cmd", "LeftCommand", "right cmd", "RightCommand", "caps lock", "CapsLock",
-                    "numlock", "Numlock", "scroll lock", "ScrollLock", "pause", "Pause", "clear", "Clear",
-                    "[.]", "KeypadPeriod", "[/]", "KeypadDivide", "[*]", "KeypadMultiply", "[-]", "KeypadMinus",
-                    "[+]", "KeypadPlus", "equals", "KeypadEquals",
-                    "-", "Minus", "=", "Equals", ",", "Comma", ".", "Period", "/", "Slash", ";", "Semicolon",
-                    "'", "Quote", "[", "LeftBracket", "]", "RightBracket", "\\", "Backslash", "`", "BackQuote",
+                    "home", "Home", "end", "End", "left shift", "LeftShift",
+                    "numlock", "Numlock", "pause", "Pause", "clear", "Clear", "equals", "KeypadEquals",
                 };
                 for (int i = 0; i < named.Length; i += 2)
                     n[named[i]] = (KeyCode)Enum.Parse(typeof(KeyCode), named[i + 1]);

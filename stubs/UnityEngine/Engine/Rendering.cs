@@ -37,17 +37,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// A movie plays for its duration in unscaled time; its sound is the audioClip, played by
-    /// whoever plays it.
-    /// </summary>
+    /// <summary>A movie plays for its duration in unscaled time.</summary>
     public class MovieTexture : Texture
     {
         bool playing;
         float startedAt;
 
         public float duration { get; set; }
-        public AudioClip audioClip { get; set; }
 
         public bool isPlaying { get { return playing && Time.unscaledTime - startedAt < duration; } }
 
@@ -58,8 +54,6 @@ namespace UnityEngine
             playing = true;
             startedAt = Time.unscaledTime;
         }
-
-        public void Stop() { playing = false; }
     }
 
     public class Material : Object

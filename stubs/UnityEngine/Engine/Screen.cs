@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     public static class Screen
@@ -17,7 +16,7 @@ namespace UnityEngine
             { 1600, 900 }, { 1680, 1050 }, { 1920, 1080 },
         };
 
-        static int w = 1920, h = 1080, hz = 60;
+        static int w = 1920, h = 1080;
         static bool full = true;
 
         public static int width { get { return w; } }
@@ -25,27 +24,22 @@ namespace UnityEngine
 
         public static bool fullScreen { get { return full; } set { full = value; } }
 
-        public static Resolution currentResolution { get { return new Resolution { width = w, height = h, refreshRate = hz }; } }
-
         public static Resolution[] resolutions
         {
             get
             {
                 var list = new Resolution[modes.GetLength(0)];
                 for (int i = 0; i < list.Length; i++)
-                    list[i] = new Resolution { width = modes[i, 0], height = modes[i, 1], refreshRate = 60 };
+                    list[i] = new Resolution { width = modes[i, 0], height = modes[i, 1] };
                 return list;
             }
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
-
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+        public static void SetResolution(int width, int height, bool fullscreen)
         {
             w = width;
             h = height;
             full = fullscreen;
-            hz = preferredRefreshRate > 0 ? preferredRefreshRate : 60;
         }
     }
 
@@ -77,7 +71,5 @@ namespace UnityEngine
         public TextAsset(string text) { content = text ?? ""; }
 
         public string text { get { return content; } }
-
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
     }
 }

@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        internal Vector3 m_Point, m_Normal;
+        internal Vector3 m_Normal;
         internal float m_Distance;
         internal Collider m_Collider;
 

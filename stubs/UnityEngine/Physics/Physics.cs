@@ -15,7 +15,6 @@ namespace UnityEngine
         const int DefaultRaycastLayers = ~(1 << 2);
 
         static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
-        static readonly int[] s_LayerIgnore = new int[32];   // bit j of [i]: layers i and j don't collide
         static readonly HashSet<(Object, Object)> s_IgnoredPairs = new HashSet<(Object, Object)>(PairComparer.Instance);
         static List<Contact> s_Contacts = new List<Contact>();
 
@@ -30,23 +29,14 @@ namespace UnityEngine
             else s_IgnoredPairs.Remove((collider1, collider2));
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if ((uint)layer1 >= 32 || (uint)layer2 >= 32) return;
-            if (ignore) { s_LayerIgnore[layer1] |= 1 << layer2; s_LayerIgnore[layer2] |= 1 << layer1; }
-            else { s_LayerIgnore[layer1] &= ~(1 << layer2); s_LayerIgnore[layer2] &= ~(1 << layer1); }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return (uint)layer1 < 32 && (uint)layer2 < 32 && (s_LayerIgnore[layer1] & (1 << layer2)) != 0;
-        }
+        // Every layer collides with every other: the layer matrix starts so and the game never
+        // calls IgnoreLayerCollision.
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return false; }
 
         // Back to a fresh program's state, for PlayerLoop.Reset.
         internal static void ResetState()
         {
             s_Gravity = new Vector3(0f, -9.81f, 0f);
-            Array.Clear(s_LayerIgnore, 0, 32);
             s_IgnoredPairs.Clear();
             s_Contacts = new List<Contact>();
         }
@@ -154,7 +144,6 @@ namespace UnityEngine
             }
             if (t > maxDistance) return false;
             hit.m_Distance = t;
-            hit.m_Point = o + d * t;
             hit.m_Normal = normal;
             hit.m_Collider = c;
             return true;
@@ -305,7 +294,7 @@ namespace UnityEngine
 
         static bool Ignored(Collider a, Collider b)
         {
-            return GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || s_IgnoredPairs.Contains((a, b));
+            return s_IgnoredPairs.Contains((a, b));
         }
 
         // Pushes the body out of solids it is already inside (least deep axis), then moves it one

@@ -1,1 +1,0 @@
-namespace UnityEngine { } namespace UnityEngine.SceneManagement { } namespace UnityEngine.UI { } namespace Steamworks { }
