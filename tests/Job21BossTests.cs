@@ -154,7 +154,8 @@ public class Job21BossTests : GameTest
         go.transform.position = new Vector3(8f, 0.5f, 0f);
         go.AddComponent<BoxCollider>();
         go.AddComponent<Rigidbody>();
-        Clips(go, "PHide", "PUnhide", "PHit", "PDeath", "PAttack01", "PHammerThrow", "PSpinAttack");
+        Clips(go, "PHide", "PUnhide", "PHit", "PDeath", "PAttack01", "PHammerThrow", "PSpinAttack")["PHide"].clip
+            .AddEvent(new AnimationEvent { functionName = "SpawnWave", time = 0.25f });   // as the clip asset holds it
         go.AddComponent<tk2dSprite>();
         go.AddComponent<tk2dSpriteAnimator>().Library = new tk2dSpriteAnimation(
             new tk2dSpriteAnimationClip("Walk", 8f, tk2dSpriteAnimationClip.WrapMode.Loop, 0, 0),
@@ -187,7 +188,6 @@ public class Job21BossTests : GameTest
         Assert.Equal(0.9f, boss.lifebarSprite.clipTopRight.x, 3);
         boss.TakeHit(new HitInfo { attacker = player, damage = 20 });
         Assert.True(go.GetComponent<Animation>().IsPlaying("PHide"));
-        boss.SpawnWave();                                           // the hide clip's event
         PlayerLoop.RunFor(1.5f);
         Assert.False(go.GetComponent<Collider>().enabled);         // out of the player's reach
         Assert.Equal(5f, go.transform.position.y, 1);              // up on the platform

@@ -23,8 +23,18 @@ namespace UnityEngine
         /// <summary>Seconds; the engine derives it from the clip's curves, here it is set directly.</summary>
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
+        internal readonly System.Collections.Generic.List<AnimationEvent> events = new System.Collections.Generic.List<AnimationEvent>();
 
         public AnimationClip() { }
+
+        /// <summary>A clip asset's event: playback passing its time sends functionName to the object.</summary>
+        public void AddEvent(AnimationEvent evt) { events.Add(evt); }
+    }
+
+    public class AnimationEvent
+    {
+        public string functionName;
+        public float time;
     }
 
     public class AnimationState
@@ -218,7 +228,7 @@ namespace UnityEngine
         void Update()
         {
             float dt = Time.deltaTime;
-            foreach (AnimationState s in states)
+            foreach (AnimationState s in states.ToArray())
             {
                 // A state started this frame is at time 0 until the next one.
                 if (!s.enabled || s.startFrame == Time.frameCount) continue;
@@ -228,8 +238,10 @@ namespace UnityEngine
                     if (s.fadeRate < 0f && s.weight <= 0f) { s.Stop(); continue; }
                     if (s.fadeRate > 0f && s.weight >= 1f) s.fadeRate = 0f;
                 }
+                float from = s.time;
                 s.time += dt;
                 float len = s.length;
+                SendEvents(s, from, s.time);
                 switch (s.EffectiveWrap)
                 {
                     case WrapMode.Loop:
@@ -240,6 +252,18 @@ namespace UnityEngine
                         break;
                 }
             }
+        }
+
+        // Events in [from, to); the end of a clip counts, and a loop goes on from its start.
+        void SendEvents(AnimationState s, float from, float to)
+        {
+            if (s.clip == null) return;
+            float len = s.length;
+            foreach (AnimationEvent e in s.clip.events.ToArray())
+                if (e.time >= from && (e.time < to || (to >= len && e.time <= len)))
+                    gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
+            if (to > len && len > 0f && s.EffectiveWrap == WrapMode.Loop)
+                SendEvents(s, 0f, to - len);
         }
     }
 
