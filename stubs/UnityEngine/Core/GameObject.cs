@@ -12,9 +12,7 @@ namespace UnityEngine
         internal bool m_Destroying;
         private Transform m_Transform;
 
-        public GameObject(string name) : this(name, true) { }
-
-        internal GameObject(string name, bool register)
+        public GameObject(string name)
         {
             this.name = name;
             m_Transform = new Transform();
@@ -79,21 +77,11 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+        // The first of GetComponentsInChildren: this object's own, then down the children in order.
+        public T GetComponentInChildren<T>()
         {
-            if (!includeInactive && !activeInHierarchy) return null;
-            Component c = GetComponent(type);
-            if (c != null) return c;
-            foreach (Transform child in m_Transform.m_Children)
-            {
-                c = child.m_GameObject.GetComponentInChildren(type, includeInactive);
-                if (c != null) return c;
-            }
-            return null;
+            T[] all = GetComponentsInChildren<T>();
+            return all.Length > 0 ? all[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -129,7 +117,7 @@ namespace UnityEngine
         {
             bool received = false;
             foreach (Component c in m_Components.ToArray())
-                if (!c.m_Destroyed) received |= PlayerLoop.Send(c, methodName, value, value != null);
+                if (!c.m_Destroyed) received |= PlayerLoop.Send(c, methodName, value);
             return received;
         }
 

@@ -46,7 +46,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, true);
+            var go = new GameObject(src.name);
             go.m_ActiveSelf = src.m_ActiveSelf;
             go.tag = src.tag;
             go.layer = src.layer;

@@ -27,14 +27,14 @@ namespace UnityEngine
         private static readonly List<GameObject> s_Objects = new List<GameObject>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, double>> s_Destroys = new List<KeyValuePair<Object, double>>();
-        private static readonly Dictionary<(Type, string, bool, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, bool, Type), MethodInfo>();
+        private static readonly Dictionary<(Type, string, Type), Receiver> s_Receivers = new Dictionary<(Type, string, Type), Receiver>();
 
         // ---------------------------------------------------------------- host entry
 
         /// <summary>
         /// One frame: a pending scene load, Start of newly enabled components, the fixed steps that are
-        /// due (FixedUpdate, Physics.Simulate(fixedDeltaTime), WaitForFixedUpdate), Start again for
-        /// anything new, Update, coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, delayed destroys.
+        /// due (FixedUpdate, Physics.Simulate(fixedDeltaTime)), Start again for anything new, Update,
+        /// coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, delayed destroys.
         /// </summary>
         public static void Frame()
         {
@@ -60,17 +60,16 @@ namespace UnityEngine
                     {
                         MessagePass("FixedUpdate");
                         Simulate(step);
-                        CoroutinePass(Phase.Fixed);
                     }
                     finally { Time.s_InFixedStep = false; }
                 }
 
                 StartPass();
                 MessagePass("Update");
-                CoroutinePass(Phase.Update);
+                CoroutinePass(false);
                 MessagePass("LateUpdate");
                 Event.Dispatch(() => MessagePass("OnGUI"));
-                CoroutinePass(Phase.EndOfFrame);
+                CoroutinePass(true);
                 DestroyPass();
             }
             finally { InFrame = false; }
@@ -131,10 +130,7 @@ namespace UnityEngine
         {
             if (QuitRequested) return;
             QuitRequested = true;
-            foreach (GameObject go in AllGameObjects())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.m_Components.ToArray())
-                        if (!c.m_Destroyed) Send(c, "OnApplicationQuit", null, false);
+            EachActive(c => true, c => Send(c, "OnApplicationQuit", null));
             PlayerPrefs.Save();
         }
 
@@ -154,12 +150,12 @@ namespace UnityEngine
             if (!c.m_Awoken)
             {
                 c.m_Awoken = true;
-                Send(c, "Awake", null, false);
+                Send(c, "Awake", null);
             }
             if (!c.m_Destroyed && !c.m_OnEnableSent && IsEnabled(c) && go.activeInHierarchy)
             {
                 c.m_OnEnableSent = true;
-                Send(c, "OnEnable", null, false);
+                Send(c, "OnEnable", null);
             }
         }
 
@@ -190,7 +186,7 @@ namespace UnityEngine
                 if (c.m_OnEnableSent && !c.m_Destroyed)
                 {
                     c.m_OnEnableSent = false;
-                    Send(c, "OnDisable", null, false);
+                    Send(c, "OnDisable", null);
                 }
             }
             foreach (Transform child in go.transform.m_Children.ToArray())
@@ -204,7 +200,7 @@ namespace UnityEngine
             else if (b.m_OnEnableSent)
             {
                 b.m_OnEnableSent = false;
-                Send(b, "OnDisable", null, false);
+                Send(b, "OnDisable", null);
             }
         }
 
@@ -240,11 +236,11 @@ namespace UnityEngine
                     if (c.m_OnEnableSent)
                     {
                         c.m_OnEnableSent = false;
-                        Send(c, "OnDisable", null, false);
+                        Send(c, "OnDisable", null);
                     }
             foreach (GameObject g in tree)
                 foreach (Component c in g.m_Components.ToArray())
-                    if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy", null, false);
+                    if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy", null);
             Transform parent = go.transform.m_Parent;
             if ((object)parent != null) parent.m_Children.Remove(go.transform);
             foreach (GameObject g in tree)
@@ -264,9 +260,9 @@ namespace UnityEngine
             if (c.m_OnEnableSent)
             {
                 c.m_OnEnableSent = false;
-                Send(c, "OnDisable", null, false);
+                Send(c, "OnDisable", null);
             }
-            if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy", null, false);
+            if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy", null);
             c.m_GameObject.m_Components.Remove(c);
             c.m_Destroyed = true;
             if (c is MonoBehaviour mb) StopCoroutines(mb, null);
@@ -288,42 +284,36 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- messages
 
-        private static void StartPass()
+        // Each live component of the active objects that is wanted, over a snapshot; every one is
+        // checked again when its turn comes, as the ones before may have destroyed or deactivated it.
+        private static void EachActive(Func<Component, bool> wanted, Action<Component> act)
         {
             foreach (GameObject go in AllGameObjects())
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.m_Components.ToArray())
-                {
-                    if (c.m_Destroyed || c.m_Started || !c.m_Awoken || !IsEnabled(c) || !go.activeInHierarchy) continue;
-                    c.m_Started = true;
-                    Send(c, "Start", null, false);
-                }
+                    if (!c.m_Destroyed && go.activeInHierarchy && wanted(c)) act(c);
             }
+        }
+
+        private static void StartPass()
+        {
+            EachActive(c => !c.m_Started && c.m_Awoken && IsEnabled(c), c =>
+            {
+                c.m_Started = true;
+                Send(c, "Start", null);
+            });
         }
 
         private static void MessagePass(string message)
         {
-            foreach (GameObject go in AllGameObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.m_Components.ToArray())
-                {
-                    if (c.m_Destroyed || !c.m_Started || !IsEnabled(c) || !go.activeInHierarchy) continue;
-                    Send(c, message, null, false);
-                }
-            }
+            EachActive(c => c.m_Started && IsEnabled(c), c => Send(c, message, null));
         }
 
         // To every enabled component of the active objects (OnLevelWasLoaded).
         internal static void Broadcast(string message, object arg)
         {
-            foreach (GameObject go in AllGameObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.m_Components.ToArray())
-                    if (!c.m_Destroyed && IsEnabled(c) && go.activeInHierarchy) Send(c, message, arg, true);
-            }
+            EachActive(IsEnabled, c => Send(c, message, arg));
         }
 
         private static void Simulate(float step)
@@ -332,25 +322,25 @@ namespace UnityEngine
             catch (Exception e) { Report(e, "Physics.Simulate"); }
         }
 
+        // A message method found for a receiver type, and whether it takes the argument.
+        private sealed class Receiver
+        {
+            public MethodInfo method;
+            public bool takesArg;
+        }
+
         /// <summary>
         /// Calls the named method (public or private, declared anywhere up the class chain) on c.
         /// With an argument a one-parameter method is preferred, a parameterless one is taken too.
         /// A method returning IEnumerator runs as a coroutine. False when c has no such method.
         /// </summary>
-        internal static bool Send(Component c, string method, object arg, bool hasArg)
+        internal static bool Send(Component c, string method, object arg)
         {
-            MethodInfo m = FindMethod(c.GetType(), method, hasArg, hasArg && arg != null ? arg.GetType() : null);
-            if (m == null) return false;
-            ParameterInfo[] ps = m.GetParameters();
-            object[] args = null;
-            if (ps.Length == 1)
-            {
-                Type pt = ps[0].ParameterType;
-                args = new[] { arg ?? (pt.IsValueType ? Activator.CreateInstance(pt) : null) };
-            }
+            Receiver r = FindReceiver(c.GetType(), method, arg == null ? null : arg.GetType());
+            if (r == null) return false;
             try
             {
-                object result = m.Invoke(c, args);
+                object result = r.method.Invoke(c, r.takesArg ? new[] { arg } : null);
                 if (result is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException e)
@@ -360,11 +350,12 @@ namespace UnityEngine
             return true;
         }
 
-        internal static MethodInfo FindMethod(Type type, string name, bool hasArg, Type argType)
+        // argType is null when there is no argument; the answer, none included, is kept per key.
+        private static Receiver FindReceiver(Type type, string name, Type argType)
         {
-            var key = (type, name, hasArg, argType);
-            MethodInfo found;
-            if (s_Methods.TryGetValue(key, out found)) return found;
+            var key = (type, name, argType);
+            Receiver found;
+            if (s_Receivers.TryGetValue(key, out found)) return found;
             MethodInfo fallback = null;
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type t = type; t != null && t != typeof(Object) && found == null; t = t.BaseType)
@@ -373,20 +364,21 @@ namespace UnityEngine
                 {
                     if (m.Name != name || m.IsGenericMethodDefinition) continue;
                     ParameterInfo[] ps = m.GetParameters();
-                    if (!hasArg)
+                    if (ps.Length == 0 && argType == null)
                     {
-                        if (ps.Length == 0) { found = m; break; }
-                    }
-                    else if (ps.Length == 1 && (argType == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsAssignableFrom(argType)))
-                    {
-                        found = m;
+                        found = new Receiver { method = m };
                         break;
                     }
-                    else if (ps.Length == 0 && fallback == null) fallback = m;
+                    if (ps.Length == 1 && argType != null && ps[0].ParameterType.IsAssignableFrom(argType))
+                    {
+                        found = new Receiver { method = m, takesArg = true };
+                        break;
+                    }
+                    if (ps.Length == 0 && fallback == null) fallback = m;
                 }
             }
-            found = found ?? fallback;
-            s_Methods[key] = found;
+            if (found == null && fallback != null) found = new Receiver { method = fallback };
+            s_Receivers[key] = found;
             return found;
         }
 
@@ -397,8 +389,6 @@ namespace UnityEngine
         }
 
         // ---------------------------------------------------------------- coroutines
-
-        private enum Phase { Update, Fixed, EndOfFrame }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -460,12 +450,11 @@ namespace UnityEngine
             }
         }
 
-        private static bool Ready(Coroutine co, Phase phase)
+        private static bool Ready(Coroutine co, bool endOfFrame)
         {
             object y = co.m_Wait;
-            if (y is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-            if (y is WaitForFixedUpdate) return phase == Phase.Fixed;
-            if (phase != Phase.Update) return false;
+            if (y is WaitForEndOfFrame) return endOfFrame;
+            if (endOfFrame) return false;
             if (y is Coroutine other) return other.m_Done;
             if (y is AsyncOperation op) return op.isDone;
             if (co.m_YieldFrame >= Time.frameCount) return false;
@@ -473,7 +462,7 @@ namespace UnityEngine
             return true;
         }
 
-        private static void CoroutinePass(Phase phase)
+        private static void CoroutinePass(bool endOfFrame)
         {
             if (s_Coroutines.Count == 0) return;
             foreach (Coroutine co in s_Coroutines.ToArray())
@@ -484,7 +473,7 @@ namespace UnityEngine
                     co.m_Done = true;
                     continue;
                 }
-                if (Ready(co, phase)) Step(co);
+                if (Ready(co, endOfFrame)) Step(co);
             }
             s_Coroutines.RemoveAll(c => c.m_Done);
         }

@@ -9,6 +9,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
+        private static readonly JsonSerializerOptions s_Indented = new JsonSerializerOptions { WriteIndented = true };
         private static Dictionary<string, object> values;
 
         private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
@@ -55,7 +56,7 @@ namespace UnityEngine
                 string tag = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
                 o[kv.Key] = new Dictionary<string, object> { { tag, kv.Value } };
             }
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(o, new JsonSerializerOptions { WriteIndented = true }));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(o, s_Indented));
         }
 
         private static void Set(string key, object value)

@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static int s_FrameCount;
 
         // Inside FixedUpdate (and the physics step) time and deltaTime are the fixed ones, as in Unity.
-        public static float time { get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); } }
+        public static float time { get { return (float)Now; } }
         public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get { return (float)s_FixedTime; } }

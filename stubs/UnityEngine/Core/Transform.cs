@@ -46,16 +46,20 @@ namespace UnityEngine
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
+        // The columns are where the axes go, with scale; the last one is where the origin goes.
         public Matrix4x4 localToWorldMatrix
+        {
+            get { return Matrix4x4.Affine(TransformVector(Vector3.right), TransformVector(Vector3.up), TransformVector(Vector3.forward), position); }
+        }
+
+        public Matrix4x4 worldToLocalMatrix
         {
             get
             {
-                Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
-                return (object)m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
+                return Matrix4x4.Affine(InverseTransformVector(Vector3.right), InverseTransformVector(Vector3.up),
+                    InverseTransformVector(Vector3.forward), InverseTransformPoint(Vector3.zero));
             }
         }
-
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -66,7 +70,25 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = (object)m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
-            v = Quaternion.Inverse(m_LocalRotation) * (v - m_LocalPosition);
+            return ToLocal(v - m_LocalPosition);
+        }
+
+        // Like TransformDirection, but the scale applies too.
+        private Vector3 TransformVector(Vector3 d)
+        {
+            Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, d);
+            return (object)m_Parent == null ? v : m_Parent.TransformVector(v);
+        }
+
+        private Vector3 InverseTransformVector(Vector3 d)
+        {
+            return ToLocal((object)m_Parent == null ? d : m_Parent.InverseTransformVector(d));
+        }
+
+        // Undoes this transform's own rotation and scale (a zero scale gives 0 on its axis).
+        private Vector3 ToLocal(Vector3 v)
+        {
+            v = Quaternion.Inverse(m_LocalRotation) * v;
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
 

@@ -15,8 +15,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     // Unity's own classes are IEnumerators that MoveNext while keepWaiting.
     public abstract class CustomYieldInstruction : IEnumerator
     {

@@ -200,15 +200,13 @@ namespace UnityEngine
 
             List<Shape> shapes = new List<Shape>();
             for (int i = 0; i < cols.Count; i++) shapes.Add(new Shape(cols[i], cols[i].attachedRigidbody, i));
-            List<Rigidbody> bodies = new List<Rigidbody>();
-            foreach (Rigidbody rb in FindAll<Rigidbody>())
-                if (rb.gameObject.activeInHierarchy) bodies.Add(rb);
+            Rigidbody[] bodies = Object.FindObjectsOfType<Rigidbody>();
             var joined = new HashSet<(Object, Object)>(PairComparer.Instance);
             List<Joint> joints = new List<Joint>();
-            foreach (Joint j in FindAll<Joint>())
+            foreach (Joint j in Object.FindObjectsOfType<Joint>())
             {
                 Rigidbody own = j.GetComponent<Rigidbody>();
-                if (j.broken || own == null || !j.gameObject.activeInHierarchy) continue;
+                if (j.broken || own == null) continue;
                 joints.Add(j);
                 if (j.connectedBody != null) joined.Add((own, j.connectedBody));
             }
@@ -495,8 +493,8 @@ namespace UnityEngine
                 toB = exit ? WithoutContacts(c.lastB) : c.lastB;
             }
             string message = (c.trigger ? "OnTrigger" : "OnCollision") + phase;
-            foreach (GameObject go in c.toA) Send(go, message, toA);
-            foreach (GameObject go in c.toB) Send(go, message, toB);
+            foreach (GameObject go in c.toA) go.SendMessage(message, toA, SendMessageOptions.DontRequireReceiver);
+            foreach (GameObject go in c.toB) go.SendMessage(message, toB, SendMessageOptions.DontRequireReceiver);
         }
 
         static Collision WithoutContacts(Collision last)
@@ -509,27 +507,14 @@ namespace UnityEngine
             return col;
         }
 
-        static void Send(GameObject go, string message, object arg)
-        {
-            if (go == null || !go.activeInHierarchy) return;
-            go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-        }
-
         // ---- the scene's physics objects ----
 
+        // FindObjectsOfType gives only live components of active objects.
         static List<Collider> ActiveColliders()
         {
             List<Collider> list = new List<Collider>();
-            foreach (Collider c in FindAll<Collider>())
-                if (c.IsActive) list.Add(c);
-            return list;
-        }
-
-        static List<T> FindAll<T>() where T : Object
-        {
-            List<T> list = new List<T>();
-            foreach (Object o in Object.FindObjectsOfType(typeof(T)))
-                if (o != null) list.Add((T)o);
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+                if (c.enabled) list.Add(c);
             return list;
         }
 
