@@ -24,21 +24,20 @@ namespace I2.Loc
         static List<string> mLanguages;
         static List<string> mCodes;
         static Dictionary<string, string[]> mTerms;
-        static string mCurrentLanguage;
-        static string mLanguageCode;
+        static int mCurrent;    // index of the current language in mLanguages and mCodes
         static bool mChangeCultureInfo;
 
         public static string CurrentLanguage
         {
-            get { InitializeIfNeeded(); return mCurrentLanguage; }
+            get { InitializeIfNeeded(); return mLanguages[mCurrent]; }
             set
             {
                 InitializeIfNeeded();
                 int index = FindLanguage(value);
-                if (index >= 0 && mLanguages[index] != mCurrentLanguage)
+                if (index >= 0 && index != mCurrent)
                 {
-                    SetLanguageAndCode(index);
-                    PlayerPrefs.SetString(LanguagePref, mCurrentLanguage);
+                    SetLanguage(index);
+                    PlayerPrefs.SetString(LanguagePref, mLanguages[index]);
                     LocalizeAll(true);
                 }
             }
@@ -46,7 +45,7 @@ namespace I2.Loc
 
         public static string CurrentLanguageCode
         {
-            get { InitializeIfNeeded(); return mLanguageCode; }
+            get { InitializeIfNeeded(); return mCodes[mCurrent]; }
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace I2.Loc
             if (mTerms != null) return;
             Load(Path.Combine(AppContext.BaseDirectory, DataFile));
             int index = FindLanguage(PlayerPrefs.GetString(LanguagePref, string.Empty));
-            SetLanguageAndCode(index >= 0 ? index : 0);
+            SetLanguage(index >= 0 ? index : 0);
         }
 
         static void Load(string path)
@@ -91,10 +90,9 @@ namespace I2.Loc
             mTerms = terms;
         }
 
-        static void SetLanguageAndCode(int index)
+        static void SetLanguage(int index)
         {
-            mCurrentLanguage = mLanguages[index];
-            mLanguageCode = mCodes[index];
+            mCurrent = index;
             if (mChangeCultureInfo) SetCurrentCultureInfo();
         }
 
@@ -132,7 +130,7 @@ namespace I2.Loc
             InitializeIfNeeded();
             string[] translations;
             if (Term == null || !mTerms.TryGetValue(Term, out translations)) return null;
-            return translations[mLanguages.IndexOf(mCurrentLanguage)];
+            return translations[mCurrent];
         }
 
         /// <summary>
@@ -184,7 +182,7 @@ namespace I2.Loc
 
         static void SetCurrentCultureInfo()
         {
-            CultureInfo culture = CultureInfo.CreateSpecificCulture(mLanguageCode);
+            CultureInfo culture = CultureInfo.CreateSpecificCulture(mCodes[mCurrent]);
             CultureInfo.CurrentCulture = culture;
             CultureInfo.CurrentUICulture = culture;
         }

@@ -44,9 +44,4 @@ public class tk2dSpriteAnimation : UnityEngine.Object
                 return clips[i];
         return null;
     }
-
-    public tk2dSpriteAnimationClip GetClipById(int id)
-    {
-        return id >= 0 && id < clips.Length ? clips[id] : null;
-    }
 }

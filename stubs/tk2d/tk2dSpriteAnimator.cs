@@ -26,7 +26,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
     public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
     // The library's first clip: nothing chooses another default.
-    public tk2dSpriteAnimationClip DefaultClip { get { return library != null ? library.GetClipById(0) : null; } }
+    public tk2dSpriteAnimationClip DefaultClip { get { return library != null && library.clips.Length > 0 ? library.clips[0] : null; } }
 
     public tk2dBaseSprite Sprite
     {

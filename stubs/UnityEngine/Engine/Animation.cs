@@ -23,7 +23,7 @@ namespace UnityEngine
         /// <summary>Seconds; the engine derives it from the clip's curves, here it is set directly.</summary>
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
-        internal readonly System.Collections.Generic.List<AnimationEvent> events = new System.Collections.Generic.List<AnimationEvent>();
+        internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 
         public AnimationClip() { }
 
@@ -272,23 +272,18 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public float inTangent;
-        public float outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
+        public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
         }
     }
 
     /// <summary>
-    /// Evaluates its keys with cubic Hermite segments from the keys' tangents (an infinite tangent
-    /// holds the value), clamped before the first and after the last key.
+    /// Evaluates its keys with flat tangents (what new Keyframe(time, value) and EaseInOut give), so
+    /// each segment eases in and out between its two values; clamped before the first and after the
+    /// last key.
     /// </summary>
     [System.Serializable]
     public class AnimationCurve
@@ -303,7 +298,7 @@ namespace UnityEngine
 
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
 
         public float Evaluate(float time)
@@ -317,10 +312,8 @@ namespace UnityEngine
             Keyframe a = _keys[i], b = _keys[i + 1];
             float dt = b.time - a.time;
             if (dt <= 0f) return b.value;
-            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
-            float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
-            return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * dt * a.outTangent
-                 + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * dt * b.inTangent;
+            float s = (time - a.time) / dt;
+            return a.value + (b.value - a.value) * s * s * (3f - 2f * s);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace UnityEngine
             set
             {
                 if (value == _clip) return;
-                StopMain();
+                Stop();
                 _clip = value;
             }
         }
@@ -82,11 +82,9 @@ namespace UnityEngine
             startFrame = Time.frameCount;
         }
 
-        public void Stop() { StopMain(); }
-
         public void Pause() { if (playing) paused = true; }
 
-        void StopMain()
+        public void Stop()
         {
             playing = false;
             paused = false;
@@ -102,17 +100,15 @@ namespace UnityEngine
 
         void Update()
         {
-            if (paused) return;
-            float step = Time.unscaledDeltaTime * Mathf.Abs(_pitch);
             // What starts this frame is heard from the next one on.
-            if (!playing || startFrame == Time.frameCount) return;
+            if (!isPlaying || startFrame == Time.frameCount) return;
             float len = _clip.length;
-            if (len <= 0f) { StopMain(); return; }
-            _time += _pitch >= 0f ? step : -step;
+            if (len <= 0f) { Stop(); return; }
+            _time += Time.unscaledDeltaTime * _pitch;
             if (_time >= len - 1e-5f || _time < 0f)
             {
                 if (loop) _time = Mathf.Repeat(_time, len);
-                else StopMain();
+                else Stop();
             }
         }
     }

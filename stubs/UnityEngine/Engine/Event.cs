@@ -30,10 +30,9 @@ namespace UnityEngine
 
         static readonly List<Queued> queue = new List<Queued>();
 
-        // Each event is for the next frame; one no frame handed out is dropped.
+        // Each event is for the next frame; Dispatch drops one whose frame passed without it.
         internal static void Queue(EventType type, KeyCode key)
         {
-            queue.RemoveAll(q => q.frame <= Time.frameCount);
             queue.Add(new Queued { ev = new Event { type = type, keyCode = key }, frame = Time.frameCount + 1 });
         }
 

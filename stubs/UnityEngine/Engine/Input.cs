@@ -107,8 +107,8 @@ namespace UnityEngine
         // ---- reading, as the game calls it ----
 
         public static bool GetKey(KeyCode key) { return Held(Find(keys, key)); }
-        public static bool GetKeyDown(KeyCode key) { return WentDown(Find(keys, key)); }
-        public static bool GetKeyUp(KeyCode key) { return WentUp(Find(keys, key)); }
+        static bool GetKeyDown(KeyCode key) { return WentDown(Find(keys, key)); }
+        static bool GetKeyUp(KeyCode key) { return WentUp(Find(keys, key)); }
 
         public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): a plain headless replacement, not the engine.
-// A particle system draws nothing; it keeps its settings and counts its particles on its own
-// clock (game time): while emitting it puts out emissionRate particles a second (it loops), and
-// each particle lives startLifetime.
+// A particle system draws nothing; it keeps its settings and tracks its particles on its own
+// clock (game time): while emitting it puts out Rate particles a second (it loops), and each
+// particle lives Lifetime.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,15 +22,13 @@ namespace UnityEngine
             }
         }
 
-        enum State { Stopped, Playing }
+        // Fixed, as nothing sets them: seconds a particle lives, particles emitted a second.
+        const float Lifetime = 5f, Rate = 10f;
 
-        public float startLifetime = 5f;
         public Color startColor = Color.white;
-        public float emissionRate = 10f;
-        public int maxParticles = 1000;
 
         // Playback is not copied by Instantiate.
-        [System.NonSerialized] State state = State.Stopped;
+        [System.NonSerialized] bool playing;
         bool emissionEnabled = true;
         [System.NonSerialized] float clearedAt = float.NegativeInfinity;
         // Clock spans of continuous emission (the last one may still be open).
@@ -40,26 +38,24 @@ namespace UnityEngine
 
         float Clock { get { return Time.time; } }
 
-        public int particleCount
+        // A whole particle was emitted within the last lifetime and since the last Clear.
+        bool HasParticles
         {
             get
             {
-                float now = Clock, oldest = Mathf.Max(now - startLifetime, clearedAt);
-                float count = 0f;
+                float now = Clock, oldest = Mathf.Max(now - Lifetime, clearedAt);
+                float emitting = 0f;
                 foreach (float[] s in spans)
-                {
-                    float span = Mathf.Min(now, s[1]) - Mathf.Max(s[0], oldest);
-                    if (span > 0f) count += span * emissionRate;
-                }
-                return Mathf.Min(Mathf.FloorToInt(count + 1e-4f), maxParticles);
+                    emitting += Mathf.Max(0f, Mathf.Min(now, s[1]) - Mathf.Max(s[0], oldest));
+                return emitting * Rate + 1e-4f >= 1f;
             }
         }
 
-        public bool isPlaying { get { return state == State.Playing; } }
+        public bool isPlaying { get { return playing; } }
 
         public bool IsAlive(bool withChildren)
         {
-            if (state != State.Stopped || particleCount > 0) return true;
+            if (playing || HasParticles) return true;
             if (withChildren)
                 foreach (ParticleSystem ps in Children()) if (ps.IsAlive(false)) return true;
             return false;
@@ -79,8 +75,8 @@ namespace UnityEngine
         {
             foreach (ParticleSystem ps in Family(withChildren))
             {
-                if (ps.state == State.Stopped) continue;
-                ps.state = State.Stopped;
+                if (!ps.playing) continue;
+                ps.playing = false;
                 ps.CloseSpan();
             }
         }
@@ -97,8 +93,8 @@ namespace UnityEngine
         {
             if (isPlaying) return;
             float now = Clock;
-            spans.RemoveAll(s => s[1] + startLifetime <= now);
-            state = State.Playing;
+            spans.RemoveAll(s => s[1] + Lifetime <= now);
+            playing = true;
             if (emissionEnabled) OpenSpan();
         }
 
@@ -107,7 +103,7 @@ namespace UnityEngine
             if (on == emissionEnabled) return;
             emissionEnabled = on;
             if (!on) CloseSpan();
-            else if (state != State.Stopped) OpenSpan();
+            else if (playing) OpenSpan();
         }
 
         void OpenSpan()

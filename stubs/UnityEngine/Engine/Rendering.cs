@@ -4,23 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Shader : Object
-    {
-        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-
-        /// <summary>Every name resolves, to one shader object per name.</summary>
-        public static Shader Find(string name)
-        {
-            Shader s;
-            if (!found.TryGetValue(name, out s) || s == null)
-            {
-                s = new Shader();
-                s.name = name;
-                found[name] = s;
-            }
-            return s;
-        }
-    }
+    public class Shader : Object { }
 
     public class Texture : Object
     {
@@ -58,10 +42,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Shader shader { get; set; }
+        public Color color { get; set; } = Color.white;
 
         public Material(Shader shader) { this.shader = shader; }
 
@@ -69,15 +53,12 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
+            color = source.color;
             foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
         }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-        public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) { Color c; return colors.TryGetValue(name, out c) ? c : Color.white; }
         public void SetTexture(string name, Texture value) { textures[name] = value; }
         public Texture GetTexture(string name) { Texture t; return textures.TryGetValue(name, out t) ? t : null; }
     }
@@ -109,7 +90,7 @@ namespace UnityEngine
                 if (!instanced)
                 {
                     Material src = sharedMaterial;
-                    Material copy = src != null ? new Material(src) : new Material(Shader.Find("Standard"));
+                    Material copy = src != null ? new Material(src) : new Material((Shader)null);
                     copy.name = (src != null ? src.name : "Default-Material") + " (Instance)";
                     sharedMaterial = copy;
                     instanced = true;
@@ -118,7 +99,6 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; }
         }
-
     }
 
     public class MeshRenderer : Renderer { }
