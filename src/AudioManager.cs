@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Plays the sound effects and the one music track under the volume and mute settings of the
-/// option menus. It creates itself, kept across scene loads, on first use. The settings are kept
-/// through SteamPlayerPrefs: "MusicVolume" and "SoundEffectVolume" (0 to 100), "Music" and
-/// "Sound" (1 on, 0 muted).
+/// option menus. It creates itself, kept across scene loads, on first use. It reads the settings
+/// from SteamPlayerPrefs: "MusicVolume" and "SoundEffectVolume" (0 to 100, saved by the option
+/// menus when they are left), "Music" and "Sound" (1 on, 0 muted, saved here).
 /// </summary>
 public class AudioManager : MonoBehaviour
 {
@@ -50,7 +50,6 @@ public class AudioManager : MonoBehaviour
         set
         {
             musicVolume = Mathf.Clamp(value, 0, 100);
-            SteamPlayerPrefs.SetInt("MusicVolume", musicVolume);
             ApplyMusic();
         }
     }
@@ -61,7 +60,6 @@ public class AudioManager : MonoBehaviour
         set
         {
             soundVolume = Mathf.Clamp(value, 0, 100);
-            SteamPlayerPrefs.SetInt("SoundEffectVolume", soundVolume);
             ApplySounds();
         }
     }

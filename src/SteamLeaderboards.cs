@@ -36,7 +36,7 @@ public class SteamLeaderboards
     public void UploadScore(Leaderboard board, int score)
     {
         int i = (int)board;
-        if (!steam || i < 0 || i >= count)
+        if (!steam)
             return;
 
         if (found[i])

@@ -8,7 +8,6 @@ using Steamworks;
 /// </summary>
 public class SteamStatsAndAchievements
 {
-    private readonly bool steam;
     private bool received;
     private bool changed;
     private readonly Dictionary<string, int> stats = new Dictionary<string, int>();
@@ -23,8 +22,7 @@ public class SteamStatsAndAchievements
 
     public SteamStatsAndAchievements(bool steamRunning)
     {
-        steam = steamRunning;
-        if (!steam)
+        if (!steamRunning)
             return;
 
         userStatsReceived = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);

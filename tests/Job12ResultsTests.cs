@@ -68,7 +68,7 @@ public class Job12ResultsTests : GameTest
         System.Type type = typeof(StatsManager).Assembly.GetType("SkipStatsAction");
         var skipAction = (Action)Add<Transform>("Skip", r).gameObject.AddComponent(type);
         type.GetField("affected").SetValue(skipAction, stats);
-        skipAction.triggers.Add(new TriggerLink { trigger = skip, triggerState = TriggerState.touch });
+        Scenes.Link(skipAction, skip);
         root.SetActive(true);
     }
 
@@ -92,8 +92,7 @@ public class Job12ResultsTests : GameTest
         Level.goldScore = 5000;
         Level.stickerList = new List<int> { 1, 2 };
         Object.Instantiate(Resources.Load("CustomKeyBinds"));
-        Keys.active = true;
-        Keys.paused = false;
+        Scenes.KeysOn();
     }
 
     private static TrophyManager Visit(int coins, int timeTaken)

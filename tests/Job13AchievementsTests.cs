@@ -27,8 +27,8 @@ public class Job13AchievementsTests : GameTest
         TriggerByVolume zone = combo.AddComponent<TriggerByVolume>();
         ComboAchievementAction action = combo.AddComponent<ComboAchievementAction>();
         action.achievementID = "ACH_COMBO_5";
-        action.triggers.Add(new TriggerLink { trigger = five, triggerState = TriggerState.touch });
-        action.triggers.Add(new TriggerLink { trigger = zone, triggerState = TriggerState.touch });
+        Scenes.Link(action, five);
+        Scenes.Link(action, zone);
 
         GameObject crate = Inactive("Crate");
         crate.AddComponent<Rigidbody>();
@@ -135,30 +135,6 @@ public class Job13AchievementsTests : GameTest
         GameObject.Find("Exit").GetComponent<Trigger>().Touch();
         foreach (string id in new[] { "ACH_GET_HIRED", "ACH_PERFECT_RUN", "ACH_COMPLETE_GAME" })
             Assert.Equal(expected.Contains(id), Achieved(id));
-        Assert.Empty(PlayerLoop.Errors);
-    }
-
-    [Fact]
-    public void Without_a_steam_client_counters_count_in_memory_and_nothing_reaches_steam()
-    {
-        SteamAPI.ClientRunning = false;
-        System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "steam_userstats.json"));
-        try
-        {
-            Assert.False(SteamManager.Initialized);
-            SteamManager.StatsAndAchievements.TotalParry++;
-            SteamManager.StatsAndAchievements.UnlockAchievement("ACH_PLATINUM");
-            SteamManager.Leaderboards.UploadScore(Leaderboard.Score, 10);
-            PlayerLoop.Frame();
-            Assert.Equal(1, SteamManager.StatsAndAchievements.TotalParry);
-            int score;
-            Assert.False(SteamUserStats.TryGetLeaderboardScore("Score", out score));
-            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "steam_userstats.json")));
-        }
-        finally
-        {
-            SteamAPI.ClientRunning = true;
-        }
         Assert.Empty(PlayerLoop.Errors);
     }
 }

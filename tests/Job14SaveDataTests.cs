@@ -29,7 +29,7 @@ public class Job14SaveDataTests : GameTest
             SaveManager.saveStickers();
             SaveManager.addPerks("SlowMo");
             SteamPlayerPrefs.SetString("StrugglePerk1", "SlowMo");
-            AudioManager.Instance.MusicVolume = 30;
+            AudioManager.Instance.MuteMusic = true;
 
             Input.PressButton("Xbox_Button_A");          // the quit button, selected
             PlayerLoop.Run(2);
@@ -47,7 +47,7 @@ public class Job14SaveDataTests : GameTest
             Assert.True(SaveManager.getSticker(5) && SaveManager.getSticker(7) && !SaveManager.getSticker(6));
             Assert.True(SaveManager.hasPerks("SlowMo"));
             Assert.True(SaveManager.hasSelectedPerk("SlowMo"));
-            Assert.Equal(30, AudioManager.Instance.MusicVolume);
+            Assert.True(AudioManager.Instance.MuteMusic);
             Assert.Empty(PlayerLoop.Errors);
         }
         finally

@@ -59,14 +59,6 @@ public class Job17PlayerAttacksTests : GameTest
         return meter;
     }
 
-    static void Tap(KeyCode key, int frames)
-    {
-        Input.Press(key);
-        PlayerLoop.Run(1);
-        Input.Release(key);
-        PlayerLoop.Run(frames);
-    }
-
     [Fact]
     public void Punches_build_the_combo_and_damage_meter_until_the_combo_lapses()
     {
@@ -79,7 +71,7 @@ public class Job17PlayerAttacksTests : GameTest
         var combos = new List<int>();
         player.comboCounter.OnComboHitGain += level => combos.Add(level);
         for (int i = 0; i < 3; i++)
-            Tap(KeyCode.X, 20);
+            Scenes.Tap(KeyCode.X, 20);
 
         Assert.Equal(70, enemy.health);
         Assert.Equal(new[] { 1, 2, 3 }, combos);
@@ -114,18 +106,18 @@ public class Job17PlayerAttacksTests : GameTest
         combat.perkAnimation.Library = new tk2dSpriteAnimation(Once("Perk", 4));
         StartLevel(root, player);
 
-        Tap(KeyCode.X, 5);
+        Scenes.Tap(KeyCode.X, 5);
         Assert.Equal("Jab", Anim(player));
         PlayerLoop.Run(15);
         Assert.Equal(195, enemy.health);
         Assert.Equal(1, player.attackCycleCount);
         Assert.False(perk.isActive);
-        Tap(KeyCode.X, 5);
+        Scenes.Tap(KeyCode.X, 5);
         Assert.Equal("Cross", Anim(player));
         PlayerLoop.Run(55);
         Assert.True(perk.isActive);                 // two combo points reach tier 1 ...
         Assert.Equal(165, enemy.health);            // ... and the swing strikes three times
-        Tap(KeyCode.X, 60);
+        Scenes.Tap(KeyCode.X, 60);
         Assert.Equal(135, enemy.health);
         Assert.Equal(7, player.comboCounter.comboLevel);
 
@@ -134,7 +126,7 @@ public class Job17PlayerAttacksTests : GameTest
         Assert.Equal(0, player.comboCounter.comboLevel);
         PlayerLoop.RunFor(1.5f);
         Assert.False(perk.isActive);
-        Tap(KeyCode.X, 5);
+        Scenes.Tap(KeyCode.X, 5);
         Assert.Equal("Jab", Anim(player));
         PlayerLoop.Run(15);
         Assert.Equal(130, enemy.health);
@@ -172,11 +164,11 @@ public class Job17PlayerAttacksTests : GameTest
         Assert.Equal(5.5f, player.power, 3);         // 3.5 and the charge bonus of 2
         Assert.Equal(3, meter.GetComponent<tk2dSpriteAnimator>().CurrentFrame);   // shows (9 - 5.5) / 9 of 10 frames
 
-        Tap(KeyCode.C, 20);
+        Scenes.Tap(KeyCode.C, 20);
         Assert.Equal(50, enemy.health);
         Assert.Equal((int)CharState.stun, player.currentStateMask);   // power reached maxPower
         PlayerLoop.RunFor(1f);
-        Tap(KeyCode.C, 20);
+        Scenes.Tap(KeyCode.C, 20);
         Assert.Equal(50, enemy.health);              // no smash at full power
         Assert.Empty(PlayerLoop.Errors);
     }

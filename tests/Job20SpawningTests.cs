@@ -54,7 +54,7 @@ public class Job20SpawningTests : GameTest
 
         Trigger go = new GameObject("go").AddComponent<Trigger>();
         var action = new GameObject("action").AddComponent<SpawnPointAction>();
-        action.triggers.Add(new TriggerLink { trigger = go, triggerState = TriggerState.touch });
+        Scenes.Link(action, go);
         action.modifyOnStatus = true;
         action.isOn = true;
         action.spawns.Add(point);

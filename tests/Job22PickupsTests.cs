@@ -25,7 +25,7 @@ public class Job22PickupsTests : GameTest
         Trigger trigger = Add<Trigger>("Chest");
         PickupAction action = Add<PickupAction>("Spawner");
         action.transform.position = at;
-        action.triggers.Add(new TriggerLink { trigger = trigger, triggerState = TriggerState.touch });
+        Scenes.Link(action, trigger);
         action.pickupsSpawns.AddRange(spawns);
         return trigger;
     }

@@ -80,8 +80,7 @@ public class Job25CameraTests : GameTest
 
     private static CameraAction CameraAction(Trigger trigger)
     {
-        CameraAction action = Add<CameraAction>("CameraAction");
-        action.triggers.Add(new TriggerLink { trigger = trigger, triggerState = TriggerState.touch });
+        CameraAction action = Scenes.Link(Add<CameraAction>("CameraAction"), trigger);
         action.modifyPrimaryFocus = false;
         action.modifyMoveSpeed = false;
         return action;
@@ -227,8 +226,7 @@ public class Job25CameraTests : GameTest
         effects.preStickerHitEff = new GameObject("PreHit").AddComponent<ParticleSystem>();
         effects.stickerPickupEffect = new GameObject("Pickup").AddComponent<ParticleSystem>();
         Trigger trigger = new GameObject("Trigger").AddComponent<Trigger>();
-        cameraShakeAction shake = new GameObject("Shake").AddComponent<cameraShakeAction>();
-        shake.triggers.Add(new TriggerLink { trigger = trigger, triggerState = TriggerState.touch });
+        cameraShakeAction shake = Scenes.Link(new GameObject("Shake").AddComponent<cameraShakeAction>(), trigger);
         shake.shakeForce = new Vector2(1f, 0.5f);
         shake.rotationForce = 5f;
         shake.shakeTime = 0.5f;

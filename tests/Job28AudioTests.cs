@@ -138,7 +138,7 @@ public class Job28AudioTests : GameTest
         action.sType = type;
         action.clip = Clip(clip);
         action.volume = volume;
-        action.triggers.Add(new TriggerLink { trigger = trigger, triggerState = TriggerState.touch });
+        Scenes.Link(action, trigger);
         return action;
     }
 

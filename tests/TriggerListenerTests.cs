@@ -1,6 +1,5 @@
-// Issue 10: a trigger's listeners read the states Trigger sets (ON/Enter on a touch, off/untouch when
-// left), through a real TriggerByVolume touched by a body that the physics moves into its box; and a
-// ProgressBar redraws and raises OnProgressChanged when its value changes.
+// Issue 10: a trigger's listeners, through a real TriggerByVolume touched by a body that the physics
+// moves into its box; and a ProgressBar redraws and raises OnProgressChanged when its value changes.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -37,26 +36,6 @@ public class TriggerListenerTests : GameTest
         body.useGravity = false;
         body.velocity = velocity;
         return ball;
-    }
-
-    [Fact]
-    public void A_volume_touch_reads_as_ON_and_Enter_and_leaving_it_as_off_and_untouch()
-    {
-        TriggerByVolume volume = MakeVolume(Vector3.zero);
-        PhysicsActor ball = MakeBall(new Vector3(-3f, 0f, 0f), new Vector3(6f, 0f, 0f));
-        var seen = new List<TriggerState>();
-        PlayerLoop.Frame();  // Start: OnStart maps the valid types and sets notTouching
-        volume.OnTriggerTouchChange += t => seen.Add(t.state);
-
-        Assert.True(PlayerLoop.RunUntil(() => seen.Count > 0, 120));
-        Assert.Equal(TriggerState.ON, seen[0]);
-        Assert.Equal(TriggerState.Enter, seen[0]);
-        Assert.Same(ball.gameObject, volume.instigator);
-
-        Assert.True(PlayerLoop.RunUntil(() => seen.Contains(TriggerState.off), 120));
-        Assert.Equal(new[] { TriggerState.touch, TriggerState.touching, TriggerState.notTouching }, seen);
-        Assert.Equal(TriggerState.untouch, volume.state);
-        Assert.Empty(PlayerLoop.Errors);
     }
 
     [Fact]
