@@ -45,9 +45,9 @@ public class
 	//Populate the AI Manager with actors
 	public static void Init()
 	{
-		// Init must run once, after Awake has set instance: a second call throws on Dictionary.Add
-		// of existing keys. Only IStimulusAgent actors are kept, since BroadcastStimulus casts
-		// each one to that interface.
+		// Init must run once, after Awake has set instance: a second call adds the agents again.
+		// Only IStimulusAgent actors are kept, since BroadcastStimulus casts each one to that
+		// interface.
 		foreach (Actor a in Level.instance.actors)
 		{
 			if (a is IStimulusAgent)
@@ -64,8 +64,8 @@ public class
 		foreach (int bit in System.Enum.GetValues(typeof(CharState)))
 		{
 			CharState s = (CharState)bit;
-			instance.minTimeBetweenStates.Add(s, 0.0f);
-			instance.lastTimeStateUsed.Add(s, -1.0f);
+			instance.minTimeBetweenStates[s] = 0.0f;
+			instance.lastTimeStateUsed[s] = -1.0f;
 		}
 
 		foreach (TimeBetweenCharState char_state in instance.timeBetweenStates)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
-public class Enemy : Character, IPathAgent {
+public class Enemy : Character, IPathAgent, IStimulusAgent {
     //instance fields
     protected Goal _activeGoal;
     protected Goal oldGoal;
@@ -646,6 +646,7 @@ public class Enemy : Character, IPathAgent {
             case (int)CharState.talk:
             case (int)CharState.read:
             case (int)CharState.throwHeld:
+            case (int)CharState.reaction:
                 // These abilities start only when explicitly queued and never while spawning
                 // putties.
                 return Masks.MaskContainsAny(nextAbilStateMask, abil.charStates) &&
@@ -724,6 +725,24 @@ public class Enemy : Character, IPathAgent {
             return null;
         // Relies on every list in the map holding at least one goal, which OnStart ensures.
         return goalStateMap[(int)goalStates][0] as T;
+    }
+
+    public int validStimulusTypes {
+        get {
+            Reaction reaction = GetAbility<Reaction>(CharState.reaction);
+            return reaction != null ? reaction.validStimulusTypes : 0;
+        }
+    }
+
+    /// <summary>
+    /// Queues the reaction and ends the current ability so it starts next; a locked enemy (hit,
+    /// stunned, dead or held) does not react.
+    /// </summary>
+    public void RecieveStimulus(ref Stimulus s) {
+        if (Masks.MaskContainsAny(currentStateMask, CharState.hardLockState))
+            return;
+        nextAbilStateMask |= (int)CharState.reaction;
+        FinishActiveAbil();
     }
 
     public void NodeTouched(PathNode node) {

@@ -294,6 +294,10 @@ public class Level : MonoBehaviour
         {
             a.OnLateStart();
         }
+        if (AiManager.instance != null)
+        {
+            AiManager.Init();
+        }
 
         EffectManager.ClearEffects();
 

@@ -30,4 +30,12 @@ public class Reaction : Ability{
 			}
 		}
 	}
+
+	public int validStimulusTypes{ get{ return stimuliTypeMask; } }
+
+	// A stimulus queues the reaction once; starting it takes the request back.
+	public override void Start(){
+		base.Start();
+		attacker.nextAbilStateMask &= ~_charStates;
+	}
 }

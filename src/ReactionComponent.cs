@@ -1,12 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Editor settings for Reaction; the ability object comes from the base class.
+/// Editor settings for Reaction.
 /// </summary>
 public class ReactionComponent : AbilityComponent{
 	public StimulusType[] validStimuliTypes;
 	
 	public override Ability GetAbilObject( Character attacker, tk2dSpriteAnimator animator ){
-		return base.GetAbilObject( attacker, animator );
+		return new Reaction( this, attacker, animator );
 	}
 }

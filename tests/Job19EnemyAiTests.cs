@@ -1,5 +1,5 @@
 // Job 19, enemy AI and path finding: an enemy in a level seeks the player, runs to them and
-// attacks; the path manager's A* search over node connections and the region links.
+// attacks; enemies react to a stimulus a trigger broadcasts; the path manager's A* search over node connections and the region links.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -36,6 +36,58 @@ public class Job19EnemyAiTests : GameTest
         Assert.Equal("Attack", enemy.transform.Find("Animator").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
         Assert.InRange(enemy.transform.position.x - player.transform.position.x, 0f, 1.6f);
         Assert.Empty(PlayerLoop.Errors);
+    }
+
+    [Fact]
+    public void A_broadcast_sound_makes_the_idle_enemy_in_range_that_hears_react_once()
+    {
+        Player player = Scenes.EnemyLevel();
+        player.transform.position = new Vector3(-12f, 0.5f, 0f);
+        new GameObject("AiManager").AddComponent<AiManager>();
+        Enemy hears = Listener(3f, StimulusType.audio);
+        Enemy far = Listener(12f, StimulusType.audio);
+        Enemy sees = Listener(-3f, StimulusType.visual);
+        TriggerByVolume volume = Scenes.Add<TriggerByVolume>("Noise");
+        volume.transform.position = new Vector3(-8f, 0.5f, 0f);
+        volume.GetComponent<BoxCollider>().isTrigger = true;
+        volume.validActorTypes = new[] { ActorType.Player };
+        var broadcast = Scenes.Link(Scenes.Add<BroadcastStimuliAction>("Broadcast"), volume);
+        broadcast.stimuliTypes.Add(StimulusType.audio);
+        broadcast.maxBroadcasts = 1;
+        broadcast.locations.Add(new Vector4(0f, 0f, 0f, 5f));
+
+        var reacted = new List<Enemy>();
+        int reactions = 0;
+        bool wasReacting = false;
+        System.Func<bool> watch = () =>
+        {
+            foreach (Enemy e in new[] { hears, far, sees })
+                if (e.currentStateMask == (int)CharState.reaction && !reacted.Contains(e)) reacted.Add(e);
+            bool reacting = hears.currentStateMask == (int)CharState.reaction;
+            if (reacting && !wasReacting) reactions++;
+            wasReacting = reacting;
+            return false;
+        };
+        PlayerLoop.RunUntil(watch, 60);
+        Assert.Empty(reacted);
+        Assert.Equal((int)GoalState.idle, hears.currentGoalState);
+
+        player.transform.position = new Vector3(-8f, 0.5f, 0f);
+        PlayerLoop.RunUntil(watch, 240);
+        Assert.Equal(new[] { hears }, reacted);
+        Assert.Equal(1, reactions);
+        Assert.Equal("Idle", hears.transform.Find("Animator").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+        Assert.Equal((int)GoalState.idle, hears.currentGoalState);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
+    private static Enemy Listener(float x, StimulusType hearing)
+    {
+        Enemy enemy = Scenes.BuildEnemy(new Vector3(x, 0.5f, 0f));
+        enemy.gameObject.AddComponent<IdleComponent>();
+        enemy.GetComponent<RunComponent>().on = false;
+        Scenes.AddAbility<ReactionComponent>(enemy.gameObject, "React", 15).validStimuliTypes = new[] { hearing };
+        return enemy;
     }
 
     [Fact]

@@ -412,10 +412,10 @@ internal static class Scenes
         return player;
     }
 
-    /// <summary>An enemy that idles, runs, attacks and dies; a prefab stays inactive, out of the scene's searches, as an asset would.</summary>
+    /// <summary>An enemy that idles, runs, attacks and dies (with a React clip for a reaction); a prefab stays inactive, out of the scene's searches, as an asset would.</summary>
     internal static Enemy BuildEnemy(Vector3 at, bool prefab = false)
     {
-        GameObject go = CharacterObject("Enemy", at, 11, "Idle", "Run", "Attack", "Dead");
+        GameObject go = CharacterObject("Enemy", at, 11, "Idle", "Run", "Attack", "Dead", "React");
         if (prefab) go.SetActive(false);
         Enemy enemy = go.AddComponent<Enemy>();
         enemy._defaultHealth = 30;
@@ -464,7 +464,7 @@ internal static class Scenes
     }
 
     /// <summary>An ability playing clip at the priority, with no start sounds.</summary>
-    private static T AddAbility<T>(GameObject go, string clip, int priority) where T : AbilityComponent
+    internal static T AddAbility<T>(GameObject go, string clip, int priority) where T : AbilityComponent
     {
         T c = go.AddComponent<T>();
         c.animationName = clip;
