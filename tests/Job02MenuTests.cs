@@ -1,5 +1,5 @@
 // Job 2, menu navigation: the main menu as its scene holds it (menu cameras, their selections,
-// the GUI manager, the intro animation), driven by keys through MenuSelection.
+// the GUI manager, the intro animation), driven by keys through MenuSelection, and by the mouse.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -220,33 +220,45 @@ public class Job02MenuTests : GameTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
-    // The mouse: the engine's OnMouse messages move the GUI focus and click the button.
+    // The mouse: the engine's OnMouse messages, sent to the collider under it, move the GUI focus
+    // and click the button.
     [Fact]
     public void Hovering_focuses_and_highlights_a_button_and_a_click_applies_it()
     {
         Menu m = BuildMainMenu();
+        m.mainCam.orthographic = true;
+        m.mainCam.transform.position = new Vector3(0f, 0f, -10f);
+        m.play.transform.position = new Vector3(0f, 2f, 0f);
+        m.quit.transform.position = new Vector3(0f, -2f, 0f);
         PlayerLoop.RunFor(1.5f);
         m.quit.triggeringEvents.Add(GUIInputState.up);
         tk2dSprite quitSprite = m.quit.GetComponent<tk2dSprite>();
 
-        m.quit.SendMessage("OnMouseEnter");
+        MouseAt(-2f);
         Assert.True(m.quit.hasFocus);
         Assert.Equal(quitSprite.GetSpriteIdByName("btnOver"), quitSprite.spriteId);
         Assert.Equal(2, m.main.getSelectedIndex());
         Assert.False(m.play.arrow.activeSelf);
-        m.play.SendMessage("OnMouseEnter");
+        MouseAt(2f);
+        Assert.True(m.play.hasFocus);
         Assert.False(m.quit.hasFocus);
         Assert.Equal(quitSprite.GetSpriteIdByName("btn"), quitSprite.spriteId);
 
+        MouseAt(-2f);
         Input.Press(KeyCode.Mouse0);
         PlayerLoop.Frame();
-        m.quit.SendMessage("OnMouseDown");
+        Assert.False(PlayerLoop.QuitRequested);
         Input.Release(KeyCode.Mouse0);
         PlayerLoop.Frame();
-        Assert.False(PlayerLoop.QuitRequested);
-        m.quit.SendMessage("OnMouseUp");
         Assert.True(PlayerLoop.QuitRequested);
         Assert.Empty(PlayerLoop.Errors);
+    }
+
+    // The mouse over the world point (0, y) of the orthographic main camera (size 5).
+    private static void MouseAt(float y)
+    {
+        Input.SetMousePosition(new Vector3(Screen.width * 0.5f, (y / 5f + 1f) * 0.5f * Screen.height, 0f));
+        PlayerLoop.Frame();
     }
 
     private static void Tap(KeyCode key)
@@ -266,6 +278,7 @@ public class Job02MenuTests : GameTest
         var go = new GameObject(name);
         go.transform.parent = menu.transform;
         Sprite(go);
+        go.AddComponent<BoxCollider>();
         T b = go.AddComponent<T>();
         b.standardFrame = b.downFrame = b.upFrame = "btn";
         b.overFrame = "btnOver";

@@ -83,21 +83,21 @@ public class Job06ControlsTests : GameTest, System.IDisposable
         Tap(KeyCode.Return);                     // accept on the jump button: waits for a key
         Assert.True(jump.changeActive);
         Assert.Equal(I2.Loc.ScriptLocalization.Get("Menu/Control_Enter"), jump.textBox.text);
-        Tap(KeyCode.K);                          // captured by OnGUI from the key event
-        Assert.Equal("K", jump.textBox.text);
+        Tap(KeyCode.Q);                          // captured by OnGUI from the key event
+        Assert.Equal("Q", jump.textBox.text);
         Assert.False(jump.changeActive);
         Tap(KeyCode.DownArrow);                  // to the save button
         Assert.Same(save, selection.getSelectedButton);
-        Assert.Equal("K", jump.textBox.text);
+        Assert.Equal("Q", jump.textBox.text);
         Tap(KeyCode.Return);
         Assert.False(save.error.gameObject.activeSelf);
-        Assert.Contains("jump:Keyboard_Key_k,", SteamPlayerPrefs.GetString("Keyboard", ""));
+        Assert.Contains("jump:Keyboard_Key_q,", SteamPlayerPrefs.GetString("Keyboard", ""));
 
         PlayerLoop.Reset();                      // the program starts again
         Keybinds();
-        Assert.Contains("Keyboard_Key_k", Keys.keyList[Keys.KeyEnum.jump]);
+        Assert.Contains("Keyboard_Key_q", Keys.keyList[Keys.KeyEnum.jump]);
         Assert.DoesNotContain("Keyboard_Key_space", Keys.keyList[Keys.KeyEnum.jump]);
-        Input.Press(KeyCode.K);
+        Input.Press(KeyCode.Q);
         PlayerLoop.Frame();
         Assert.True(Keys.KeyDown(Keys.KeyEnum.jump));
         Assert.Empty(PlayerLoop.Errors);

@@ -33,7 +33,8 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: a pending scene load, Start of newly enabled components, the fixed steps that are
-        /// due (FixedUpdate, Physics.Simulate(fixedDeltaTime)), Start again for anything new, Update,
+        /// due (FixedUpdate, Physics.Simulate(fixedDeltaTime)), Start again for anything new, the
+        /// OnMouse* messages, Update,
         /// coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, delayed destroys.
         /// </summary>
         public static void Frame()
@@ -65,6 +66,7 @@ namespace UnityEngine
                 }
 
                 StartPass();
+                MousePass();
                 MessagePass("Update");
                 CoroutinePass(false);
                 MessagePass("LateUpdate");
@@ -122,6 +124,7 @@ namespace UnityEngine
             PlayerPrefs.Load();
             Input.Reset();
             QuitRequested = false;
+            s_MouseOver = s_MouseDown = null;
             Errors.Clear();
         }
 
@@ -386,6 +389,52 @@ namespace UnityEngine
         {
             Errors.Add(e);
             Console.Error.WriteLine("Exception in " + where + ": " + e);
+        }
+
+        // ---------------------------------------------------------------- mouse
+
+        private static GameObject s_MouseOver, s_MouseDown;
+
+        // The OnMouse* messages the game declares, as the engine sends them: to the object of the
+        // nearest collider under the mouse, seen from the main camera; Up and Drag go to the object
+        // that got the Down.
+        private static void MousePass()
+        {
+            Camera cam = Camera.main;
+            RaycastHit hit;
+            GameObject over = cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane)
+                ? hit.collider.gameObject : null;
+            if (over != s_MouseOver)
+            {
+                if (s_MouseOver) SendMouse(s_MouseOver, "OnMouseExit");
+                s_MouseOver = over;
+                if (over) SendMouse(over, "OnMouseEnter");
+            }
+            if (over) SendMouse(over, "OnMouseOver");
+
+            bool down = false, held = false, up = false;
+            for (int b = 0; b < 3; b++)
+            {
+                down |= Input.GetMouseButtonDown(b);
+                held |= Input.GetMouseButton(b);
+                up |= Input.GetMouseButtonUp(b);
+            }
+            if (down && over)
+            {
+                s_MouseDown = over;
+                SendMouse(over, "OnMouseDown");
+            }
+            else if (held && s_MouseDown) SendMouse(s_MouseDown, "OnMouseDrag");
+            if (up && !held && s_MouseDown)
+            {
+                SendMouse(s_MouseDown, "OnMouseUp");
+                s_MouseDown = null;
+            }
+        }
+
+        private static void SendMouse(GameObject go, string message)
+        {
+            go.SendMessage(message, null, SendMessageOptions.DontRequireReceiver);
         }
 
         // ---------------------------------------------------------------- coroutines

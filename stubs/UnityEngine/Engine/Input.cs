@@ -154,7 +154,7 @@ namespace UnityEngine
             }
         }
 
-        // Key names as the engine spells them ("a", "up", "left shift", "f1"): the ones a binding
+        // Key names as the engine spells them ("a", "1", "up", "left shift", "f1"): the ones a binding
         // can hold, i.e. the default bindings' names and the lower-case KeyCode names (arrows without
         // "Arrow") that KeybindButton saves; an unknown name throws as in the engine.
         static Dictionary<string, KeyCode> names;
@@ -165,6 +165,7 @@ namespace UnityEngine
             {
                 var n = new Dictionary<string, KeyCode>();
                 for (char c = 'a'; c <= 'z'; c++) n[c.ToString()] = KeyCode.A + (c - 'a');
+                for (char c = '0'; c <= '9'; c++) n[c.ToString()] = KeyCode.Alpha0 + (c - '0');
                 for (int i = 1; i <= 15; i++) n["f" + i] = KeyCode.F1 + (i - 1);
                 string[] named = {
                     "up", "UpArrow", "down", "DownArrow", "left", "LeftArrow", "right", "RightArrow",
