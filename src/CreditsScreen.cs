@@ -82,7 +82,8 @@ public class CreditsScreen : MonoBehaviour
                 textMesh.transform.Translate(Vector3.up * Time.deltaTime * speed);
                 if (fade)
                 {
-                    if (textMesh.color.a < 1)
+                    // A line fades in only below the stop height; past it, it fades out.
+                    if (textMesh.color.a < 1 && textMesh.transform.position.y <= stopHeight.position.y)
                     {
                         // Fade changes alpha by 0.001 per frame, so the speed depends on frame
                         // rate: about 1000 frames from clear to solid.

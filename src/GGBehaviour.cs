@@ -59,7 +59,7 @@ public class GGBehaviour : Actor, IDamageable
 
 	public int defaultHealth { get { return maxHealth; } }
 
-	public int health { get { return _health; } set { _health = value; } }
+	public int health { get { return _health; } set { _health = value; if (OnHealthChanged != null) OnHealthChanged(this); } }
 
 	public HitInfo lastHit { get { return _lastHit; } }
 

@@ -25,7 +25,7 @@ public class GGNewBehaviour : Actor, IDamageable
     public event HealthChangedEventDel OnHealthChanged;
 
     public int defaultHealth { get { return maxHealth; } }
-    public int health { get { return _health; } set { _health = value; } }
+    public int health { get { return _health; } set { _health = value; if (OnHealthChanged != null) OnHealthChanged(this); } }
     public HitInfo lastHit { get { return _lastHit; } }
     public int hitsTaken { get { return _hitsTaken; } }
 

@@ -1,14 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Press times for the first 20 KeyEnum values, indexed by enum value; keys past 19 are out of
-/// range.
+/// Press times for every KeyEnum value, indexed by enum value.
 /// </summary>
 public class KeyTimes
 {
-    public static float[] down = new float[20];
-    public static float[] up = new float[20];
-    public static float[] lastDown = new float[20];
+    public static float[] down = new float[System.Enum.GetValues(typeof(Keys.KeyEnum)).Length];
+    public static float[] up = new float[down.Length];
+    public static float[] lastDown = new float[down.Length];
 
     public static float mouseDownTime = -1;
     public static float mouseUpTime = -1;
@@ -18,7 +17,7 @@ public class KeyTimes
     public static void InitializeKeys()
     {
         // Each down time starts at now and each up time at 0.
-        for (int index = 0; index < 20; ++index)
+        for (int index = 0; index < down.Length; ++index)
             down[index] = Time.time;
     }
 
@@ -34,7 +33,7 @@ public class KeyTimes
             lastMouseUpTime = mouseUpTime;
             mouseUpTime = Time.time;
         }
-        for (int index = 0; index < 20; ++index)
+        for (int index = 0; index < down.Length; ++index)
         {
             Keys.KeyEnum key = (Keys.KeyEnum)index;
             if (Keys.KeyDown(key))

@@ -157,7 +157,7 @@ public class Keys {
                 horiz = Input.GetAxis("PS4_Axis_LAHorizontal") + Input.GetAxis("PS4_Axis_DPHorizontal");
                 vert = Input.GetAxis("PS4_Axis_LAVertical") + Input.GetAxis("PS4_Axis_DPVertical");
             }
-            else if (con == "Arcade")
+            else if (con == "XboxArcade")
             {
                 horiz = Input.GetAxis("Xbox_Axis_LAHorizontal") + Input.GetAxis("Xbox_Axis_DPHorizontal");
                 vert = Input.GetAxis("Arcade_Axis_LAVertical") + Input.GetAxis("Xbox_Axis_DPVertical");
@@ -177,7 +177,7 @@ public class Keys {
                 horiz = Input.GetAxisRaw("PS4_Axis_LAHorizontal") + Input.GetAxisRaw("PS4_Axis_DPHorizontal");
                 vert = Input.GetAxisRaw("PS4_Axis_LAVertical") + Input.GetAxisRaw("PS4_Axis_DPVertical");
             }
-            else if (con == "Arcade")
+            else if (con == "XboxArcade")
             {
                 horiz = Input.GetAxisRaw("Xbox_Axis_LAHorizontal") + Input.GetAxisRaw("Xbox_Axis_DPHorizontal");
                 vert = Input.GetAxisRaw("Arcade_Axis_LAVertical") + Input.GetAxisRaw("Xbox_Axis_DPVertical");
@@ -312,9 +312,8 @@ public class Keys {
 		if (!active) return false;
 		if (paused && (key == KeyEnum.attack || key == KeyEnum.smashAttack || key == KeyEnum.block || key == KeyEnum.action))
 			return false;
-		// KeyTimes arrays are indexed by the enum's int value, so a new KeyEnum entry needs a
-		// matching slot there. A double press means the gap between the two recorded down times is
-		// at most 0.4 s.
+		// KeyTimes arrays are indexed by the enum's int value. A double press means the gap between
+		// the two recorded down times is at most 0.4 s.
 		if (KeyDown(key) && (KeyTimes.down[(int)key] - KeyTimes.lastDown[(int)key]) <= doubleTime)
 			return true;
 

@@ -65,7 +65,7 @@ public class MusicAudioTrack{
 
 		volumeFadeElapsed = -1;
 		pitchFadeElapsed = -1;
-		if(SteamPlayerPrefs.GetInt("musicAudioBlender",1) == 0){
+		if(SteamPlayerPrefs.GetInt("Music",1) == 0){
 			source.playOnAwake = false;
 		}
 		foreach(MusicBlendLink link in blendPropertyLinks){
@@ -225,14 +225,14 @@ public class MusicAudioBlender : MonoBehaviour {
 			// serialized volume over volumeBlendDuration.
 			SetWeightBlend(prop.name, prop.weight);
 		}
-		if(playOnStart == true && SteamPlayerPrefs.GetInt("musicAudioBlender",1) != 0){
+		if(playOnStart == true && SteamPlayerPrefs.GetInt("Music",1) != 0){
 			Play();
 		}
 	}
 	
 	public void Play(){
 		foreach(MusicAudioTrack track in tracks){
-			if(SteamPlayerPrefs.GetInt("musicAudioBlender",1) != 0) track.Play();
+			if(SteamPlayerPrefs.GetInt("Music",1) != 0) track.Play();
 		}
 		_isPlaying = true;
 	}

@@ -16,7 +16,7 @@ public class PromptAction : Action {
 	{
 		string controllerType = SteamPlayerPrefs.GetString("ControllerType", "Xbox");
 		// The arcade stick reuses the Xbox prompt assets.
-		if (controllerType == "Xbox Arcade Stick") {
+		if (controllerType == "XboxArcade") {
 			controllerType = "Xbox";
 		}
 

@@ -58,7 +58,6 @@ public class Ready : Ability{
 			// The states are combined with XOR, which acts as OR only while each flag is a
 			// distinct bit.
 			return !Masks.MaskContainsAny( attacker.abilIntentAndValidMask,
-											CharState.ready ^
 											CharState.move ^
 											CharState.jump ^
 											CharState.attack ^

@@ -23,7 +23,7 @@ public class Retreat : Goal
 	public Retreat(RetreatComponent component, Character newAttacker)
 		: base(component, newAttacker)
 	{
-		_goalStateMask = 2;
+		_goalStateMask = (int)GoalState.retreat;
 		range = component.startRetreatRange;
 		blockingLayers = component.blockingLayers.value;
 		onlyWhenhit = component.retreatOnlyWhenHit;

@@ -22,7 +22,7 @@ public class ScreenResolutionButton : GUIButton {
 		resolutions = Screen.resolutions;
 		// A stored index past the end, for example from a smaller display list, is clamped to the
 		// last entry.
-		index = SteamPlayerPrefs.GetInt (prefString);
+		index = SteamPlayerPrefs.GetInt (prefString, resolutions.Length - 1);
 		if (index >= resolutions.Length) {
 			index = resolutions.Length - 1;
 			SteamPlayerPrefs.SetInt (prefString, index);

@@ -52,7 +52,7 @@ public class TriggerByMultipleTriggers: Trigger
 			{
 				numTriggered--;
 				
-				if (state==TriggerState.touching || state== TriggerState.touching)			{
+				if (state==TriggerState.touch || state== TriggerState.touching)			{
 					if (numTriggered<numTriggersRequired)
 					{
 						UnTouch();

@@ -81,6 +81,31 @@ public class Job04VideoOptionsTests : GameTest
         Assert.Equal(7, SteamPlayerPrefs.GetInt("temp_screenResIndex"));
     }
 
+    // On a fresh save the resolution starts at the largest, as Apply and GraphicsSetting take it,
+    // so applying only a new quality keeps the screen.
+    [Fact]
+    public void On_a_fresh_save_applying_only_a_new_quality_keeps_the_largest_resolution()
+    {
+        FreshStart();
+        SteamPlayerPrefs.DeleteAll();
+        var quality = Button<GraphicQualityButton>();
+        var resolution = Button<ScreenResolutionButton>();
+        quality.textBox = Text();
+        resolution.textBox = Text();
+        Menu("VideoMenu", quality, resolution, Button<ApplyButton>());
+        PlayerLoop.Run(20);
+        Assert.Equal("1920x1080", resolution.textBox.text);
+
+        Nudge("Xbox_Axis_LAHorizontal", 1f);        // quality up from the first
+        Nudge("Xbox_Axis_LAVertical", 1f);
+        Nudge("Xbox_Axis_LAVertical", 1f);
+        Press("Xbox_Button_A");                     // apply
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Assert.Equal(1920, Screen.width);
+        Assert.Equal(1080, Screen.height);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
     // Two radio buttons share the window mode key: the saved one starts selected, choosing the
     // other unselects it and Apply uses the choice.
     [Fact]

@@ -215,6 +215,10 @@ public class Job06ControlsTests : GameTest, System.IDisposable
         Input.SetAxis("Xbox_Axis_LAHorizontal", -0.5f);
         Assert.False(Keys.KeyPressed(Keys.KeyEnum.moveLeft));
         Assert.Equal(-0.5f, Keys.GetAxisPressed("Horizontal"));
+        SteamPlayerPrefs.SetString("ControllerType", "XboxArcade");   // the Xbox axes and its own vertical
+        Input.SetAxis("Arcade_Axis_LAVertical", 0.5f);
+        Assert.Equal(-0.5f, Keys.GetAxisPressed("Horizontal"));
+        Assert.Equal(0.5f, Keys.GetAxisPressed("Vertical"));
     }
 
     [Fact]
@@ -222,14 +226,15 @@ public class Job06ControlsTests : GameTest, System.IDisposable
     {
         Keybinds();
         KeyTimes.InitializeKeys();
+        var doublePress = new KeyPressFilter { pressType = KeyPressFilter.KeyState.doublePressed, key = Keys.KeyEnum.dash };
         bool doubled = false;
         System.Action tap = () =>
         {
-            Input.Press(KeyCode.X);
+            Input.Press(KeyCode.LeftShift);     // dash, the last key
             PlayerLoop.Frame();
             KeyTimes.CheckKeys();
-            doubled = Keys.KeyDoublePress(Keys.KeyEnum.attack);
-            Input.Release(KeyCode.X);
+            doubled = doublePress.IsValid();
+            Input.Release(KeyCode.LeftShift);
             PlayerLoop.Frame();
             KeyTimes.CheckKeys();
         };

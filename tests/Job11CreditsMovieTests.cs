@@ -9,11 +9,15 @@ using Object = UnityEngine.Object;
 
 public class Job11CreditsMovieTests : GameTest
 {
-    [Fact]
-    public void Credits_roll_up_one_by_one_then_show_the_end_and_reset_when_left()
+    // With fade, lines fade in below the stop height and out past it.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Credits_roll_up_one_by_one_then_show_the_end_and_reset_when_left(bool fade)
     {
         LocalizationManager.CurrentLanguage = "English";
         CreditsScreen credits = BuildCredits();
+        credits.fade = fade;
         Camera cam = credits.GetComponentInChildren<Camera>();
         PlayerLoop.Frame();
         Assert.False(credits.fortesterone.activeSelf);

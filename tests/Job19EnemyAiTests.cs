@@ -117,6 +117,26 @@ public class Job19EnemyAiTests : GameTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
+    // A retreat runs under its own goal state, which a higher goal (ClearObject) reads.
+    [Fact]
+    public void Enemy_near_the_player_retreats_away_under_the_retreat_goal_state()
+    {
+        Player player = Scenes.EnemyLevel();
+        player.transform.position = new Vector3(-1f, 0.5f, 0f);
+        Enemy enemy = Scenes.BuildEnemy(new Vector3(1f, 0.5f, 0f));
+        var retreat = enemy.gameObject.AddComponent<RetreatComponent>();
+        retreat.priority = 1;
+        retreat.minRetreatDistance = retreat.maxRetreatDistance = 3f;
+        enemy.gameObject.AddComponent<ClearObjectComponent>().priority = 2;
+
+        Assert.True(PlayerLoop.RunUntil(() => enemy.currentGoalState != 0, 60));
+        Assert.Equal((int)GoalState.retreat, enemy.currentGoalState);
+        Assert.Equal(CharFacing.right, enemy.facing);
+        PlayerLoop.RunFor(1.5f);
+        Assert.InRange(enemy.transform.position.x, 3.5f, 6f);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
     [Fact]
     public void Patrolling_enemy_turns_at_each_end_node_it_touches()
     {

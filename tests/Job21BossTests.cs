@@ -38,6 +38,7 @@ public class Job21BossTests : GameTest
         boss.minMaxTimeBetweenRange = new Vector2(1f, 1f);
         boss.puttySpawner = putties;
         boss.onDeathTrigger = dead;
+        TriggerByHealth stage = Stage(boss, 1, 2);
 
         PlayerLoop.Run(3);
         wake.Touch();
@@ -47,6 +48,7 @@ public class Job21BossTests : GameTest
 
         boss.TakeHit(new HitInfo { attacker = player, damage = 50 });
         Assert.Equal(2, boss.health);                     // one per hit, whatever the damage
+        Assert.Equal(1, stage.triggerCount);              // the next stage
         Assert.True(anim.IsPlaying("Hit"));
         boss.TakeHit(new HitInfo { attacker = player, damage = 50 });
         Assert.Equal(0, dead.triggerCount);
@@ -96,6 +98,7 @@ public class Job21BossTests : GameTest
         boss.whiteDeathOverlay = new GameObject("white");
         boss.deathBossFire = new GameObject("fire").AddComponent<ParticleSystem>();
         boss.deathDisappearEffect = new GameObject("poof").AddComponent<ParticleSystem>();
+        TriggerByHealth stage = Stage(boss, 50, 75);
 
         PlayerLoop.Run(3);
         Assert.False(go.GetComponent<Renderer>().enabled);
@@ -117,10 +120,12 @@ public class Job21BossTests : GameTest
         boss.TakeHit(new HitInfo { attacker = player, damage = 10 });
         Assert.Equal(GGNewBehaviour.GGState.Stunned, boss.curState);
         Assert.Equal(88, boss.health);
+        Assert.Equal(0, stage.triggerCount);
 
         // Losing a quarter of its health knocks it down and closes the window.
         boss.TakeHit(new HitInfo { attacker = player, damage = 20 });
         Assert.Equal(68, boss.health);
+        Assert.Equal(1, stage.triggerCount);              // its health change reaches the stage trigger
         Assert.True(boss._anim.IsPlaying("GGFall"));
         Assert.False(boss.vulnerable);
 
@@ -221,5 +226,14 @@ public class Job21BossTests : GameTest
         foreach (string name in names)
             anim.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
         return anim;
+    }
+
+    // A boss stage: touched when the boss's health changes to within [min, max].
+    private static TriggerByHealth Stage(Actor boss, int min, int max)
+    {
+        TriggerByHealth stage = new GameObject("stage").AddComponent<TriggerByHealth>();
+        stage.triggeringDamageables.Add(boss);
+        stage.healthRange = new[] { min, max };
+        return stage;
     }
 }

@@ -13,6 +13,7 @@ public class Job26DialogTests : GameTest
     public void Walking_into_a_dialog_shows_its_boxes_accept_pages_and_closes_and_the_prompt_follows()
     {
         Scenes.DefaultKeys();
+        SteamPlayerPrefs.SetString("ControllerType", "XboxArcade");
 
         Camera cam = AddAsleep<Camera>("Main Camera");
         cam.tag = "MainCamera";
@@ -72,7 +73,8 @@ public class Job26DialogTests : GameTest
         Assert.True(Level.dialogPaused);
         Assert.False(Keys.KeyPressed(Keys.KeyEnum.jump));
         Assert.Equal(I2.Loc.ScriptLocalization.Get("Menu/Select"), prompt.preInputText.text);
-        Assert.Equal("Xbox_A", prompt.inputSprite2.CurrentSprite.name);
+        Assert.Equal("Xbox_A", prompt.inputSprite2.CurrentSprite.name);   // the arcade stick shows the Xbox pad
+        SteamPlayerPrefs.DeleteKey("ControllerType");
         PlayerLoop.RunFor(1.5f);
         Assert.Equal(first, dialog.text.text);
         Assert.True(arrow.gameObject.activeSelf);

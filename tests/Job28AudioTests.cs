@@ -90,9 +90,10 @@ public class Job28AudioTests : GameTest
     }
 
     // A one-shot sound's object goes when it ends; SCMAudioSource's looping sound rides on its
-    // object and goes with it; with the music switched off AudioModulator pauses its source.
+    // object and goes with it; with the music switched off AudioModulator pauses its source and a
+    // blender starts no track.
     [Fact]
-    public void Sound_objects_end_with_their_clip_or_their_parent_and_modulation_respects_music_off()
+    public void Sound_objects_end_with_their_clip_or_their_parent_and_modulation_and_blending_respect_music_off()
     {
         Settings(100, 100);
         AudioSource shot = AudioManager.PlaySound(AudioClip.Create("hit", 4410, 1, 44100, false), Vector3.zero);
@@ -119,6 +120,9 @@ public class Job28AudioTests : GameTest
         PlayerLoop.Run(2);
         Assert.False(wheels);
         Assert.False(windSource.isPlaying);
+        MusicAudioBlender blender = Blender(0f);
+        PlayerLoop.Frame();
+        Assert.False(blender.tracks[0].source.isPlaying);
         Assert.Empty(PlayerLoop.Errors);
     }
 
@@ -128,7 +132,6 @@ public class Job28AudioTests : GameTest
         SteamPlayerPrefs.SetInt("SoundEffectVolume", soundVolume);
         SteamPlayerPrefs.SetInt("Music", 1);
         SteamPlayerPrefs.SetInt("Sound", 1);
-        SteamPlayerPrefs.DeleteKey("musicAudioBlender");
         Time.timeScale = 1f;
     }
 
