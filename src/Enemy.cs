@@ -647,6 +647,7 @@ public class Enemy : Character, IPathAgent, IStimulusAgent {
             case (int)CharState.read:
             case (int)CharState.throwHeld:
             case (int)CharState.reaction:
+            case (int)CharState.run:
                 // These abilities start only when explicitly queued and never while spawning
                 // putties.
                 return Masks.MaskContainsAny(nextAbilStateMask, abil.charStates) &&

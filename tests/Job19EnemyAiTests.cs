@@ -78,6 +78,7 @@ public class Job19EnemyAiTests : GameTest
         Assert.Equal(1, reactions);
         Assert.Equal("Idle", hears.transform.Find("Animator").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
         Assert.Equal((int)GoalState.idle, hears.currentGoalState);
+        Assert.Equal(3f, hears.transform.position.x, 1);
         Assert.Empty(PlayerLoop.Errors);
     }
 
@@ -85,7 +86,6 @@ public class Job19EnemyAiTests : GameTest
     {
         Enemy enemy = Scenes.BuildEnemy(new Vector3(x, 0.5f, 0f));
         enemy.gameObject.AddComponent<IdleComponent>();
-        enemy.GetComponent<RunComponent>().on = false;
         Scenes.AddAbility<ReactionComponent>(enemy.gameObject, "React", 15).validStimuliTypes = new[] { hearing };
         return enemy;
     }
