@@ -75,6 +75,7 @@ public class ActiveDialog : Action {
 		// Rebuilt so the "ease" entry added by forceShow can be added again after a reset without
 		// a duplicate-key error.
 		bubbleMovement = new Hashtable(1);
+		arrowMovementSettings = new Hashtable(1);
 
 	}
 
@@ -383,8 +384,8 @@ public class ActiveDialog : Action {
 			int i = 0;
 			while (flag)
 			{
-				// A single word longer than the limit leaves txt1 empty, so the box gets empty
-				// text and the whole string moves to the next box.
+				// A first word longer than the limit leaves txt1 empty; it is then cut at the
+				// limit after the loop.
 				if ((txt1 + words[i]).Length > textBoxLength)
 				{
 					flag = false;
@@ -401,6 +402,10 @@ public class ActiveDialog : Action {
 				{
 					i++;
 				}
+			}
+			if (txt1.Length == 0)
+			{
+				txt1 = box.text.Substring(0, textBoxLength);
 			}
 			// Changes currentDialogBoxes while it is in use; the inserted box becomes the next
 			// frame to page to.

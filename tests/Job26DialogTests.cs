@@ -94,6 +94,18 @@ public class Job26DialogTests : GameTest
         Assert.False(dialog.text.gameObject.activeSelf);
         Assert.Equal(-20f, prompt.parentTransform.transform.localPosition.x, 3);
         Assert.Empty(PlayerLoop.Errors);
+
+        dialog.DoReset();                        // a tutorial shows it again, also after a reset
+        dialog.forceShow();
+        dialog.DoReset();
+        dialog.forceShow();
+        Assert.True(dialog.show);
+        PlayerLoop.RunFor(1.5f);
+        Tap(KeyCode.Return);
+        PlayerLoop.RunFor(1f);
+        Tap(KeyCode.Return);
+        PlayerLoop.RunFor(1.2f);
+        Assert.False(Level.dialogPaused);
     }
 
     [Fact]
