@@ -212,7 +212,7 @@ public class AbilityRequestComparer : IComparer<AbilityRequest>
 		} else if (x.priority == y.priority) {
 			if (x.timeAdded > y.timeAdded) {
 				return 1;
-			} else {
+			} else if (x.timeAdded < y.timeAdded) {
 				return -1;
 			}
 		}
