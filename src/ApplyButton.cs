@@ -16,8 +16,10 @@ public class ApplyButton : GUIButton
 
             bool setValFullscreen = SteamPlayerPrefs.GetInt("temp_windowMode", (int)WindowMode.FULLSCREEN) == (int)WindowMode.FULLSCREEN;
             // Defaults to the last resolution in the list. A stored index outside
-            // Screen.resolutions throws on the next lines.
+            // Screen.resolutions falls back to the same default.
             int setValScreenIndex = SteamPlayerPrefs.GetInt("temp_screenResIndex", resolutions.Length - 1);
+            if (setValScreenIndex < 0 || setValScreenIndex >= resolutions.Length)
+                setValScreenIndex = resolutions.Length - 1;
             int setValQualityIndex = SteamPlayerPrefs.GetInt("temp_qualitySettingIndex", 0);
 
             SteamPlayerPrefs.SetInt("windowMode", setValFullscreen ? (int)WindowMode.FULLSCREEN : (int)WindowMode.WINDOWED);
