@@ -607,11 +607,11 @@ public class Attack : Ability
 			{
 				Actor component = collider.GetComponent<Actor>();
 				// Crane colliders have no Actor of their own. The Actor is taken from the root
-				// instead, and the filter, self and LOS checks are skipped.
+				// instead, and the filter on-state, self and LOS checks are skipped.
 				if (component == null && collider.tag == "Crane")
 				{
 					component = collider.transform.root.GetComponent<Actor>();
-					if (!(component != null) || !component.gameObject.activeInHierarchy)
+					if (!(component != null) || !component.gameObject.activeInHierarchy || !filterMap.ContainsKey(component.GetType()))
 					{
 						continue;
 					}
