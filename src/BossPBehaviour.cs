@@ -79,6 +79,8 @@ public class BossPBehaviour : Actor, IDamageable
 
 	private int curWave;
 
+	private Coroutine behaviourRoutine;
+
 	private bool isAttacking;
 
 	public bool isVulnerable = true;
@@ -173,8 +175,7 @@ public class BossPBehaviour : Actor, IDamageable
 	}
 
 	/// <summary>
-	/// Each trigger touch starts a fresh Behaviour loop; a second touch while one runs leaves two
-	/// loops driving the same state.
+	/// Each trigger touch starts a fresh Behaviour loop, replacing any loop already running.
 	/// </summary>
 	void ActivateTriggerHandler (Trigger t)
 	{
@@ -182,7 +183,8 @@ public class BossPBehaviour : Actor, IDamageable
 
 
 		StartCoroutine(GenerateLifeBar());
-        StartCoroutine(Behaviour());
+        if (behaviourRoutine != null) StopCoroutine(behaviourRoutine);
+        behaviourRoutine = StartCoroutine(Behaviour());
     }
 
     /// <summary>
@@ -199,13 +201,14 @@ public class BossPBehaviour : Actor, IDamageable
     }
 
 	/// <summary>
-	/// Subscribes OnEnnDeath on every activation; a list activated twice counts each despawn twice.
+	/// Subscribes OnEnnDeath on every activation, once per spawn point.
 	/// </summary>
 	private void ActivateList(List<SpawnPoint> _list)
 	{
 		foreach (SpawnPoint point in _list)
 		{
 			point.gameObject.SetActive(true);
+			point.OnFinalDespawn -= OnEnnDeath;
 			point.OnFinalDespawn += OnEnnDeath;
 			point.on = true;
 			curNumEnn = 3;
