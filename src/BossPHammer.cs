@@ -115,6 +115,7 @@ public class BossPHammer : Throwable {
 									EffectManager.FireEffect (hitEffectName, closestP, Vector3.one, Quaternion.Euler (0, 0, Mathf.Atan2 (toClosestP.normalized.y, toClosestP.normalized.x) * Mathf.Rad2Deg));
 								}
 								AudioManager.PlaySound (hitSound, transform.position);
+								break;
 							}
 						}
 					}
