@@ -198,6 +198,7 @@ public class BreakablePlatform : Actor, IResetable {
     public void DoReset()
     {
         SetActive(_def_isActive);
+        fadeElapsed = -1;
         //Reset the layer
         gameObject.layer = standardLayerMask;
         //Reset position
