@@ -33,12 +33,13 @@ public class CameraRegion : MonoBehaviour {
 
     void OnTriggerExit(Collider other){
         if (clearOnTriggerExit && other.gameObject == Player.instance.gameObject) {
-            // With isTrigger off, the collider becomes solid after the player leaves.
-            GetComponent<Collider>().isTrigger = false;
+            // The collider stays a trigger after the player leaves.
+            GetComponent<Collider>().isTrigger = true;
         }
-        // Leaving any region clears the current one and ends a forced zoom, even if a different
-        // region was assigned meanwhile.
-        if (other.gameObject == Player.instance.gameObject) {
+        // Leaving a clearing region clears the current one and ends a forced zoom, only if this
+        // region is still the assigned one.
+        if (clearOnTriggerExit && other.gameObject == Player.instance.gameObject
+            && Level.instance.camController.currentRegion == this) {
             Level.instance.camController.currentRegion = null;
             Level.instance.camController.endForceZoom();
         }

@@ -178,6 +178,7 @@ public class Job25CameraTests : GameTest
         CameraRegion region = Add<CameraRegion>("Region");
         region.GetComponent<BoxCollider>().size = new Vector3(20, 10, 4);
         region.assignOnTriggerEnter = true;
+        region.clearOnTriggerExit = true;
         Open();
 
         Player.instance.transform.position = new Vector3(8, 0, 0);
