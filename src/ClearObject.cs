@@ -72,16 +72,10 @@ public class ClearObject : Goal
 			var brk = hit.transform.gameObject.GetComponent<Breakable>();
 			// Jumpable when the obstacle top is no higher than the center plus the full collider
 			// height. Example: center y 1, extents.y 0.5 gives a top of at most 2.
-			if (hit.collider.bounds.max.y <= attackerCenter.y + attacker.collider.bounds.extents.y * 2.0f
+			canJump = hit.collider.bounds.max.y <= attackerCenter.y + attacker.collider.bounds.extents.y * 2.0f
 			    && base.GoalIsValid()
-			    && haveJump)
-					{
-						canJump = true;
-					}
-			if (brk != null && base.GoalIsValid() && haveBreak)
-			{
-				canBreak = true;
-			}
+			    && haveJump;
+			canBreak = brk != null && base.GoalIsValid() && haveBreak;
 			if (canJump || canBreak)
 			{
 				return true;
