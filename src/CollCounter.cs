@@ -38,11 +38,12 @@ public class CollCounter : PhysicsActor {
 			}
 
 			foreach (ContactPoint cp in col.contacts){
-				// Every contact point on the other object adds a contact, so one collision can
-				// raise cc by more than one while exit lowers it by one.
+				// Only the first contact point on the other object adds a contact, so one collision
+				// raises cc by one, matching the one removed on exit.
 				if (cp.otherCollider.gameObject == col.gameObject){
 					contactPts[col.gameObject] = cp;
 					AddContact(col.gameObject, cp.point, cp.normal, col.relativeVelocity);
+					break;
 				}
 			}
 		}
