@@ -203,7 +203,7 @@ public class ComboCounter
         }
         // Hits arriving close together grow the bonus window by bonusComboTimeIncrement up to
         // maxBonusComboTime, e.g. 0.1 steps to a 3 s cap.
-        if (lastHitTime - hit.time < 0.1f && bonusComboTime < maxBonusComboTime)
+        if (hit.time - lastHitTime < 0.1f && bonusComboTime < maxBonusComboTime)
         {
             bonusComboTime += bonusComboTimeIncrement;
         }
@@ -339,7 +339,7 @@ public class ComboCounter
             {
                 // Clamped to the goal so progress never exceeds 1.
                 damagePoint = dmgMeter.goalDamagePoint;
-                if (this.OnDamagePointComplete != null)
+                if (num < dmgMeter.goalDamagePoint && this.OnDamagePointComplete != null)
                 {
                     this.OnDamagePointComplete();
                 }
