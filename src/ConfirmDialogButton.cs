@@ -13,21 +13,8 @@ public class ConfirmDialogButton : GUIButton
 
     public override void ApplyAction()
     {
-        if(isConfirmButton)
-        {
-            if(!string.IsNullOrEmpty(ConfirmDialogMenu.confirmMethod))
-            {
-                ConfirmDialogMenu.listenerObject.SendMessage(ConfirmDialogMenu.confirmMethod);
-            }
-            
-        }
-        else
-        {
-            if (!string.IsNullOrEmpty(ConfirmDialogMenu.cancelMethod))
-            {
-                ConfirmDialogMenu.listenerObject.SendMessage(ConfirmDialogMenu.cancelMethod);
-            }
-        }
+        string method = isConfirmButton ? ConfirmDialogMenu.confirmMethod : ConfirmDialogMenu.cancelMethod;
+        var listener = ConfirmDialogMenu.listenerObject;
 
         // The callback state is cleared after every press so a later dialog cannot fire a stale
         // method.
@@ -36,5 +23,10 @@ public class ConfirmDialogButton : GUIButton
         ConfirmDialogMenu.listenerObject = null;
 
         ConfirmDialogMenu.closeConfirmDialogMenu();
+
+        if (!string.IsNullOrEmpty(method))
+        {
+            listener.SendMessage(method);
+        }
     }
 }
