@@ -40,6 +40,7 @@ public class ControlsPromptForCamera : MonoBehaviour
         // HideInput is called.
         LeanTween.moveLocalX(parentTransform.gameObject, 0.0f, 0.5f);
 
+        StopAllCoroutines();
         StartCoroutine(WaitToHide());
     }
 
@@ -63,6 +64,7 @@ public class ControlsPromptForCamera : MonoBehaviour
 
         LeanTween.moveLocalX(parentTransform.gameObject, 0.0f, 0.5f);
         
+        StopAllCoroutines();
         StartCoroutine(WaitToHide());
     }
 

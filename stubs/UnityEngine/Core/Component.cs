@@ -64,6 +64,7 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, c => c.m_Routine == routine); }
         public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutines(this, c => c == routine); }
+        public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, null); }
         // Stops only coroutines started by name, and the game starts none by name.
         public void StopCoroutine(string methodName) { }
     }
