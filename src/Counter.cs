@@ -148,9 +148,9 @@ public class Counter : MonoBehaviour, IResetable
 			// have passed since that increment.
 			if(lastIncrementTime >= 0f && Time.fixedTime - lastIncrementTime >= timeToDecrementStart)
 			{
-				// decrementValue defaults to -1, so subtracting raises valueToDecrement; at speed
+				// decrementValue defaults to -1, so adding it lowers valueToDecrement; at speed
 				// 1 and a 0.02 s step, it changes by 0.02 per step.
-				valueToDecrement -= decrementValue * decerementSpeed * Time.fixedDeltaTime;
+				valueToDecrement += decrementValue * decerementSpeed * Time.fixedDeltaTime;
 				count = (int)Mathf.Round(valueToDecrement);
 
 				// Once the count reaches the minimum, decay stops until the next increment.
@@ -199,8 +199,8 @@ public class Counter : MonoBehaviour, IResetable
 	{
 		if(isActive && t.state == decrementTriggerMap[t].triggerState)
 		{
-			// With the default of -1, subtracting decrementValue adds 1.
-			count -= decrementValue;
+			// With the default of -1, adding decrementValue subtracts 1.
+			count += decrementValue;
 		}
 	}
 
