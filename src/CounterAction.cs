@@ -104,9 +104,14 @@ public class CounterAction : Action
                 }
             }
         }
-        // Null entries are only reported at start; here they are not skipped.
+        // Null entries are reported at start; here they are skipped.
         foreach (Counter c in affectedCounters)
         {
+            if (c == null)
+            {
+                continue;
+            }
+
             if (resetCounter)
             {
                 c.DoReset();
