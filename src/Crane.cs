@@ -177,7 +177,8 @@ public class Crane : Actor, IDamageable
 		{
 			_health = _defaultHealth;
 
-			healthBar.progress = (float)_health / (float)_defaultHealth;
+			if(healthBar != null)
+				healthBar.progress = (float)_health / (float)_defaultHealth;
 
 			transform.position = _defaultPosition;
 
@@ -784,7 +785,8 @@ public class Crane : Actor, IDamageable
 		{
 			_health -= info.damage;
 
-			healthBar.progress = (float)_health / (float)_defaultHealth;
+			if(healthBar != null)
+				healthBar.progress = (float)_health / (float)_defaultHealth;
 
 			// The switch chance starts at 10% and grows 20% with each hit that does not switch,
 			// e.g. 0.1, 0.3, 0.5, 0.7, 0.9, then a sure switch; after a switch it drops back to
