@@ -107,8 +107,8 @@ public class DeadReplacement : PhysicsActor, IDamageable, IResetable {
     public void TakeHit(HitInfo info) {
         _hitsTaken++;
         _lastHit = info;
-        // The branches look swapped: a zero hit point takes the overload that receives the point.
-        if (info.hitPoint != Vector3.zero) {
+        // A zero hit point takes the overload without a point; otherwise the force acts at the point.
+        if (info.hitPoint == Vector3.zero) {
             AddForce(info.forceMode, info.forceVect);
         }
         else
