@@ -10,6 +10,7 @@ public class ElevatorPassenger
 	public Vector3 origLocalPos;
 	public Transform origParent;
 	public Character character;
+	public bool physicsDeactivated;
 }
 
 public class Elevator : TrackClient
@@ -70,6 +71,7 @@ public class Elevator : TrackClient
 
 		if(deActivatePhysics && rb != null)
 		{
+			ep.physicsDeactivated = true;
 			rb.useGravity = false;
 			rb.velocity = Vector3.zero;
 			rb.angularVelocity = Vector3.zero;
@@ -111,7 +113,7 @@ public class Elevator : TrackClient
 			ep.transform.localPosition = ep.origLocalPos;
 			ep.transform.parent = ep.origParent;
 
-			if(deActivatePhysics && ep.transform.GetComponent<Rigidbody>() != null)
+			if(ep.physicsDeactivated && ep.transform.GetComponent<Rigidbody>() != null)
 				ep.transform.GetComponent<Rigidbody>().useGravity = true;
 
 			if(ep.character != null)
@@ -156,7 +158,7 @@ public class Elevator : TrackClient
 					foreach(Actor a in passengerArea.actorsInArea)
 					{
 						Debug.Log(this + " considering passenger " + a);
-						if(a != this && validPTypes.Contains(a.GetType()))
+						if(a != this && validPTypes.Contains(a.GetType()) && !passengers.Exists(p => p.transform == a.transform))
 							AddPassenger(a.gameObject);
 					}
 				}
