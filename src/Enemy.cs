@@ -394,8 +394,9 @@ public class Enemy : Character, IPathAgent, IStimulusAgent {
         if (!enemyInvincibility) {
             if (!Masks.MaskContainsAny(currentStateMask, CharState.dead) &&
                 Masks.MaskContainsAny(info.hitEffectMask, HitEffect.bounce) && !stunImmune) {
+                if (!bouncy)
+                    bouncyHits = 0;
                 bouncy = true;
-                bouncyHits = 0;
             }
             //cancel ability if not executing a "hit"
             //or auto guarding
