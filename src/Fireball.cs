@@ -100,6 +100,7 @@ public class Fireball : Throwable
                 AddForce(ForceMode.Impulse, toClosestP.normalized * hitSpeed * -0.5f);
                 applyHit = false;
                 canBreakEnvironment = false;
+                break;
             }
         }
     }
