@@ -97,8 +97,16 @@ public class FollowPath : Goal
 
 		attacker.OnNodeTouched -= NodeTouchedHandler;
 
+		// A route left before its last node is rebuilt, so the goal can be selected again later.
+		bool interrupted = path != null && path.Count > 0 && attacker.currentNode != path[path.Count - 1].toNode;
+
 		currentConnect = null;
 		path = null;
+
+		if (interrupted && _startNode != null && _endNode != null)
+		{
+			SetPath(_startNode, _endNode);
+		}
 	}
 
 	protected virtual void NodeTouchedHandler(PathNode node)
