@@ -101,6 +101,7 @@ public class GGBehaviour : Actor, IDamageable
 
 	void ActivateTriggerHandler (Trigger t)
 	{
+		bossTrigger.trigger.OnTriggerTouchChange -= ActivateTriggerHandler;
 		anim.Play("IntroductionAnim");
 		// This value is written at runtime and overrides the Inspector setting.
 		distForRangeAttack = 12.64f;
