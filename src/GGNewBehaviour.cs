@@ -557,7 +557,7 @@ public class GGNewBehaviour : Actor, IDamageable
 
     void StunUpdate()
     {
-        // durationStun counts from timeStunStarted, set only by a hit during the taunt.
+        // durationStun counts from timeStunStarted, set by a hit during the taunt or by a quarter-health fall.
         if (Time.time - timeStunStarted >= durationStun)
         {
             curState = GGState.Walking;
@@ -639,6 +639,10 @@ public class GGNewBehaviour : Actor, IDamageable
         }
         else if (healthFraction > curFraction)
         {
+            if (curState != GGState.Stunned)
+            {
+                timeStunStarted = Time.time;
+            }
             curState = GGState.Stunned;
             vulnerable = false;
             _anim.Play("GGFall");
