@@ -67,8 +67,10 @@ public class GUIManager : MonoBehaviour
             else
                 instance.components[currentFocus].hasFocus = false;
         }
-        // The new index is stored but hasFocus is not set on it.
+        // The new index is stored and hasFocus is set on it.
         currentFocus = firstActive;
+        if (currentFocus < instance.components.Count)
+            instance.components[currentFocus].hasFocus = true;
     }
 
     public static void MoveFocus(int dir)
