@@ -189,6 +189,7 @@ public class Grab : Attack
 		// Enemies skip the power check; players need it.
 		if (base.CheckAbilIsValid() && (attacker is Enemy || CheckPower()))
 		{
+			grabbedActor = null;
 			if (closestHit != null && closestHit.actor is PhysicsActor)
 			{
 				grabbedActor = (closestHit.actor as PhysicsActor);
