@@ -67,6 +67,7 @@ public class KeybindButton : GUIButton
 		// The last matching entry wins; entries have the form "prefix_Kind_Name", so args[1]
 		// selects keyboard ("Key") or controller ("Axis" or "Button").
 		List<string> keys = Keys.keyList [action];
+		changedKey = false;
 		foreach (string key in keys) {
 			string[] args = key.Split ('_');
 			string num = args [1];
@@ -79,10 +80,14 @@ public class KeybindButton : GUIButton
 
 	private void resetOldKey() {
 		setTextBox (oldKey);
+		changedKey = false;
 	}
 
 	private void saveNewKey() {
-		oldKey = textBox.text;
+		if (changedKey) {
+			oldKey = newKey;
+		}
+		changedKey = false;
 	}
 
 	void OnGUI () {
