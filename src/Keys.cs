@@ -353,7 +353,7 @@ public class Keys {
 			return false;
 		if (Level.dialogPaused && key != KeyEnum.jump)
 			return false;
-		if (Level.instance.isCountDown)
+		if (Level.instance != null && Level.instance.isCountDown)
 			return false;
 		if (!KeyPressed(key))
 			return false;
