@@ -319,9 +319,11 @@ public class Level : MonoBehaviour
     public void Restart()
     {
         // Both state changes fire before the scene reloads, and the resume request is not
-        // processed by Update before the load.
+        // processed by Update before the load, so the time scale and key pause are reset here.
         state = LevelState.restarting;
         SetPause(false);
+        Time.timeScale = 1;
+        Keys.paused = false;
         state = LevelState.doneRestarting;
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
