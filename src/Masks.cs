@@ -22,8 +22,8 @@ public class Masks
 	}
 	
 	/// <summary>
-	/// Needs at least two arguments; with exactly one it throws on index 1. This returns true only
-	/// when both masks are equal.
+	/// Needs at least two arguments; with exactly one it throws on index 1. This returns true
+	/// when the first mask contains every bit of the second.
 	/// </summary>
 	public static bool MaskContainsAll(params object[] maskAndFlag)
 	{
@@ -31,7 +31,7 @@ public class Masks
 		{
 			return false;
 		}
-		return (((int)maskAndFlag[0] ^ (int)maskAndFlag[1]) == 0);
+		return (((int)maskAndFlag[0] & (int)maskAndFlag[1]) == (int)maskAndFlag[1]);
 	}
 
 	//A submask is covered by a mask if all bits in the submask exist in the mask
