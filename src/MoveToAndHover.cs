@@ -29,8 +29,8 @@ public class MoveToAndHover : MonoBehaviour
         while (Application.isPlaying)
         {
             // Lerps toward a sine/cosine point around posToMoveTo, easing at about 5 per second;
-            // the z offset uses the current z, so z drifts from posToMoveTo.
-            transform.localPosition = Vector3.Lerp(transform.localPosition, posToMoveTo + new Vector3(Mathf.Sin(hoverSpeedX * Time.time + randomizerX) *maxHoverDist, Mathf.Cos(hoverSpeedY * Time.time+ randomizerY) *maxHoverDist, transform.localPosition.z), 5 *Time.deltaTime);
+            // the z offset is zero, so z settles at posToMoveTo.
+            transform.localPosition = Vector3.Lerp(transform.localPosition, posToMoveTo + new Vector3(Mathf.Sin(hoverSpeedX * Time.time + randomizerX) *maxHoverDist, Mathf.Cos(hoverSpeedY * Time.time+ randomizerY) *maxHoverDist, 0f), 5 *Time.deltaTime);
             yield return new WaitForEndOfFrame();
         }
     }
