@@ -20,9 +20,8 @@ public class MovingPlatform : MonoBehaviour {
     // FixedUpdate is called once per physics frame
     void FixedUpdate()
     {
-        // direction is taken as world space and converted to local space.
-        Vector3 localDir = transform.InverseTransformDirection(direction);
-        transform.position = initialPosition + amplitdue * localDir * Mathf.Sin(speed * Time.time);
+        // direction is taken as world space and applied directly to the world position.
+        transform.position = initialPosition + amplitdue * direction * Mathf.Sin(speed * Time.time);
     }
 
     void OnCollisionEnter(Collision collision)
