@@ -82,8 +82,9 @@ public class MusicAudioTrack{
 			if(volumeFadeElapsed <= volumeFadeDuration && 
 				volume >= 0 && volume <= MusicAudioBlender.instance.overallVolumeRange[1]){
 				// The volume setter writes the faded value straight to the source, so the
-				// MusicVolume scaling applied in Init is not applied here.
+				// MusicVolume scaling from Init is applied again afterwards.
 				volume = Mathf.Lerp(volumeFadeStart,volumeFadeTarget,volumeFadeElapsed/volumeFadeDuration);
+				source.volume = volume * MusicAudioBlender.instance.overallVolumeRange[1];
 				volumeFadeElapsed += Time.deltaTime;
 			}else{
 				volumeFadeElapsed = -1;
@@ -309,6 +310,9 @@ public class MusicAudioBlender : MonoBehaviour {
 		// over time.
 		for(float f = 0; f <=1.0f; f+= Time.deltaTime){
 			instance.audio.volume = Mathf.Lerp(1.0f,0.0f,f);
+		}
+		foreach(MusicAudioTrack track in instance.tracks){
+			track.FadeVolumeTo(1.0f, 0f);
 		}
 	}
 	

@@ -39,10 +39,11 @@ public class Job28AudioTests : GameTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
-    // The blender reads the 0-100 music volume: it scales a track's start volume and caps fades.
+    // The blender reads the 0-100 music volume: it scales a track's start volume and its fades,
+    // which it also caps.
     [Theory]
     [InlineData(100, 0.8f, 1f)]
-    [InlineData(50, 0.4f, 0.5f)]
+    [InlineData(50, 0.4f, 0.25f)]
     public void The_blender_follows_the_music_volume_setting(int musicVolume, float calmStart, float dangerEnd)
     {
         Settings(musicVolume, 100);
@@ -52,7 +53,7 @@ public class Job28AudioTests : GameTest
 
         MusicAudioBlender.SetWeightBlend("danger", 1f);
         PlayerLoop.RunFor(0.5f);
-        Assert.InRange(blender.tracks[1].source.volume, 0.45f, Mathf.Min(0.55f, dangerEnd + 0.02f));
+        Assert.InRange(blender.tracks[1].source.volume, 0.45f * musicVolume / 100f, 0.55f * musicVolume / 100f);
         PlayerLoop.RunFor(0.7f);
         Assert.InRange(blender.tracks[1].source.volume, dangerEnd - 0.02f, dangerEnd + 0.02f);
 
