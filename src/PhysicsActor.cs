@@ -147,7 +147,7 @@ public class PhysicsActor : Actor
 			rigidbody.constraints = rigidbody.constraints | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
         } else {
 			// Z position is always frozen, keeping bodies on the 2D plane.
-			rigidbody.constraints = rigidbody.constraints | RigidbodyConstraints.FreezePositionZ;
+			rigidbody.constraints = (rigidbody.constraints & ~(RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY)) | RigidbodyConstraints.FreezePositionZ;
 			
             //Add type-specific forces where and how EXACTLY they are specified:
             if ( addImpulse ){	//Add a little “oomph!” to things... neat.
