@@ -168,6 +168,7 @@ public class PhysicsHazard : CollCounter, IDamageable, ISpawnable
         deathTime = -1;
         lastBlinkTime = -1;
         deSpawnBlinkStartTime = -1;
+        meshRender.enabled = true;
 
 
         if (spriteAnimator.Playing)
@@ -224,14 +225,17 @@ public class PhysicsHazard : CollCounter, IDamageable, ISpawnable
             {
                 if (lastBlinkTime < 0 || Time.time - lastBlinkTime >= deSpawnBlinkFreq)
                 {
-                    // Toggles rather than sets, so the renderer can be left off; nothing in Spawn
-                    // turns meshRender back on.
+                    // Toggles rather than sets, so the renderer can be left off; Spawn turns
+                    // meshRender back on.
                     meshRender.enabled = !meshRender.enabled;
                     lastBlinkTime = Time.time;
                 }
             }
             else
+            {
+                deSpawnBlinkStartTime = -1;
                 spawnPoint.DeSpawnObject(gameObject);
+            }
         }
     }
 
@@ -275,7 +279,7 @@ public class PhysicsHazard : CollCounter, IDamageable, ISpawnable
             if (success)
             {
                 if (hitAnimName != string.Empty)
-                    spriteAnimator.Play();
+                    spriteAnimator.Play(hitAnimName);
 
                 // Health is reduced only when the hit actually lands, not when the cooldown blocks
                 // it.
