@@ -146,20 +146,6 @@ public class PileDriverAttack : Attack{
 			
 			
 			
-			// grabbedActor here is the previous target, or null on the first check.
-			if( grabbedActor as Enemy ){
-				var enemy = grabbedActor as Enemy;
-				
-				if( enemy.isBoss ){
-					return false;
-				}
-				
-				if( enemy.grounded ){
-					return false;
-				}
-			}
-
-			
 			grabbedActor = null;
 			Character victim = null;
 			// The last eligible character in the hit list wins.
@@ -175,6 +161,19 @@ public class PileDriverAttack : Attack{
 							t.health > 0){
 						victim = t;
 					}
+				}
+			}
+			
+			// victim here is the chosen target, or null when none was found.
+			if( victim as Enemy ){
+				var enemy = victim as Enemy;
+				
+				if( enemy.isBoss ){
+					return false;
+				}
+				
+				if( enemy.grounded ){
+					return false;
 				}
 			}
 			
