@@ -193,10 +193,13 @@ public class Player : Character
       if ((bool) (UnityEngine.Object) Player.instance.currencyCountText)
         Player.instance.currencyCountText.text = value.ToString();
       // One-up threshold. After crossing it, the next one becomes 2 * threshold - currency + 1000:
-      // at threshold 1000 and currency 1050, the next is at 1950.
+      // at threshold 1000 and currency 1050, the next is at 1950. If that is not above currency,
+      // the next becomes currency + 1000.
       if (Player._currency < Player.instance.coinsToNextUp)
         return;
       Player.instance.coinsToNextUp += Player.instance.coinsToNextUp - Player._currency + oneUpInterval;
+      if (Player.instance.coinsToNextUp <= Player._currency)
+        Player.instance.coinsToNextUp = Player._currency + oneUpInterval;
       ++Player.instance.lives;
       Player.instance.PlayIndicatorAnimation();
     }

@@ -57,6 +57,25 @@ public class Job22PickupsTests : GameTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
+    // A gain far past the one-up threshold gives one life; a later small loss gives none.
+    [Fact]
+    public void A_big_coin_gain_gives_one_life_and_a_later_loss_none()
+    {
+        CurrencyPickup coin = Prefab<CurrencyPickup>("Coin");
+        coin.currency = 2000;
+        Player player = Scenes.PickupLevel(Set("ComboCoin-Small", coin, 1));
+        Trigger chest = Spawner(new Vector3(0f, 0.5f, 0f), new PickupSpawn { pickupName = "ComboCoin-Small", numToSpawn = 1, spawnRadius = 0f, useGravity = false });
+        PlayerLoop.Run(2);
+        int lives = player.lives;
+
+        chest.Touch();
+        PlayerLoop.Run(5);
+        Assert.Equal(2000, Player.currency);
+        Assert.Equal(lives + 1, player.lives);
+        Player.currency -= 10;
+        Assert.Equal(lives + 1, player.lives);
+    }
+
     [Fact]
     public void Breakdowns_take_the_largest_pickups_first_and_a_pool_hands_out_only_its_copies()
     {
