@@ -41,8 +41,16 @@ public class ResettingObject : MonoBehaviour, IResetable
 	{
 		if(resetByStruggleDeath)
 		{
-			// Player.instance must exist by this Start; the handler is never removed.
+			// Player.instance must exist by this Start; the handler is removed in OnDestroy.
 			Player.instance.resetEnemies += DoReset;
+		}
+	}
+
+	void OnDestroy()
+	{
+		if(Player.instance != null)
+		{
+			Player.instance.resetEnemies -= DoReset;
 		}
 	}
 
