@@ -62,12 +62,12 @@ public class RopeSpriteSegmented : MonoBehaviour, ICacheable
         // Number of whole sprite widths that fit, e.g. distance 5.5 and width 2 gives 2.75 and so
         // 2 repeats.
         targetCount = mag / width;
-        whole = (int)targetCount;
+        whole = Mathf.Max(1, (int)targetCount);
 
         //set repeats
         repeater.SetRepeats(whole);
         // Stretches the repeats to fill the distance: 5.5 / (2 * 2) is 1.375. When the distance is
-        // under one width, whole is 0 and the scale divides by zero.
+        // under one width, a single repeat is shrunk to fit.
         float scale = mag / (whole * width);
         transform.localScale = new Vector3(scale, transform.localScale.y, transform.localScale.z);
     }
