@@ -99,9 +99,9 @@ public class ScreenAnchor : MonoBehaviour {
 			
 			desiredScaleVector.z = 1;
 
-			// The overlap factor scales the whole fit; the default 0.05 shrinks it to 5%, not a
+			// The overlap factor enlarges the fit by a small fraction, so the default 0.05 gives a
 			// small margin past the edges.
-			transform.localScale = desiredScaleVector * overlap;
+			transform.localScale = desiredScaleVector * (1 + overlap);
 			
 		}
 	}
