@@ -30,6 +30,8 @@ public class SlidingDoor : Actor, IResetable
 
     private int openTriggerCount = 0;
     private int closeTriggerCount = 0;
+    private HashSet<Trigger> openedBy = new HashSet<Trigger>();
+    private HashSet<Trigger> closedBy = new HashSet<Trigger>();
 
     [SerializeField]
      private AudioClip openSound;
@@ -141,11 +143,12 @@ public class SlidingDoor : Actor, IResetable
 
         if (t.state == openingTriggerLinkMap[t].triggerState)
         {
-            // The count only rises, so with requireAllTriggers repeated touches of one trigger can
-            // also reach the total.
-            openTriggerCount++;
+            // The count is the number of different opening triggers fired since the door last opened.
+            openedBy.Add(t);
+            openTriggerCount = openedBy.Count;
             if (!requireAllTriggers || openTriggerCount >= openingTriggers.Count)
             {
+                openedBy.Clear();
                 // Already moving or open is left alone, so the sound does not replay.
                 if (state != DoorState.open && state != DoorState.opening)
                 {
@@ -160,9 +163,11 @@ public class SlidingDoor : Actor, IResetable
     {
         if (t.state == closingTriggerLinkMap[t].triggerState)
         {
-            closeTriggerCount++;
+            closedBy.Add(t);
+            closeTriggerCount = closedBy.Count;
             if (!requireAllTriggers || closeTriggerCount >= closingTriggers.Count)
             {
+                closedBy.Clear();
                 if (state != DoorState.closed && state != DoorState.closing)
                 {
                     state = DoorState.closing;
