@@ -27,7 +27,7 @@ public class SmashAttack : Attack
 	{
 		base.Start();
 		
-		if (attacker.oldAbil.charStates == (int)CharState.charge)
+		if (attacker.oldAbil != null && attacker.oldAbil.charStates == (int)CharState.charge)
 		{
 			Charge charge = attacker.oldAbil as Charge;
 			modByCharge = charge.GetChargeMod();
