@@ -294,7 +294,7 @@ public struct SpriteAnimator
             else
             {
                 int nextFrame = currentFrame + playDirection;
-                if (nextFrame >= animFrames.Length - 1)
+                if (nextFrame >= animFrames.Length - 1 || (stopAtFrame != 0 && nextFrame >= stopAtFrame))
                 {
                     _finished = true;
                 }
@@ -305,7 +305,7 @@ public struct SpriteAnimator
                         nextFrame = animFrames.Length - 1;
                 }
                 else
-                    nextFrame = Mathf.Clamp(nextFrame, 0, animFrames.Length - 1);
+                    nextFrame = Mathf.Clamp(nextFrame, 0, stopAtFrame != 0 ? stopAtFrame : animFrames.Length - 1);
 
                 if (SpriteManager.SetSpriteFrame(sheetIndex, spriteIndex, animFrames[nextFrame]))
                 {
@@ -419,6 +419,7 @@ public struct SpriteAnimator
     /// </summary>
     public void Stop(){
         _isPlaying = false;
+        _isPaused = false;
         if (SpriteManager.SetSpriteFrame(sheetIndex, spriteIndex, animFrames[0]))
         {
             _currentFrame = 0;
