@@ -113,9 +113,9 @@ public class SpriteModifier
     {
         for (int i = 0; i < spriteLinks.Count; i++)
         {
-            // Matches only the first link whose sprite is this object; links are never cleared of
-            // their sprite, so a released link can still match.
-            if (spriteLinks[i].sprite.gameObject == go)
+            // Matches only the first in-use link whose sprite is this object; links are never cleared
+            // of their sprite, so released links are skipped.
+            if (spriteLinks[i].inUse && spriteLinks[i].sprite.gameObject == go)
             {
                 UnLinkSprite(i);
 
@@ -134,6 +134,9 @@ public class SpriteModifier
     public void UnLinkSprite(int index)
     {
         SpriteModifierLink link = spriteLinks[index];
+
+        if (!link.inUse)
+            return;
 
         if (resetToInitialOnEnd)
         {
@@ -162,7 +165,7 @@ public class SpriteModifier
     {
         for (int i = 0; i < spriteLinks.Count; i++)
         {
-            if (spriteLinks[i].sprite.gameObject == go)
+            if (spriteLinks[i].inUse && spriteLinks[i].sprite.gameObject == go)
             {
                 PlaySprite(i);
                 break;
@@ -216,7 +219,7 @@ public class SpriteModifier
     {
         for (int i = 0; i < spriteLinks.Count; i++)
         {
-            if (spriteLinks[i].sprite.gameObject == go)
+            if (spriteLinks[i].inUse && spriteLinks[i].sprite.gameObject == go)
             {
                 StopSprite(i);
                 break;
@@ -304,10 +307,10 @@ public class SpriteModifier
                 // A new array each frame because Mesh.colors takes a copy of the assigned array.
                 Color[] newColors = new Color[4];
 
-                newColors[link.topLeftI] = Color.Lerp(link.initColors[link.topLeftI], colors[link.topLeftI], perc);
-                newColors[link.bottomLeftI] = Color.Lerp(link.initColors[link.bottomLeftI], colors[link.bottomLeftI], perc);
-                newColors[link.bottomRightI] = Color.Lerp(link.initColors[link.bottomRightI], colors[link.bottomRightI], perc);
-                newColors[link.topRightI] = Color.Lerp(link.initColors[link.topRightI], colors[link.topRightI], perc);
+                newColors[link.topLeftI] = Color.Lerp(link.initColors[link.topLeftI], colors[0], perc);
+                newColors[link.bottomLeftI] = Color.Lerp(link.initColors[link.bottomLeftI], colors[1], perc);
+                newColors[link.bottomRightI] = Color.Lerp(link.initColors[link.bottomRightI], colors[2], perc);
+                newColors[link.topRightI] = Color.Lerp(link.initColors[link.topRightI], colors[3], perc);
 
                 link.mesh.colors = newColors;
             }
@@ -317,10 +320,10 @@ public class SpriteModifier
                 float perc = uv2Curve.Evaluate(time);
                 Vector2[] newUv2s = new Vector2[4];
 
-                newUv2s[link.topLeftI] = Vector2.Lerp(link.initUv2s[link.topLeftI], uv2s[link.topLeftI], perc);
-                newUv2s[link.bottomLeftI] = Vector2.Lerp(link.initUv2s[link.bottomLeftI], uv2s[link.bottomLeftI], perc);
-                newUv2s[link.bottomRightI] = Vector2.Lerp(link.initUv2s[link.bottomRightI], uv2s[link.bottomRightI], perc);
-                newUv2s[link.topRightI] = Vector2.Lerp(link.initUv2s[link.topRightI], uv2s[link.topRightI], perc);
+                newUv2s[link.topLeftI] = Vector2.Lerp(link.initUv2s[link.topLeftI], uv2s[0], perc);
+                newUv2s[link.bottomLeftI] = Vector2.Lerp(link.initUv2s[link.bottomLeftI], uv2s[1], perc);
+                newUv2s[link.bottomRightI] = Vector2.Lerp(link.initUv2s[link.bottomRightI], uv2s[2], perc);
+                newUv2s[link.topRightI] = Vector2.Lerp(link.initUv2s[link.topRightI], uv2s[3], perc);
 
                 link.mesh.uv2 = newUv2s;
             }
