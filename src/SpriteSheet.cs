@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -111,10 +112,10 @@ public class SpriteSheet : MonoBehaviour
         frame.uv1 = new Vector2((frame.pixelArea.xMin) / tex.width, 1 - (frame.pixelArea.yMax) / tex.height);
         frame.uv2 = new Vector2((frame.pixelArea.xMax) / tex.width, 1 - (frame.pixelArea.yMax) / tex.height);
         frame.uv3 = new Vector2((frame.pixelArea.xMax) / tex.width, 1 - (frame.pixelArea.yMin) / tex.height);
-        frame.frameScale = float.Parse(frameList[idx].ChildNodes[3].InnerText);
-        frame.timeScale = float.Parse(frameList[idx].ChildNodes[4].InnerText);
+        frame.frameScale = float.Parse(frameList[idx].ChildNodes[3].InnerText, CultureInfo.InvariantCulture);
+        frame.timeScale = float.Parse(frameList[idx].ChildNodes[4].InnerText, CultureInfo.InvariantCulture);
         pixVals = frameList[idx].ChildNodes[5].InnerText.Split(space);
-        frame.frameOffset = new Vector3(float.Parse(pixVals[0]), float.Parse(pixVals[1]), float.Parse(pixVals[2]));
+        frame.frameOffset = new Vector3(float.Parse(pixVals[0], CultureInfo.InvariantCulture), float.Parse(pixVals[1], CultureInfo.InvariantCulture), float.Parse(pixVals[2], CultureInfo.InvariantCulture));
         frames[idx] = frame;
         // Frames that share a name form one animation, in the order they appear in the XML.
         if (tempFrames.ContainsKey(frame.name))
@@ -205,6 +206,11 @@ public class SpriteSheet : MonoBehaviour
       if (verts == null || verts.Length < 4)
       {
         Debug.Log("there is an active sprite, but no buffers for it, rebuilding active sprites...");
+        for (int i = 0; i < sprites.Length; i++)
+        {
+          sprites[i].componentStartIndex = -1;
+          sprites[i].triStartIndex = -1;
+        }
         for (int i = 0; i < sprites.Length; i++)
         {
           if (sprites[i].inUse)
@@ -634,7 +640,7 @@ public class SpriteSheet : MonoBehaviour
     bool flipY = sprites[spriteIndex].flipY;
     // Inactive sprites skip the transform and bounds update, so their last bounds stay as they
     // were.
-    if (sprites[spriteIndex].isActive)
+    if (sprites[spriteIndex].isActive && sprites[spriteIndex].client != null)
     {
       Matrix4x4 client = sprites[spriteIndex].client.localToWorldMatrix;
       Vector3 offset = sprites[spriteIndex].meshOffset;
