@@ -198,10 +198,8 @@ public class Swipe {
 			//Check for terminating condition
 			if (Swipe.drawing) {
 				if (Keys.KeyUp(Keys.KeyEnum.mouseLeft) || Keys.KeyUp(Keys.KeyEnum.mouseRight)) {
-					// A release closer than tol to the press point leaves drawing true.
-					if ((Input.mousePosition - Swipe.downPoint).magnitude >= Swipe.tol) {
-						Swipe.FinishSwipe();
-					}
+					// A release at the press point still ends the swipe, with no new direction matched.
+					Swipe.FinishSwipe();
 				}
 			}
 #region Update_Swipe
@@ -226,7 +224,9 @@ public class Swipe {
 
 					swipeHelper.transform.localPosition = Swipe.tempNorm * initSwipeHelperDist;
 					// The clamp keeps frac 1 on the last frame instead of one past the end.
-					SpriteManager.SetSpriteFrame(swipeHelperSheetIndex, swipeHelperSpriteIndex, swipeHelperAnimFrames[Mathf.Clamp((int)(swipeHelperAnimFrames.Length * frac), 0, swipeHelperAnimFrames.Length-1)]);
+					if (swipeHelperAnimFrames != null) {
+						SpriteManager.SetSpriteFrame(swipeHelperSheetIndex, swipeHelperSpriteIndex, swipeHelperAnimFrames[Mathf.Clamp((int)(swipeHelperAnimFrames.Length * frac), 0, swipeHelperAnimFrames.Length-1)]);
+					}
 				}
 			}
 			else {
