@@ -70,7 +70,7 @@ public class TestStrobe : Actor {
 			}
 			
 			
-			if (orig) { orig = false; }
+			orig = !orig;
 		}
 		else {
 			// Divides by half the period, so the value reaches 1 halfway through and goes past 1
@@ -81,8 +81,9 @@ public class TestStrobe : Actor {
 				Vector2 currFlashUV = (orig) ? flashToUV2 : origUV2;
 				sprite.color = Color.Lerp(origColor, currFlash, lerpVal);
 				for (int i = 0; i < mesh.uv2.Length; i++) {
-					mesh.uv2[i] = currFlashUV;
+					currentUV2s[i] = currFlashUV;
 				}
+				mesh.uv2 = currentUV2s;
 			} else {
 				currentColors[0] = Color.Lerp(origColors[0], origColors[1], lerpVal);
 				currentColors[1] = Color.Lerp(origColors[1], origColors[2], lerpVal);
