@@ -248,8 +248,7 @@ public class Throwable : PhysicsActor, IDamageable
                                 }
                             }
                             // Only the first eligible actor gets hit; deactivation returns the
-                            // object to the pool, and later colliders in the loop can still be
-                            // checked because the loop keeps running.
+                            // object to the pool, and the loop stops after this hit.
                             SetActive(false);
                             clearVelFirst = true;
                             // Recoil at half of hitSpeed, pointing away from the victim.
@@ -270,6 +269,7 @@ public class Throwable : PhysicsActor, IDamageable
                                 EffectManager.FireEffect(hitEffectName, closestP, Vector3.one, Quaternion.Euler(0, 0, Mathf.Atan2(toClosestP.normalized.y, toClosestP.normalized.x) * Mathf.Rad2Deg));
                             }
                             AudioManager.PlaySound(hitSound, transform.position);
+                            break;
                         }
                     }
                 }
@@ -307,13 +307,13 @@ public class Throwable : PhysicsActor, IDamageable
     }
 
     /// <summary>
-    /// A player hit deactivates the object first, then resets the bounces and restarts the hit
+    /// A player hit reactivates the object first, then resets the bounces and restarts the hit
     /// timer; only smash hits re-arm it as a weapon.
     /// </summary>
     public virtual void TakeHit(HitInfo info)
     {
         if (info.attacker is Player)
-            SetActive(false);
+            SetActive(true);
         _hitsTaken++;
         health -= info.damage;
         AddForce(info.forceMode, info.forceVect);
