@@ -51,9 +51,10 @@ public class TimedTriggerZone : Trigger {
             }
             else
             {
-                // Leaving early resets the countdown, but started stays true so counting goes on
+                // Leaving early resets the countdown and stops counting
                 // while outside.
                 timeLeft = timeToShow;
+                started = false;
             }
         }
     }
