@@ -75,7 +75,7 @@ public class TimerText : MonoBehaviour, IResetable
             checkTriggered = true;
             // Each coin drop adds 10 seconds of bonus; actualTimeLeft works out to drops*10 -
             // elapsed, e.g. 3 drops after 12 s gives 18.
-            int timeBonus = Level.levelTime + coinDrops.Count * 10;
+            int timeBonus = coinDrops.Count * 10;
             int timeLeft = Level.levelTime - (int)time;
             int actualTimeLeft = (timeBonus + timeLeft) - Level.levelTime;
 
