@@ -69,8 +69,9 @@ public class TrackClient : Actor, IResetable {
 	public override void Update() {
 		if (moving) {
 			// A node counts as reached once the distance covered meets or passes the segment
-			// length, so the client can stop slightly past the node's position.
+			// length, and the client is then placed on the node's position.
 			if (distTraveled >= distToTravel) {
+				transform.position = currentConnection.toNode.transform.position;
 				if (OnTrackNodeReached != null) {
 					OnTrackNodeReached(currentConnection.toNode); //run the event!
                 }
@@ -83,9 +84,8 @@ public class TrackClient : Actor, IResetable {
 					distToTravel = currentConnection.vectFromTo.magnitude;
 				} else { //The end of the path
 					if (OnLastNodeReached != null) {
-						// The listener receives currentNode before it moves to the final node, so
-						// the value passed is the previous node.
-						OnLastNodeReached(currentNode);	//run the event!						
+						// The listener receives the final node reached.
+						OnLastNodeReached(currentConnection.toNode);	//run the event!						
 					}
 
                     _currentNode = currentConnection.toNode;
@@ -127,9 +127,16 @@ public class TrackClient : Actor, IResetable {
 			return;
 		}
 		
-		// The path starts from currentNode, meaning the last node reached, even when a move to a
-		// different target is in progress.
-		List<TrackNodeConnection> newPath = track.FindPath(currentNode, track.nodes[node]);
+		// The path starts from currentNode, meaning the last node reached; when a move is in
+		// progress, the segment under way is finished first and the path continues from its end.
+		List<TrackNodeConnection> newPath;
+		if (moving) {
+			newPath = track.FindPath(currentConnection.toNode, track.nodes[node]);
+			if (newPath != null)
+				newPath.Insert(0, currentConnection);
+		} else {
+			newPath = track.FindPath(currentNode, track.nodes[node]);
+		}
 		if (newPath != null && newPath.Count > 0) {
 			
 			Debug.Log(this + " moving from " + currentNode.uuid + " to " + node);
@@ -138,14 +145,11 @@ public class TrackClient : Actor, IResetable {
 			totalSteps = path.Count;
 			currentStep = 0;
 			currentConnection = path[0];
-			if (moving) {
-				// When a move is already under way, only the distance left on the old segment is
-				// kept, while the client turns to follow the new first connection.
-				distToTravel = distToTravel - distTraveled;
-			} else {
+			// When a move is already under way, the segment in progress keeps its distances.
+			if (!moving) {
 				distToTravel = currentConnection.vectFromTo.magnitude;
+				distTraveled = 0;
 			}
-			distTraveled = 0;
 			_moving = true;
 			
 		    if (audio != null && movingSound != null) {
