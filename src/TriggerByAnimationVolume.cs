@@ -29,7 +29,7 @@ public class TriggerByAnimationVolume : MonoBehaviour
                     Destroy(this);
             }
 
-            else if (enemyTrigger)
+            else if (enemyTrigger && _thePlayer == null)
             {
                 for (int i = 0; i < animationObjects.Length; i++)
                 {
