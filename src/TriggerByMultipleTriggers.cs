@@ -41,9 +41,8 @@ public class TriggerByMultipleTriggers: Trigger
 			{
 				numTriggered++;
 				
-				// Each further touch at or above the requirement starts another delayed Touch, so
-				// several can fire.
-				if (numTriggered >= numTriggersRequired)
+				// Only the touch that reaches the requirement starts a delayed Touch.
+				if (numTriggered == numTriggersRequired)
 				{
 					StartCoroutine(DelayTouched());
 				}
@@ -71,6 +70,9 @@ public class TriggerByMultipleTriggers: Trigger
 	IEnumerator DelayTouched()
 	{
 		yield return new WaitForSeconds(delay);
-		Touch();
+		if (numTriggered >= numTriggersRequired)
+		{
+			Touch();
+		}
 	}
 }
