@@ -49,9 +49,9 @@ public class TriggerBySpawn: Trigger
 	
 	void ObjectSpawnHandler(GameObject go)
 	{
-		// Later spawns are ignored while touching, but a spawn during a pending countdown restarts
-		// it with the newer time and instigator.
-		if (isActive && state!=TriggerState.touching)
+		// Later spawns are ignored while touching, and a spawn during a pending countdown does not
+		// restart it; the first time and instigator are kept.
+		if (isActive && state!=TriggerState.touching && spawnTime<0)
 		{
 			_instigator = go;
 			spawnTime = Time.time;
