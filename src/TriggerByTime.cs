@@ -20,6 +20,8 @@ public class TriggerByTime: Trigger
 	
 	protected float timeToNextTrigger;
 	
+	private System.Random rng;
+	
 	public TriggerByTime()
 	{
 	}
@@ -28,10 +30,9 @@ public class TriggerByTime: Trigger
 	{
 		if (useRandomRange)
 		{
-			// Reseeding with the same value before every draw makes each interval identical, and
-			// it also resets Unity's global random state used elsewhere.
-			UnityEngine.Random.InitState(randomSeed);
-			timeToNextTrigger = UnityEngine.Random.Range(timeRangeBetweenTriggers[0], timeRangeBetweenTriggers[1]);
+			// A private generator is seeded once, so intervals vary and Unity's global random state is untouched.
+			if (rng == null) rng = new System.Random(randomSeed);
+			timeToNextTrigger = timeRangeBetweenTriggers[0] + (float)rng.NextDouble() * (timeRangeBetweenTriggers[1] - timeRangeBetweenTriggers[0]);
 		}
 		else
 		{
