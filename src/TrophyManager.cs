@@ -108,7 +108,7 @@ public class TrophyManager : MonoBehaviour {
 			}
 			yield return new WaitForSeconds(timeBetweenTrophy);
 		}
-		while(!statsManager.isDone()){
+		while(statsManager != null && !statsManager.isDone()){
 			if(willStop){
 				SkipAnimation();
 				break;
@@ -176,7 +176,8 @@ public class TrophyManager : MonoBehaviour {
 	void SkipAnimation(){
 		Debug.Log("Skipped");
 		isAnimating=false;
-		statsManager.Skip();
+		if (statsManager != null)
+			statsManager.Skip();
 		Vector3 scale = new Vector3(1f, 1f, 1f);
 		// Skipping cancels the tweens and sets each earned medal to its final sprite and scale at
 		// once.
@@ -228,8 +229,10 @@ public class TrophyManager : MonoBehaviour {
 		if (!willStop && !AutoFade.Fading) {
 			if (Keys.KeyDown (Keys.KeyEnum.back) || Keys.KeyDown(Keys.KeyEnum.accept)) {
 				willStop=true;
-				statsManager.isSkipping = true;
-				statsManager.Skip();
+				if (statsManager != null) {
+					statsManager.isSkipping = true;
+					statsManager.Skip();
+				}
 			}
 		}
 	}
