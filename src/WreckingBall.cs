@@ -83,9 +83,14 @@ public class WreckingBall : PhysicsHazard
             // from the spawn pose set by base.Spawn.
             gameObject.SetActive(false);
 
-            FixedJoint restore = gameObject.AddComponent<FixedJoint>();
-            restore.connectedBody = fixedJointOther;
-            fixedJoint = restore;
+            // A joint of another kind was never removed by BreakOff, so it is kept as it is.
+            Joint current = GetComponent<Joint>();
+            if (current == null || current is FixedJoint)
+            {
+                FixedJoint restore = gameObject.AddComponent<FixedJoint>();
+                restore.connectedBody = fixedJointOther;
+                fixedJoint = restore;
+            }
 
             gameObject.SetActive(true);
 
