@@ -88,12 +88,15 @@ public class cameraEffectAdditions : MonoBehaviour {
 		{
 				ParticleSystem chosen = ennHitEffList[0];
 				ennHitEffList.RemoveAt(0);
-				// The effect is reparented to the target and never detached, so it goes with the
-				// target until it is reused.
+				// The effect is reparented to the target and detached again when it returns to the
+				// pool.
 				chosen.transform.parent = _enn;
 				chosen.transform.localPosition = new Vector3(0,1,0);
 				chosen.Play();
 				yield return new WaitForSeconds(0.3f);
+				if(chosen == null)
+					chosen = (Instantiate(stickerHitEnnEffect.gameObject) as GameObject).GetComponent<ParticleSystem>();
+				chosen.transform.parent = null;
 				ennHitEffList.Add(chosen);
 		}
 		yield return new WaitForEndOfFrame();
@@ -112,6 +115,9 @@ public class cameraEffectAdditions : MonoBehaviour {
 				chosen.transform.localPosition = new Vector3(1,3,0);
 				chosen.Play();
 				yield return new WaitForSeconds(0.3f);
+				if(chosen == null)
+					chosen = (Instantiate(preStickerHitEff.gameObject) as GameObject).GetComponent<ParticleSystem>();
+				chosen.transform.parent = null;
 				preEnnHitEffList.Add(chosen);
 		}
 		yield return new WaitForEndOfFrame();
