@@ -197,12 +197,12 @@ public class newMapManager : MonoBehaviour{
                 btn.breakParticle.Play();
             }
 
-            LeanTween.move(Camera.main.gameObject, new Vector3(2, 0.5f, 0), 0.2f);
+            LeanTween.move(Camera.main.gameObject, new Vector3(2, 0.5f, 0), 0.2f).setEase(LeanTweenType.punch);
             LeanTween.moveLocalX(btn.gameObject, 0.1f, 0.15f).setEase(LeanTweenType.punch);
             LeanTween.scaleX(btn.gameObject, 0.4f, 0.2f).setEase(LeanTweenType.punch);
 
             yield return new WaitForSeconds(0.2f);
-            LeanTween.move(Camera.main.gameObject, new Vector3(2, 0.5f, 0), 0.2f);
+            LeanTween.move(Camera.main.gameObject, new Vector3(2, 0.5f, 0), 0.2f).setEase(LeanTweenType.punch);
             LeanTween.moveLocalX(btn.gameObject, 0.2f, 0.2f).setEase(LeanTweenType.punch);
             LeanTween.scaleX(btn.gameObject, 0.8f, 0.3f).setEase(LeanTweenType.punch);
 
@@ -326,6 +326,7 @@ public class newMapManager : MonoBehaviour{
             LeanTween.moveY(_icons[x].gameObject, 0f, 0.6f).setEase(LeanTweenType.easeOutExpo).setDelay(curDelay);
             curDelay += 0.1f;
 		}
+		lvlSelected = menuSelection.getSelectedIndex ();
 		menuSelection.menuButtons = _icons;
         _icons[0].transform.position = new Vector3(22, 0, -1);
 
@@ -353,7 +354,6 @@ public class newMapManager : MonoBehaviour{
 
 		yield return new WaitForSeconds (0.3f);
 
-		lvlSelected = menuSelection.getSelectedIndex ();
 		taskFlow = menuSelection.menuButtons [menuSelection.menuButtons.Count - 1].GetComponent<menuFlowDirection> ();
 
 		menuSelection.UnhighlightExceptForButtonAndAnimate (menuSelection.menuButtons [0]);
