@@ -40,6 +40,12 @@ public class stickerStoreBtnEquip : GUIButton
         }
         if (saveName == "StrugglePerk2" && SteamPlayerPrefs.GetString("StrugglePerk1", string.Empty) == manager.curPerk)
         {
+            // Slot 1's perk can't move to an empty slot 2, which would leave slot 1 empty.
+            if (manager.curPerk != string.Empty && SteamPlayerPrefs.GetString("StrugglePerk2", string.Empty) == string.Empty)
+            {
+                AudioManager.PlaySound(notEquipped, transform.position);
+                return;
+            }
             SteamPlayerPrefs.SetString("StrugglePerk1", SteamPlayerPrefs.GetString("StrugglePerk2", string.Empty));
             SaveManager.updateSelection();
             otherPerk.setSpriteBox("AbilitySticker" + SteamPlayerPrefs.GetString("StrugglePerk2", string.Empty));
