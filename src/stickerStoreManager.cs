@@ -80,8 +80,12 @@ public class stickerStoreManager : MonoBehaviour
 				perkSelection.menuButtons = new List<GUIButton>();
 				foreach(combostorePerkButton perkBtn in perksButton)
 				{
-					// inSelectionList keeps a button from being added twice if the list is rebuilt
-					// through redoSelection.
+					perkBtn.inSelectionList = false;
+				}
+				foreach(combostorePerkButton perkBtn in perksButton)
+				{
+					// inSelectionList marks a button as listed; the flags are cleared above because
+					// the lists start empty each time they are rebuilt through redoSelection.
 					if(perkBtn.unlocked && !perkBtn.inSelectionList)
 					{
 						perkBtn.inSelectionList = true;
