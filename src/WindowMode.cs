@@ -1,6 +1,6 @@
 /// <summary>
-/// Stored as an int under "windowMode"; GraphicsSetting passes (value == 1) to Screen.SetResolution
-/// as its fullscreen flag, so FULLSCREEN is 1.
+/// Stored as an int under "windowMode"; GraphicsSetting passes (value == FULLSCREEN) to
+/// Screen.SetResolution as its fullscreen flag.
 /// </summary>
 public enum WindowMode
 {
