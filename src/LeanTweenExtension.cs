@@ -16,32 +16,32 @@ public static class LeanTweenExtension {
                     Color cur = ((tk2dSprite)tk2dspr).color;
                     cur.a = alpha;
                     ((tk2dSprite)tk2dspr).color = cur;
-                }, (object) sprite);
+                }, sprite);
                 break;
             case TweenAction.SCALE:
                 ltdescr.setFrom(sprite.scale);
                 // Uniform scale sets x and y and keeps the sprite's own z.
                 ltdescr.setOnUpdate( (float scale, object tk2dspr) =>  {
                     ((tk2dSprite)tk2dspr).scale = new Vector3(scale, scale, sprite.scale.z);
-                }, (object) sprite);
+                }, sprite);
                 break;
             case TweenAction.SCALE_X:
                 ltdescr.setFrom(sprite.scale);
                 ltdescr.setOnUpdate( (float scale, object tk2dspr) =>  {
                     ((tk2dSprite)tk2dspr).scale = new Vector3(scale, sprite.scale.y, sprite.scale.z);
-                }, (object) sprite);
+                }, sprite);
                 break;
             case TweenAction.SCALE_Y:
                 ltdescr.setFrom(sprite.scale);
                 ltdescr.setOnUpdate( (float scale, object tk2dspr) => {
                     ((tk2dSprite)tk2dspr).scale = new Vector3(sprite.scale.x, scale, sprite.scale.z);
-                }, (object) sprite);
+                }, sprite);
                 break;
             case TweenAction.SCALE_Z:
                 ltdescr.setFrom(sprite.scale);
                 ltdescr.setOnUpdate( (float scale, object tk2dspr) => {
                     ((tk2dSprite)tk2dspr).scale = new Vector3(sprite.scale.x, sprite.scale.y, scale);
-                }, (object) sprite);
+                }, sprite);
                 break;
             default:
                 throw new UnityException("LeanTween.setSprite(): action not yet supported " + ltdescr.type);

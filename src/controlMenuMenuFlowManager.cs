@@ -34,25 +34,25 @@ public class controlMenuMenuFlowManager : MonoBehaviour
     // buttonMoveDelay rate-limits moves; the 0.8 threshold ignores small stick drift.
     if (Time.time - lastMoveTime >= buttonMoveDelay && wasOn)
     {
-      if (curFlowDirection.upOption != null && (double) Keys.GetAxisPressed("Vertical") > 0.800000011920929)
+      if (curFlowDirection.upOption != null && Keys.GetAxisPressed("Vertical") > 0.8f)
       {
         menuSel.UnhighlightExceptForButtonAndAnimate(curFlowDirection.upOption);
         curFlowDirection = curFlowDirection.upOption.GetComponent<menuFlowDirection>();
         lastMoveTime = Time.time;
       }
-      if (curFlowDirection.downOption != null && (double) Keys.GetAxisPressed("Vertical") < -0.800000011920929)
+      if (curFlowDirection.downOption != null && Keys.GetAxisPressed("Vertical") < -0.8f)
       {
         menuSel.UnhighlightExceptForButtonAndAnimate(curFlowDirection.downOption);
         curFlowDirection = curFlowDirection.downOption.GetComponent<menuFlowDirection>();
         lastMoveTime = Time.time;
       }
-      if (curFlowDirection.leftOption != null && (double) Keys.GetAxisPressed("Horizontal") < -0.800000011920929)
+      if (curFlowDirection.leftOption != null && Keys.GetAxisPressed("Horizontal") < -0.8f)
       {
         menuSel.UnhighlightExceptForButtonAndAnimate(curFlowDirection.leftOption);
         curFlowDirection = curFlowDirection.leftOption.GetComponent<menuFlowDirection>();
         lastMoveTime = Time.time;
       }
-      if (curFlowDirection.rightOption != null && (double) Keys.GetAxisPressed("Horizontal") > 0.800000011920929)
+      if (curFlowDirection.rightOption != null && Keys.GetAxisPressed("Horizontal") > 0.8f)
       {
         menuSel.UnhighlightExceptForButtonAndAnimate(curFlowDirection.rightOption);
         curFlowDirection = curFlowDirection.rightOption.GetComponent<menuFlowDirection>();

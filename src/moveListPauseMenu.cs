@@ -191,7 +191,7 @@ public class moveListPauseMenu : MonoBehaviour
   private IEnumerator hideComboHelper()
   {
     // Real-time wait, since game time may be stopped while paused.
-    yield return (object) new WaitForSecondsRealtime(0.1f);
+    yield return new WaitForSecondsRealtime(0.1f);
     this.pauseMenuMovement.menuOn = true;
   }
 
@@ -224,14 +224,14 @@ public class moveListPauseMenu : MonoBehaviour
       return;
     if (Keys.KeyDown(Keys.KeyEnum.back) || Keys.KeyDown(Keys.KeyEnum.start))
       this.hideCombo();
-    if ((double) Keys.GetAxisPressed("Vertical") > 0.100000001490116 || (double) Keys.GetAxisPressed("Vertical") < -0.100000001490116)
+    if (Keys.GetAxisPressed("Vertical") > 0.1f || Keys.GetAxisPressed("Vertical") < -0.1f)
     {
       // Pushing longer scrolls faster: speed is scrollSpeed plus scrollAccerlation times seconds
       // held, clamped to minOffset..maxOffset.
       this.goalOffsetScroll += -Keys.GetAxisPressed("Vertical") * (this.scrollSpeed + this.scrollAccerlation * (Time.realtimeSinceStartup - this.speedScroll));
-      if ((double) this.goalOffsetScroll > (double) this.maxOffset)
+      if (this.goalOffsetScroll > this.maxOffset)
         this.goalOffsetScroll = this.maxOffset;
-      if ((double) this.goalOffsetScroll < (double) this.minOffset)
+      if (this.goalOffsetScroll < this.minOffset)
         this.goalOffsetScroll = this.minOffset;
     }
     else

@@ -45,11 +45,11 @@ public class musicOptionController : MonoBehaviour
         this.firstArrow.SetActive(true);
         this.secondArrow.SetActive(false);
       }
-      if ((double) this.curCooldown <= 0.0)
+      if (this.curCooldown <= 0f)
       {
         if (this.curRow == 0)
         {
-          if ((double) Keys.GetAxisPressed("Horizontal") > 0.800000011920929)
+          if (Keys.GetAxisPressed("Horizontal") > 0.8f)
           {
             // 0.1 s cooldown gives repeat steps of one volume unit while held.
             this.curCooldown = 0.1f;
@@ -63,7 +63,7 @@ public class musicOptionController : MonoBehaviour
               AudioManager.PlaySound(this.sound, this.transform.position);
             }
           }
-          if ((double) Keys.GetAxisPressed("Horizontal") < -0.800000011920929)
+          if (Keys.GetAxisPressed("Horizontal") < -0.8f)
           {
             this.curCooldown = 0.1f;
             if (this.curValue > 0)
@@ -78,7 +78,7 @@ public class musicOptionController : MonoBehaviour
           }
         }
         // Either direction toggles mute; unmuting reloads the displayed volume from AudioManager.
-        if (this.curRow == 1 && ((double) Keys.GetAxisRaw("Horizontal") < -0.800000011920929 || (double) Keys.GetAxisRaw("Horizontal") > 0.800000011920929))
+        if (this.curRow == 1 && (Keys.GetAxisRaw("Horizontal") < -0.8f || Keys.GetAxisRaw("Horizontal") > 0.8f))
         {
           this.curCooldown = 0.1f;
           AudioManager.Instance.MuteMusic = !AudioManager.Instance.MuteMusic;
@@ -90,7 +90,7 @@ public class musicOptionController : MonoBehaviour
           }
           AudioManager.PlaySound(this.sound, this.transform.position);
         }
-        if ((double) Keys.GetAxisRaw("Vertical") > 0.800000011920929 || (double) Keys.GetAxisRaw("Vertical") < -0.800000011920929)
+        if (Keys.GetAxisRaw("Vertical") > 0.8f || Keys.GetAxisRaw("Vertical") < -0.8f)
         {
           if (this.curRow == 0)
           {

@@ -18,11 +18,11 @@ public class newMapCloud : MonoBehaviour
 
   private void Update ()
   {
-    if ((double) this.speed <= 0.0)
+    if (this.speed <= 0f)
       return;
     this.transform.position = Vector3.MoveTowards(this.transform.position, this.endPos, this.speed * Time.deltaTime);
     // Within one unit of the end x, the cloud stops and returns itself to the pool.
-    if ((double) Mathf.Abs(this.endPos.x - this.transform.position.x) >= 1.0)
+    if (Mathf.Abs(this.endPos.x - this.transform.position.x) >= 1f)
       return;
     this.speed = 0.0f;
     this.spawner.recycleCloud(this);

@@ -54,7 +54,7 @@ public class newMapCloudSpawner : MonoBehaviour
       // With every cloud in flight, this tick spawns nothing.
       if (this.usableClouds.Count > 0)
         this.spawnNewCloud();
-      yield return (object) new WaitForSeconds(Random.Range(2f, 5f));
+      yield return new WaitForSeconds(Random.Range(2f, 5f));
     }
   }
 }
