@@ -147,8 +147,8 @@ public class Player : Character
     set
     {
       this._power = Mathf.Clamp(value, 0.0f, (float) maxPower);
-      if ((bool) (UnityEngine.Object) this.powerMeter)
-        this.powerMeter.progress = (float) ((double) maxPower - (double) this._power) / (float) maxPower;
+      if (this.powerMeter)
+        this.powerMeter.progress = (maxPower - this._power) / maxPower;
     }
   }
 
@@ -173,7 +173,7 @@ public class Player : Character
     set
     {
       this._specialPower = Mathf.Clamp(value, 0.0f, 15f);
-      if ((bool) (UnityEngine.Object) this.specialMeter)
+      if (this.specialMeter)
         this.specialMeter.progress = this._specialPower / 15f;
     }
   }
@@ -190,7 +190,7 @@ public class Player : Character
     set
     {
       Player._currency = value;
-      if ((bool) (UnityEngine.Object) Player.instance.currencyCountText)
+      if (Player.instance.currencyCountText)
         Player.instance.currencyCountText.text = value.ToString();
       // One-up threshold. After crossing it, the next one becomes 2 * threshold - currency + 1000:
       // at threshold 1000 and currency 1050, the next is at 1950. If that is not above currency,
@@ -210,7 +210,7 @@ public class Player : Character
   /// </summary>
   public void HealParry(int addHealth, bool on)
   {
-    UnityEngine.Debug.Log((object) ("Amount of healh to add if parry " + addHealth));
+    UnityEngine.Debug.Log("Amount of healh to add if parry " + addHealth);
     this.healParryHealth = addHealth;
     this.healParry = on;
   }
@@ -221,7 +221,7 @@ public class Player : Character
   public void DefenseBoost(int percent, bool on)
   {
     this.percentToTakeOffHit = (float) percent / 100f;
-    UnityEngine.Debug.Log((object) ("Defense Boost percent " + this.percentToTakeOffHit));
+    UnityEngine.Debug.Log("Defense Boost percent " + this.percentToTakeOffHit);
     this.defenseBoost = on;
   }
 
@@ -246,7 +246,7 @@ public class Player : Character
     bool flag = false;
     foreach (TriggerPosPair triggerPosPair in this.triggerPosPairs)
     {
-      if ((UnityEngine.Object) t == (UnityEngine.Object) triggerPosPair.trigger)
+      if (t == triggerPosPair.trigger)
       {
         flag = true;
         newPos = triggerPosPair.spawner.transform.position;
@@ -286,7 +286,7 @@ public class Player : Character
     base.OnDeath();
     --this.lives;
     this.indicatorAnimator.Stop();
-    ((Component) this.indicatorAnimator).gameObject.SetActive(false);
+    this.indicatorAnimator.gameObject.SetActive(false);
     this.DisableCurrentPowerUp();
     // The loss is capped at the coins held, so currency never goes negative. Decreasing currency
     // cannot grant a one-up.
@@ -317,7 +317,7 @@ public class Player : Character
         vector3_2.y = this.collider.bounds.max.y;
         vector3_2.z = 0.0f;
         Pickup pickup = PickupManager.instance.AddPickupAt(pickupsToDrop[index1].pickupName, vector3_2);
-        if ((bool) (UnityEngine.Object) pickup)
+        if (pickup)
         {
           pickup.timeToFade = 4f;
           pickup.fadeDuration = 1f;
@@ -345,7 +345,7 @@ public class Player : Character
   public void PlayIndicatorAnimation()
   {
     AudioManager.PlaySound(this.indicatorLifeSound, this.transform);
-    ((Component) this.indicatorAnimator).gameObject.SetActive(true);
+    this.indicatorAnimator.gameObject.SetActive(true);
     this.indicatorAnimator.Play();
     this.StartCoroutine(this.StopIndicatorAnimation());
   }
@@ -354,7 +354,7 @@ public class Player : Character
   {
     yield return new WaitForSeconds(3f);
     this.indicatorAnimator.Stop();
-    ((Component) this.indicatorAnimator).gameObject.SetActive(false);
+    this.indicatorAnimator.gameObject.SetActive(false);
   }
 
   public tk2dSpriteAnimator GetSpriteAnimator()
@@ -370,19 +370,19 @@ public class Player : Character
   {
     base.OnStart();
     KeyTimes.InitializeKeys();
-    this.indicatorAnimator = ((Component) this.transform.Find("StruggleIndicator")).GetComponent<tk2dSpriteAnimator>();
-    ((Component) this.indicatorAnimator).gameObject.SetActive(false);
+    this.indicatorAnimator = this.transform.Find("StruggleIndicator").GetComponent<tk2dSpriteAnimator>();
+    this.indicatorAnimator.gameObject.SetActive(false);
     // Lives are reset to the default on every start, which overwrites the static value carried
     // over.
     this.lives = this._defLives;
-    if ((bool) (UnityEngine.Object) this.powerMeter)
+    if (this.powerMeter)
       this.powerMeter.OnStart();
     else
-      UnityEngine.Debug.LogError((object) "Power Meter not linked");
-    if ((bool) (UnityEngine.Object) this.specialMeter)
+      UnityEngine.Debug.LogError("Power Meter not linked");
+    if (this.specialMeter)
       this.specialMeter.OnStart();
     else
-      UnityEngine.Debug.LogError((object) "Special Meter not linked");
+      UnityEngine.Debug.LogError("Special Meter not linked");
     this._defaultPowerRegenSpeed = this.powerRegenSpeed;
     this.chargeAnimationClip = this.spriteAnimator.GetClipByName(this.chargeAnimName);
     this._def_targetBreakDistance = this.targetBreakDistance;
@@ -403,10 +403,10 @@ public class Player : Character
       {
         TriggerPosPair current = enumerator.Current;
         // Pairs missing a spawner or trigger are logged and skipped, so they never warp.
-        if ((bool) (UnityEngine.Object) current.spawner && (bool) (UnityEngine.Object) current.trigger)
+        if (current.spawner && current.trigger)
           current.trigger.OnTriggerTouchChange += new TriggerEventDel(this.WarpPlayerHandler);
         else
-          UnityEngine.Debug.LogError((object) (this.ToString() + " has null Trigger Pos Pair"));
+          UnityEngine.Debug.LogError(this.ToString() + " has null Trigger Pos Pair");
       }
     }
   }
@@ -421,7 +421,7 @@ public class Player : Character
     base.GroundCheck();
     if (this.doOverlapLayer && this.hitChar)
       this.gameObject.layer = this.overlapLayer;
-    else if (!Masks.MaskContainsAny((object) this.currentStateMask, (object) (CharState.dyingState | CharState.relativisticState)))
+    else if (!Masks.MaskContainsAny(this.currentStateMask, CharState.dyingState | CharState.relativisticState))
       this.gameObject.layer = this.defaultLayer;
   }
 
@@ -433,7 +433,7 @@ public class Player : Character
   {
     base.AttackIncoming(attacker, timeUntilHit);
     Enemy enemy = attacker as Enemy;
-    if (!(bool) (UnityEngine.Object) enemy)
+    if (!enemy)
       return;
     Player.instance.AddHitCue(this.collider.bounds.center + (enemy.collider.bounds.center - this.collider.bounds.center).normalized * this.collider.bounds.extents.x, timeUntilHit);
   }
@@ -480,19 +480,19 @@ public class Player : Character
       case Player.PowerUpType.InfSmash:
         // A regen speed of twice maxPower drains the full meter in half a second, giving
         // near-instant smash availability.
-        this.powerRegenSpeed = (float) (this.maxPower * 2);
+        this.powerRegenSpeed = this.maxPower * 2;
         this.currentAura = this.auraList[2];
         break;
       case Player.PowerUpType.DoubleDamage:
         this.doubleDamage = true;
         Player.instance.ModifyAbilities(AbilityModType.comboAmount);
-        Player.instance.ModifyAbilities(AbilityModType.attackSpeed, (object) 2f);
+        Player.instance.ModifyAbilities(AbilityModType.attackSpeed, 2f);
         this.currentAura = this.auraList[3];
         break;
       case Player.PowerUpType.SpeedUp:
         this.doubleSpeed = true;
         Player.instance.ModifyAbilities(AbilityModType.cooldown);
-        Player.instance.ModifyAbilities(AbilityModType.movementSpeed, (object) 2f);
+        Player.instance.ModifyAbilities(AbilityModType.movementSpeed, 2f);
         this.currentAura = this.auraList[4];
         break;
     }
@@ -573,9 +573,9 @@ public class Player : Character
       this.comboCounter.Check();
     if (this.poweredUp && Masks.MaskContainsAny(this.currentStateMask, CharState.normal | CharState.running | CharState.jumping))
       this.EnablePowerUp();
-    if ((bool) (UnityEngine.Object) this.targetObject && (double) this.dirToTargetObject.magnitude >= (double) this.targetBreakDistance)
+    if (this.targetObject && this.dirToTargetObject.magnitude >= this.targetBreakDistance)
       this.SetTarget((Actor) null);
-    if ((bool) (UnityEngine.Object) this.targetObject && this.targetObject is Character && Masks.MaskContainsAny(((Character) this.targetObject).currentStateMask, CharState.dead))
+    if (this.targetObject && this.targetObject is Character && Masks.MaskContainsAny(((Character) this.targetObject).currentStateMask, CharState.dead))
       this.SetTarget((Actor) null);
     // Focus objects are collected first and removed in a second pass, because removing them during
     // the enumeration would invalidate it.
@@ -586,7 +586,7 @@ public class Player : Character
         while (enumerator.MoveNext())
         {
           GameObject current = enumerator.Current;
-          if ((double) (current.transform.position - this.transform.position).magnitude >= (double) this.targetBreakDistance)
+          if ((current.transform.position - this.transform.position).magnitude >= this.targetBreakDistance)
             this.camToRemove.Add(current);
         }
       }
@@ -613,25 +613,25 @@ public class Player : Character
     int index = -1;
     for (int index1 = 0; index1 < this.incomingAttacks.Length; ++index1)
     {
-      if ((UnityEngine.Object) this.incomingAttacks[index1].attacker != (UnityEngine.Object) null && (double) Time.time < (double) this.incomingAttacks[index1].time && (double) this.incomingAttacks[index1].time >= 0.0)
+      if (this.incomingAttacks[index1].attacker != null && Time.time < this.incomingAttacks[index1].time && this.incomingAttacks[index1].time >= 0f)
       {
         float num2 = this.incomingAttacks[index1].time - Time.time;
         // The chosen attack is the soonest one within twice the collider's diagonal, whose
         // attacker's y lies between the player's feet and top.
-        if ((double) num2 >= 0.0 && (double) Vector3.Distance(this.transform.position, this.incomingAttacks[index1].attacker.transform.position) <= (double) num1 * 2.0 && ((double) this.transform.position.y + this.collider.bounds.size.y > (double) this.incomingAttacks[index1].attacker.transform.position.y && (double) this.transform.position.y < (double) this.incomingAttacks[index1].attacker.transform.position.y) && (index < 0 || (double) num2 < (double) time))
+        if (num2 >= 0f && Vector3.Distance(this.transform.position, this.incomingAttacks[index1].attacker.transform.position) <= num1 * 2f && ((double) this.transform.position.y + this.collider.bounds.size.y > (double) this.incomingAttacks[index1].attacker.transform.position.y && (double) this.transform.position.y < (double) this.incomingAttacks[index1].attacker.transform.position.y) && (index < 0 || num2 < time))
         {
           index = index1;
           time = num2;
         }
       }
     }
-    if (index < 0 || (double) time < 0.0 || (double) time >= (double) this.parry.pressWindow)
+    if (index < 0 || time < 0f || time >= this.parry.pressWindow)
       return;
     // The warning is shown again only when a different attack becomes the soonest, not on every
     // frame for the same one.
-    if ((UnityEngine.Object) this.curIncoming.attacker == (UnityEngine.Object) null)
+    if (this.curIncoming.attacker == null)
       this.warnAgainstForParry(this.incomingAttacks[index]);
-    else if ((UnityEngine.Object) this.curIncoming.attacker != (UnityEngine.Object) this.incomingAttacks[index].attacker || (double) this.curIncoming.time != (double) this.incomingAttacks[index].time)
+    else if (this.curIncoming.attacker != this.incomingAttacks[index].attacker || this.curIncoming.time != this.incomingAttacks[index].time)
       this.warnAgainstForParry(this.incomingAttacks[index]);
   }
 
@@ -656,7 +656,7 @@ public class Player : Character
     else
       this.rigidbody.useGravity = true;
     Vector3 velocity = this.rigidbody.velocity;
-    if (this.poweredUp || (double) Mathf.Abs(velocity.x) <= (double) this.maxSpeed.x && (double) Mathf.Abs(velocity.y) <= (double) this.maxSpeed.y && (double) Mathf.Abs(velocity.z) <= (double) this.maxSpeed.z)
+    if (this.poweredUp || Mathf.Abs(velocity.x) <= this.maxSpeed.x && Mathf.Abs(velocity.y) <= this.maxSpeed.y && Mathf.Abs(velocity.z) <= this.maxSpeed.z)
       return;
     this.capSpeed.x = Mathf.Clamp(velocity.x, -this.maxSpeed.x, this.maxSpeed.x);
     this.capSpeed.y = Mathf.Clamp(velocity.y, -this.maxSpeed.y, this.maxSpeed.y);
@@ -671,9 +671,9 @@ public class Player : Character
   public void SetTarget(Actor newTarget)
   {
     Character character1 = this.targetObject as Character;
-    if ((UnityEngine.Object) newTarget == (UnityEngine.Object) null)
+    if (newTarget == null)
     {
-      if ((bool) (UnityEngine.Object) character1)
+      if (character1)
       {
         if ((int) character1.hitsTaken == 0 || Masks.MaskContainsAny(character1.lastHit.hitEffectMask, HitEffect.superSmash | HitEffect.grab))
           Level.instance.camController.RemoveSecondaryFocus(this.targetObject.gameObject);
@@ -682,9 +682,9 @@ public class Player : Character
     }
     else
     {
-      if (!((UnityEngine.Object) newTarget != (UnityEngine.Object) null) || !((UnityEngine.Object) newTarget != (UnityEngine.Object) this.targetObject) || !(newTarget is Enemy))
+      if (newTarget == null || newTarget == this.targetObject || !(newTarget is Enemy))
         return;
-      if ((bool) (UnityEngine.Object) character1)
+      if (character1)
       {
         if ((int) character1.hitsTaken == 0 || Masks.MaskContainsAny(character1.lastHit.hitEffectMask, HitEffect.superSmash | HitEffect.grab))
           Level.instance.camController.RemoveSecondaryFocus(this.targetObject.gameObject);
@@ -714,7 +714,7 @@ public class Player : Character
         this.health = Mathf.Clamp(this.health - (int) ((double) info.damage * (double) this.percentToTakeOffHit), 0, this.defaultHealth);
       else if (Masks.MaskContainsAll(this.currentStateMask, CharState.hit))
       {
-        int num = (int) ((double) info.damage * 0.5);
+        int num = (int) (info.damage * 0.5);
         this.health = Mathf.Clamp(this.health - num, 0, this.defaultHealth);
       }
       else
@@ -754,7 +754,7 @@ public class Player : Character
     this.wallSlide = false;
     if (Keys.KeyPressed(Keys.KeyEnum.moveLeft))
     {
-      if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.left, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.4f, 0.0f), Vector3.left, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.6f, 0.0f), Vector3.left, 0.65f, (int) this.wallSlideLayers)) && (double) velocity.y < 0.0)
+      if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.left, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.4f, 0.0f), Vector3.left, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.6f, 0.0f), Vector3.left, 0.65f, (int) this.wallSlideLayers)) && velocity.y < 0f)
       {
         this.rigidbody.useGravity = false;
         velocity.x = 0.0f;
@@ -762,14 +762,14 @@ public class Player : Character
         velocity.y = Mathf.Clamp(velocity.y, -this.slideSpeed, 0.0f);
         this.wallSlide = true;
       }
-      else if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.left, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.8f, 0.0f), Vector3.left, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 1.4f, 0.0f), Vector3.left, 0.65f, (int) this.normalWallFallLayers)) && (double) velocity.y < 0.0)
+      else if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.left, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.8f, 0.0f), Vector3.left, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 1.4f, 0.0f), Vector3.left, 0.65f, (int) this.normalWallFallLayers)) && velocity.y < 0f)
         velocity.x = 0.0f;
       else
         velocity.x -= this.airControl;
     }
     if (Keys.KeyPressed(Keys.KeyEnum.moveRight))
     {
-      if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.right, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.4f, 0.0f), Vector3.right, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.8f, 0.0f), Vector3.right, 0.65f, (int) this.wallSlideLayers)) && (double) velocity.y < 0.0)
+      if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.right, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.4f, 0.0f), Vector3.right, 0.65f, (int) this.wallSlideLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.8f, 0.0f), Vector3.right, 0.65f, (int) this.wallSlideLayers)) && velocity.y < 0f)
       {
         this.rigidbody.useGravity = false;
         velocity.x = 0.0f;
@@ -777,7 +777,7 @@ public class Player : Character
         velocity.y = Mathf.Clamp(velocity.y, -this.slideSpeed, 0.0f);
         this.wallSlide = true;
       }
-      else if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.right, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.8f, 0.0f), Vector3.right, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 1.4f, 0.0f), Vector3.right, 0.65f, (int) this.normalWallFallLayers)) && (double) velocity.y < 0.0)
+      else if ((Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.2f, 0.0f), Vector3.right, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 0.8f, 0.0f), Vector3.right, 0.65f, (int) this.normalWallFallLayers) || Physics.Raycast(this.transform.position + new Vector3(0.0f, 1.4f, 0.0f), Vector3.right, 0.65f, (int) this.normalWallFallLayers)) && velocity.y < 0f)
         velocity.x = 0.0f;
       else
         velocity.x += this.airControl;
@@ -816,9 +816,9 @@ public class Player : Character
   /// </summary>
   public bool PlayerCanDoInvincible()
   {
-    if (!Player.instance.poweredUp || !Player.instance.powerUpType.Equals((object) Player.PowerUpType.Invincibility))
+    if (!Player.instance.poweredUp || !Player.instance.powerUpType.Equals(Player.PowerUpType.Invincibility))
     {
-      if ((double) this.deadInvincibilityStartTime < 0.0 || (double) Time.time - (double) this.deadInvincibilityStartTime > 3.0)
+      if (this.deadInvincibilityStartTime < 0f || (double) Time.time - (double) this.deadInvincibilityStartTime > 3.0)
         return false;
     }
     return true;
