@@ -12,7 +12,7 @@ public class AttackTarget : Goal
 
 	public AttackTarget(AttackTargetComponent component, Character newAttacker) : base (component, newAttacker)
 	{
-		_goalStateMask = 4;
+		_goalStateMask = (int)GoalState.attackTarget;
 
 		// Targets are copied so dropping inactive ones never changes the component's array; the
 		// single target goes last.

@@ -11,7 +11,7 @@ public class ClearObject : Goal
 
 	public ClearObject(ClearObjectComponent component, Character newAttacker) : base (component, newAttacker)
 	{
-		_goalStateMask = 32;
+		_goalStateMask = (int)GoalState.clearObject;
 
 		blockingLayers = (int)component.layersToCheck;
 		range = component.range;

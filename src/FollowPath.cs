@@ -20,7 +20,7 @@ public class FollowPath : Goal
 
 	public FollowPath(FollowPathComponent component, Character newAttacker) : base (component, newAttacker)
 	{
-		_goalStateMask = 8;
+		_goalStateMask = (int)GoalState.followPath;
 
 		// Without both nodes path stays null, and GoalIsValid rejects the goal.
 		if (component.startNode != null && component.endNode != null)

@@ -4,7 +4,7 @@ public class Idle : Goal
 {
 	public Idle(IdleComponent component, Character newAttacker) : base (component, newAttacker)
 	{
-		_goalStateMask = 1;
+		_goalStateMask = (int)GoalState.idle;
 	}
 
 	public override void Start()

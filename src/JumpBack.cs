@@ -13,7 +13,7 @@ public class JumpBack : Goal
 
 	public JumpBack(JumpBackComponent component, Character newAttacker) : base (component, newAttacker)
 	{
-		_goalStateMask = 64;
+		_goalStateMask = (int)GoalState.jumpBack;
 
 		initalVelocity = component.initalVelocity;
 		minDistance = component.minDistance;

@@ -27,7 +27,7 @@ public class PatrolPath : FollowPath
 	public PatrolPath(PatrolPathComponent component, Character attacker)
 		: base(component, attacker)
 	{
-		_goalStateMask = 16;
+		_goalStateMask = (int)GoalState.patrolPath;
 		_pauseTimeAtEnds = component.pauseTimeAtEnds;
 		_pauseCharStates = 0;
 		_reverse = false;

@@ -32,7 +32,7 @@ public class SeekTarget : Goal
 	public SeekTarget(SeekTargetComponent component, Character newAttacker)
 		: base(component, newAttacker)
 	{
-		_goalStateMask = 2;
+		_goalStateMask = (int)GoalState.seekTarget;
 		target = null;
 		targets = component.targets;
 		seekRange = component.startSeekingRange;
