@@ -503,7 +503,7 @@ public class Attack : Ability
 	public override void Modify(AbilityModType modType, params object[] parameters)
 	{
 		base.Modify(modType, parameters);
-		if (Masks.MaskContainsAll(modType, (AbilityModType)5) && Masks.MaskContainsAny(hitEffectMask, HitEffect.regular))
+		if (Masks.MaskContainsAll(modType, AbilityModType.defaults | AbilityModType.hitCount) && Masks.MaskContainsAny(hitEffectMask, HitEffect.regular))
 		{
 			strikeCount = _def_strikeCount;
 		}
@@ -511,9 +511,9 @@ public class Attack : Ability
 		{
 			strikeCount = (int)parameters[0];
 		}
-		// When both bits of mask 9 are present, the speed change is cancelled and the attackSpeed
+		// When both bits are present, the speed change is cancelled and the attackSpeed
 		// scaling below is skipped.
-		if (Masks.MaskContainsAll(modType, (AbilityModType)9))
+		if (Masks.MaskContainsAll(modType, AbilityModType.defaults | AbilityModType.attackSpeed))
 		{
 			durationChanged = false;
 			return;
