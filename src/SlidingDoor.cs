@@ -28,8 +28,6 @@ public class SlidingDoor : Actor, IResetable
     private DoorState state;
     private float elapsed = 0;
 
-    private int openTriggerCount = 0;
-    private int closeTriggerCount = 0;
     private HashSet<Trigger> openedBy = new HashSet<Trigger>();
     private HashSet<Trigger> closedBy = new HashSet<Trigger>();
 
@@ -143,10 +141,9 @@ public class SlidingDoor : Actor, IResetable
 
         if (t.state == openingTriggerLinkMap[t].triggerState)
         {
-            // The count is the number of different opening triggers fired since the door last opened.
+            // Counts the different opening triggers fired since the door last opened.
             openedBy.Add(t);
-            openTriggerCount = openedBy.Count;
-            if (!requireAllTriggers || openTriggerCount >= openingTriggers.Count)
+            if (!requireAllTriggers || openedBy.Count >= openingTriggers.Count)
             {
                 openedBy.Clear();
                 // Already moving or open is left alone, so the sound does not replay.
@@ -164,8 +161,7 @@ public class SlidingDoor : Actor, IResetable
         if (t.state == closingTriggerLinkMap[t].triggerState)
         {
             closedBy.Add(t);
-            closeTriggerCount = closedBy.Count;
-            if (!requireAllTriggers || closeTriggerCount >= closingTriggers.Count)
+            if (!requireAllTriggers || closedBy.Count >= closingTriggers.Count)
             {
                 closedBy.Clear();
                 if (state != DoorState.closed && state != DoorState.closing)
