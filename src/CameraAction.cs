@@ -49,7 +49,7 @@ public class CameraAction : Action
         cc.lockFocus = false;
         if (clearPrimaryFocus)
         {
-            cc.SetPrimaryFocus(null);
+            cc.primaryFocusObject = null;
         }
 
         // Runs after the clear, so with both flags the focus ends up as primaryFocusObject, which
@@ -86,9 +86,9 @@ public class CameraAction : Action
             cc.offset = offset;
         }
 
-        if (modifyMoveSpeed)
+        // The default moveSpeed of -1 leaves the camera's speed as it is.
+        if (modifyMoveSpeed && moveSpeed >= 0)
         {
-            // The default moveSpeed of -1 is written through whenever modifyMoveSpeed is on.
             cc.moveSpeed = moveSpeed;
         }
 

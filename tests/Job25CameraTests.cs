@@ -140,6 +140,33 @@ public class Job25CameraTests : GameTest
         Assert.Empty(PlayerLoop.Errors);
     }
 
+    // An action left at its defaults keeps the camera following; clearing the primary focus stops it.
+    [Fact]
+    public void A_default_camera_action_keeps_the_follow_and_a_clearing_one_drops_the_focus()
+    {
+        Level level = BuildLevel();
+        CameraController cam = level.camController;
+        Trigger keep = Add<Trigger>("Keep");
+        Scenes.Link(Add<CameraAction>("Defaults"), keep);
+        Trigger clear = Add<Trigger>("Clear");
+        Scenes.Link(Add<CameraAction>("ClearFocus"), clear).clearPrimaryFocus = true;
+        Open();
+
+        keep.Touch();
+        Player.instance.transform.position = new Vector3(10, 0, 0);
+        PlayerLoop.RunFor(2f);
+        Assert.Equal(6f, cam.moveSpeed);
+        Assert.Equal(10f, cam.transform.position.x, 1);
+
+        clear.Touch();
+        PlayerLoop.Frame();
+        Assert.Null(cam.primaryFocusObject);
+        Player.instance.transform.position = new Vector3(20, 0, 0);
+        PlayerLoop.RunFor(2f);
+        Assert.Equal(10f, cam.transform.position.x, 1);
+        Assert.Empty(PlayerLoop.Errors);
+    }
+
     [Fact]
     public void A_shake_moves_the_camera_off_its_place_for_its_duration_only()
     {
