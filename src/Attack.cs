@@ -752,8 +752,8 @@ public class Attack : Ability
 			actImpulse.z = forceVector.z;
 			break;
 		case AttackPushMode.towardFist:
-			// Pushes to the side the fist is authored on in local space, without applying facing.
-			actImpulse.x = forceVector.x * ((fists[hit.fistIndex].x < 0f) ? (-1f) : 1f);
+			// Pushes to the side the fist is authored on in local space, mirrored by facing.
+			actImpulse.x = forceVector.x * ((fists[hit.fistIndex].x < 0f) ? (-1f) : 1f) * (float)attacker.GetFacingDir();
 			actImpulse.y = forceVector.y;
 			actImpulse.z = forceVector.z;
 			break;

@@ -172,4 +172,24 @@ public class Job17PlayerAttacksTests : GameTest
         Assert.Equal(50, enemy.health);              // no smash at full power
         Assert.Empty(PlayerLoop.Errors);
     }
+
+    // A toward-fist push is mirrored with the attacker: facing left, the fist in front pushes left.
+    [Fact]
+    public void A_toward_fist_push_follows_the_attackers_facing()
+    {
+        GameObject root = BuildLevel(out Player player, Once("Punch", 3));
+        AttackComponent punch = Punch<AttackComponent>(player.gameObject, "Punch", 10, -1, -1);
+        punch.pushMode = AttackPushMode.towardFist;
+        punch.filters[0].forceVector = new Vector3(4f, 0f, 0f);
+        Enemy enemy = Dummy(root.transform, -1f, 100);
+        StartLevel(root, player);
+        Scenes.Tap(KeyCode.LeftArrow, 1);
+        Assert.Equal(CharFacing.left, player.facing);
+        float before = enemy.transform.position.x;
+
+        Scenes.Tap(KeyCode.X, 10);
+        Assert.Equal(90, enemy.health);
+        Assert.True(enemy.transform.position.x < before, enemy.transform.position.x.ToString());
+        Assert.Empty(PlayerLoop.Errors);
+    }
 }
