@@ -72,9 +72,8 @@ public class PB_SpriteSwapAndRepeat : MonoBehaviour, IResetable
 
             if (value >= 1)
             {
-                // A full swap bar sets the repeat progress to the next tick's fraction, e.g. tick
-                // 1 of 4 gives 0.5.
-                repeatProgressBar.progress = (float)(currentTick + 1) / (float)repeatProgressBar.numTicks;
+                // A full swap bar sets the repeat progress, a tick count, to the ticks filled so far.
+                repeatProgressBar.progress = currentTick + 1;
 
 
             }
@@ -85,9 +84,8 @@ public class PB_SpriteSwapAndRepeat : MonoBehaviour, IResetable
 
     private void RepeatBarProgressHandler(float value)
     {
-        // Scales the repeat value 0..1 into a slot index and clamps it so a value of 1 stays in
-        // range.
-        currentTick = Mathf.Clamp((int)(value * swapBarLocations.Count), 0, swapBarLocations.Count - 1);
+        // The repeat value counts ticks; clamped so a full bar stays on the last slot.
+        currentTick = Mathf.Clamp((int)value, 0, swapBarLocations.Count - 1);
     }
 
 

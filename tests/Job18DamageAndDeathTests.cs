@@ -192,4 +192,31 @@ public class Job18DamageAndDeathTests : GameTest
         Input.Release(KeyCode.X);
         PlayerLoop.Run(frames);
     }
+
+    // A full swap bar lights the next tick of the repeat bar, which counts ticks, and moves to its slot.
+    [Fact]
+    public void A_full_swap_bar_lights_the_next_repeat_tick_and_moves_to_its_slot()
+    {
+        var root = new GameObject("Bars");
+        PB_SpriteSwap swap = Child<PB_SpriteSwap>(root.transform, "Swap");
+        PB_SpriteRepeat repeat = Child<PB_SpriteRepeat>(root.transform, "Repeat");
+        var slots = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(2, 0, 0) };
+        repeat.tickLocations.AddRange(slots);
+        typeof(PB_SpriteRepeat).GetField("_spriteInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(repeat, Child<tk2dSprite>(root.transform, "Tick").transform);
+        PB_SpriteSwapAndRepeat both = root.AddComponent<PB_SpriteSwapAndRepeat>();
+        both.swapProgressBar = swap;
+        both.repeatProgressBar = repeat;
+        both.swapBarLocations.AddRange(slots);
+        PlayerLoop.Frame();
+        repeat.OnStart();
+
+        swap.progress = 1f;
+        Assert.Equal(new[] { 1f, 0f, 0f }, repeat.sprites.ConvertAll(t => t.color.a));
+        Assert.Equal(slots[1], swap.transform.localPosition);
+        swap.progress = 0f;
+        swap.progress = 1f;
+        Assert.Equal(new[] { 1f, 1f, 0f }, repeat.sprites.ConvertAll(t => t.color.a));
+        Assert.Equal(slots[2], swap.transform.localPosition);
+    }
 }
