@@ -200,9 +200,9 @@ public class StatsManager : MonoBehaviour
 
         public bool IsDone
         {
-            // Finished once elapsed time covers totalCount ticks; a count of 0 or less is finished
-            // at once.
-            get { return currentTime >= totalCount * tickTime; }
+            // Finished once shown and elapsed time covers totalCount ticks; a count of 0 or less
+            // is finished at its first update.
+            get { return visible && currentTime >= totalCount * tickTime; }
         }
 
         public void Update(float dt)

@@ -198,6 +198,7 @@ public class Job12ResultsTests : GameTest
         Assert.Equal(SaveManager.Trophies.Gold, SaveManager.getTrophy(11));
         Assert.Equal("300", Text("Score"));
         Assert.Equal("6,700", Text("HighScore"));
+        Assert.Equal(0f, GameObject.Find("Kills").transform.position.x);   // a line with nothing to count is shown too
         Assert.False(screen.statsManager.newHiScoreSprite.CachedRenderer.enabled);
 
         // The time board takes the total of levels 11 to 27 (23 is not one) once all have a time.
