@@ -43,13 +43,11 @@ public class TriggerByGameObject: Trigger
 	
 	public virtual void OnTriggerExit(Collider other)
 	{
-		// Cleared on any exit, even by an object not in the list, which stops repeat touching
-		// early.
-		valid = false;
 		if (validGameObjects!=null)
 		{
 			if (validGameObjects.Contains(other.gameObject))
 			{
+				valid = false;
 				if(isActive)
 				{
 					Debug.Log("NotValid");
