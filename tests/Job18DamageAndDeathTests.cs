@@ -202,8 +202,7 @@ public class Job18DamageAndDeathTests : GameTest
         PB_SpriteRepeat repeat = Child<PB_SpriteRepeat>(root.transform, "Repeat");
         var slots = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(2, 0, 0) };
         repeat.tickLocations.AddRange(slots);
-        typeof(PB_SpriteRepeat).GetField("_spriteInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(repeat, Child<tk2dSprite>(root.transform, "Tick").transform);
+        Set(repeat, "_spriteInstance", Child<tk2dSprite>(root.transform, "Tick").transform);
         PB_SpriteSwapAndRepeat both = root.AddComponent<PB_SpriteSwapAndRepeat>();
         both.swapProgressBar = swap;
         both.repeatProgressBar = repeat;
